@@ -1,0 +1,6 @@
+using UnityEngine;
+
+interface Savable {
+	string GetSaveString();
+	string GetID();
+}

@@ -1,0 +1,8 @@
+public enum ItemSlot {
+	Melee,
+	Ranged,
+	Armor,
+	Accessory,
+	Potion,
+	Other
+}

@@ -1,0 +1,3 @@
+public struct KEYBOARD_INFO {
+    public int insert;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+[AddComponentMenu("Actions/Activate Visible Entities")]
+public class ActivateVisibleEntities : MapAction {
+
+   public override bool OnRun() {
+   	EntitiesLogic.Instance.UpdateNPCActivity();
+
+      return true;
+   }
+
+}

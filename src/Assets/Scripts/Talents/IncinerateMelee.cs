@@ -1,0 +1,77 @@
+using UnityEngine;
+
+public class IncinerateMelee : Talent
+{
+    public int duration = 5;
+    public float multiplier = 0.5f;
+    private int damage;
+
+    protected override bool GetHasIntParameter()
+    {
+        return true;
+    }
+
+    public override void TurnStart(MapEntity entity, CharacterState state)
+    {  
+        if( isItemEffect || talents != null && talents.entity != null && talents.entity.isAlive)
+        {
+            entity.characterSheet.OnAttack(null, AttackType.Debuff, 0, Mathf.CeilToInt((float)state.damage), 0, this);
+        }
+        else
+        {
+            entity.characterSheet.RemoveState(name);
+        }
+    }
+
+    protected override int GetManaCost ()
+    {
+        return baseManaCost;
+    }
+
+    protected override bool CanBeUsedOn (MapEntity target)
+    {
+        return talents.entity.IsAdjacentTo(target);
+    }
+
+    protected override void ActivateOn(MapEntity target)
+    {
+        talents.entity.Attack(target, AttackType.Melee, this);
+    }
+
+    public override int GetCombatValue (AttackType type, int value)
+    {
+        return 0;
+    }
+
+    public override int GetDamage(int baseDamage)
+    {
+        return 0;
+    }
+
+    public override void OnHit(MapEntity entity, int damage)
+    {
+        Debug.Log("damage = "+ damage);
+        CharacterState state = AddAsState(entity, duration, HasBoost());
+
+        if(isItemEffect)
+        {
+            state.damage = Mathf.RoundToInt((float)damage*multiplier);
+        }
+        else
+        {
+            state.damage = Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Melee)*multiplier);
+        }
+    }
+
+    public override int GetIntParameter()
+    {
+        Debug.Log("Get Int Param: "+ damage);
+        return damage;
+    }
+
+    public override void SetIntParameter(int param)
+    {
+        Debug.Log("Set Int Param: "+ param);
+        damage = param;
+    }
+}

@@ -1,0 +1,7 @@
+public enum Terms {
+	Stat,
+	UIElement,
+	Roll,
+	DieSide,
+	CombatResult
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpawnPoint : MonoBehaviour {
+	public bool defaultSpawn;
+	public string fromLevel;
+	
+}

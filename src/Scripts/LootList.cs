@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LootList : MonoBehaviour {
+	
+	public Loot[] lootList;
+	
+	public Loot GetRandomLoot() {
+		return lootList[Random.Range(0, lootList.Length)];
+	}
+
+}
