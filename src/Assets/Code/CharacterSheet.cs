@@ -1294,7 +1294,7 @@ public class CharacterSheet : MonoBehaviour, Savable
     //-------------------------------------------------------------------------
     public bool CanConsumePotion(PotionType type)
     {
-        if (type == PotionType.Health && hp == hitpoints)
+        if (type == PotionType.Healing && hp == hitpoints)
         {
             return false;
         }

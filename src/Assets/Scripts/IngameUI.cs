@@ -519,7 +519,7 @@ public class IngameUI : UIBase
         isShop = true;
         _isOpen = true;
         if (isInTransition) return false;
-        (((ShopUI)GetAlternateReceiver("ShopItems")).shop = shop);
+        ((ShopUI)GetAlternateReceiver("ShopItems")).shop = shop;
         OpenMenu("Shop", "ShopItems");
         return true;
     }

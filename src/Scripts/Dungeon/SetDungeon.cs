@@ -385,6 +385,7 @@ public class SetDungeon : RandomDungeon {
 	}
 	
 	
+	public override void GenerateDungeon(TilemapLogic map, out int[,] tiles, out int[,] doors) { tiles = doors = new int[0, 0]; } // sets, not tiles: see GenerateMap
 	public override void GenerateMap(TilemapLogic map) {
 		ArrayList used = new ArrayList();
 		ArrayList descs = new ArrayList();

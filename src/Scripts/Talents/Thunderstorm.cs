@@ -81,7 +81,7 @@ public class Thunderstorm : Talent
 				
 			foreach (MapEntity entity in targets) 
 			{
-				if (entity.type == MapEntityType.Enemy)
+				if (entity.type == EntityType.Enemy)
 				{
 					entity.RunAnimation("hit");
 					entity.PlaySound("hit");

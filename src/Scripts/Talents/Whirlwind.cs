@@ -99,7 +99,7 @@ public class Whirlwind : Talent
 		{
 			foreach (MapEntity entity in targets) 
 			{
-				if (entity.type == MapEntityType.Enemy)
+				if (entity.type == EntityType.Enemy)
 				{
 					int dummy; 
 					int damage = entity.characterSheet.GetDamage(AttackType.Melee, 1, this, out dummy);

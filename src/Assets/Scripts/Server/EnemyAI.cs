@@ -548,7 +548,7 @@ public class EnemyAI : EntityController, Savable
 		}
 
 		bool useMelee = false;
-		if (myEntity.CanAttack() && myEntity.IsAdjacentTo(player) && !evading && mySheet.GetCombatValue(AttackType.Melee, true) > 0) {
+		if (myEntity.CanAttack() && myEntity.IsAdjacentTo(player) && !evading && mySheet.GetCombatValue(AttackType.Melee, true, null) > 0) {
 			useMelee = true;
 		}
 

@@ -35,7 +35,7 @@ public class HardSlam : Talent
 
     public override void OnHit(MapEntity entity, int damage)
     {
-        entity.characterSheet.AddState(talents.entity.characterSheet, "Stun", CharacterState.Stunned);
+        entity.characterSheet.AddState(talents.entity.characterSheet, "Stun", CharacterState.Stunned, 1);
 
         if(HasBoost())
         {

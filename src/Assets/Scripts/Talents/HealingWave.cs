@@ -11,7 +11,7 @@ public class HealingWave : Talent
     {
         if(talents.entity != null)
         {
-            entity.characterSheet.RecoverHP(Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Magic)*multiplier));
+            entity.characterSheet.RecoverHP(Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Magic, this)*multiplier));
 
             if(HasBoost())
             {

@@ -68,7 +68,7 @@ public class Incinerate : Talent
         }
         else
         {
-            state.damage = Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Magic)*multiplier);
+            state.damage = Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Magic, this)*multiplier);
         }
     }
 

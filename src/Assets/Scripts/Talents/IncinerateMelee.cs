@@ -59,7 +59,7 @@ public class IncinerateMelee : Talent
         }
         else
         {
-            state.damage = Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Melee)*multiplier);
+            state.damage = Mathf.RoundToInt(talents.entity.characterSheet.GetPower(AttackType.Melee, this)*multiplier);
         }
     }
 

@@ -85,7 +85,7 @@ public class PlagueShot : Talent
         CharacterState state = AddAsState(entity, 3);
         if(state != null)
         {
-            state.damage = talents.entity.characterSheet.GetPower(AttackType.Ranged);
+            state.damage = talents.entity.characterSheet.GetPower(AttackType.Ranged, this);
         }
     }
 }

@@ -65,12 +65,12 @@ public class Summon : Talent
             }
 
             talents.entity.PlaySound("magic");
-            talents.entity.RunAttackAnimation(AttackType.Magic, 1);
+            talents.entity.RunAttackAnimation(AttackType.Magic, 1, null, true);
 
             yield return new WaitForSeconds(2f);
 
             talents.entity.PlaySound("magic2");
-            talents.entity.RunAttackAnimation(AttackType.Magic, 2);
+            talents.entity.RunAttackAnimation(AttackType.Magic, 2, null, false);
 
             MapEntity prefab = summonables[Random.Range(0, summonables.Length)];
 

@@ -1,0 +1,130 @@
+// The host's input script: one step a line (see README). It sets Unity's input frame by frame and prints what is shown.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+public static class Host
+{
+	static Action<string> print;
+
+	public static void Start(string persistentDataPath, Action<string> output)
+	{
+		Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		print = output;
+		Engine.Reset(persistentDataPath);
+		Engine.log = output;
+		Scenes.Register();
+		Engine.LoadScene("mainmenu");
+		Engine.Frame();
+	}
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n && !Engine.quit; i++)
+			Engine.Frame();
+	}
+
+	public static void Run(string line)
+	{
+		line = line.Trim();
+		if (line == "" || line.StartsWith("#"))
+			return;
+		print("> " + line);
+		string[] words = line.Split(' ');
+		string cmd = words[0];
+		string rest = line.Substring(cmd.Length).Trim();
+		switch (cmd)
+		{
+		case "frames": Frames(int.Parse(rest)); break;
+		case "wait": Frames(Mathf.CeilToInt(float.Parse(rest) / Engine.frameTime)); break;
+		case "press": Input.SetButton(rest, true); Frames(1); Input.SetButton(rest, false); Frames(1); break;
+		case "key":
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest, true);
+			Input.SetKey(key, true); Frames(1); Input.SetKey(key, false); Frames(1);
+			break;
+		case "click": Click(0, float.Parse(words[1]), float.Parse(words[2])); break;
+		case "rclick": Click(1, float.Parse(words[1]), float.Parse(words[2])); break;
+		case "tap": Tap(rest); break;
+		case "type":
+			Control(words[1]).GetComponent<UITextField>().Type(string.Join(" ", words.Skip(2)));
+			Frames(1);
+			break;
+		case "slide":
+			Control(words[1]).GetComponent<UISlider>().Slide(float.Parse(words[2]));
+			Frames(1);
+			break;
+		case "screen": Screen(); break;
+		case "map": Map(); break;
+		case "quit": Engine.Quit(); break;
+		default: print("Unknown step: " + line); break;
+		}
+	}
+
+	static void Click(int button, float x, float y)
+	{
+		Input.SetMousePosition(new Vector3(x, y, 0));
+		Frames(1);
+		Input.SetMouseButton(button, true);
+		Frames(1);
+		Input.SetMouseButton(button, false);
+		Frames(1);
+	}
+
+	// An EZ GUI control by its name among the visible ones, else an IMGUI button by its text.
+	static GameObject Control(string name)
+	{
+		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null && o.GetComponent<ControlBase>().IsVisible())
+			?? Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null);
+	}
+
+	static void Tap(string name)
+	{
+		GameObject control = Control(name);
+		if (control != null && control.GetComponent<ControlBase>().IsVisible())
+		{
+			control.GetComponent<ControlBase>().Tap();
+			Frames(1);
+			return;
+		}
+		foreach (var button in GUI.buttons)
+		{
+			if (button.Value == name)
+			{
+				Rect r = button.Key;
+				Click(0, r.x + r.width / 2, UnityEngine.Screen.height - (r.y + r.height / 2));
+				return;
+			}
+		}
+		print("Nothing to tap: " + name);
+	}
+
+	static void Screen()
+	{
+		foreach (GameObject o in Engine.AllObjects().Where(o => o.GetComponent<UIPanelBase>() != null && o.GetComponent<UIPanelBase>().IsShown))
+			print("panel " + o.name);
+		foreach (GameObject o in Engine.AllObjects())
+		{
+			SpriteText text = o.GetComponent<SpriteText>();
+			ControlBase control = o.GetComponent<ControlBase>();
+			if (control != null && control.IsVisible())
+			{
+				string state = control is UIStateToggleBtn ? " [" + ((UIStateToggleBtn)control).StateName + "]"
+					: control is UISlider ? " [" + ((UISlider)control).Value + "]" : "";
+				string disabled = control.controlState == ControlBase.CONTROL_STATE.DISABLED ? " (disabled)" : "";
+				print("  " + control.GetType().Name + " " + o.name + ": " + control.Text + state + disabled);
+			}
+			else if (control == null && text != null && text.IsVisible() && text.Text != "")
+				print("  text " + o.name + ": " + text.Text);
+		}
+		foreach (string drawn in GUI.drawn)
+			print("  gui " + drawn);
+	}
+
+	static void Map()
+	{
+		print("(no map in this scene)");
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum GUIAlignment
+{
+	TopLeft,
+	TopRight,
+	BottomLeft,
+	BottomRight,
+	CenterLeft,
+	CenterRight
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+// The shop window: buy the shop's items into the player's inventory, or sell the player's items (sellMode), for gold
+public class ShopUI : WindowBaseUI
+{
+	public Shop shop;
+	public bool sellMode;
+	public Vector2 listStart = new Vector2(-200, 150);
+	public float itemSpacing = 40;
+
+	private List<GameObject> buttons = new List<GameObject>();
+	private Item selected;
+
+	public override void OnOpen()
+	{
+		UIPanel panel = UIParser.instance.GetPanel("ShopItems");
+		foreach (GameObject button in buttons)
+		{
+			panel.RemoveChild(button);
+			Destroy(button);
+		}
+		buttons.Clear();
+		Item[] items = sellMode ? PlayerLogic.Instance.sheet.GetAllItems(false) : shop.GetItems();
+		for (int i = 0; i < items.Length; i++)
+		{
+			GameObject slot = UIParser.instance.CreateCustomElement(panel, -200, "itemslot", new string[] { listStart.x.ToString(), (listStart.y - i * itemSpacing).ToString(), "None", "None" }, "ShopItems");
+			UIButton button = slot.GetComponent<UIButton>();
+			button.Text = items[i].name + " - " + GetPrice(items[i]) + " gold";
+			button.data = items[i];
+			button.AddInputDelegate(ButtonDelegate);
+			buttons.Add(slot);
+		}
+		UIParser.instance.GetText("Shop Gold").Text = PlayerLogic.Instance.gold + " gold";
+	}
+
+	public void ButtonDelegate(ref POINTER_INFO ptr)
+	{
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
+		{
+			selected = (Item)ptr.hitInfo.collider.GetComponent<UIButton>().data;
+			IngameUI.instance.ShowConfirm(selected.name, (sellMode ? "Sell for " : "Buy for ") + GetPrice(selected) + " gold?");
+		}
+	}
+
+	// Items sell for half their cost
+	public int GetPrice(Item item)
+	{
+		return sellMode ? item.cost / 2 : item.cost;
+	}
+
+	public override void Accept()
+	{
+		PlayerLogic player = PlayerLogic.Instance;
+		int price = GetPrice(selected);
+		if (sellMode)
+		{
+			player.sheet.RemoveFromInventory(selected);
+			player.gold += price;
+			Debug.Log("Sold " + selected.name + " for " + price);
+		}
+		else if (player.gold >= price)
+		{
+			player.gold -= price;
+			player.sheet.AddToInventory(selected);
+			Debug.Log("Bought " + selected.name + " for " + price);
+		}
+		else
+		{
+			IngameUI.instance.ShowNotice("Not enough gold");
+		}
+		OnOpen();
+	}
+}

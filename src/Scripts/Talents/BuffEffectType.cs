@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum BuffEffectType
+{
+	ColorChange,
+	Billboard,
+	TextureChange,
+	GameObject,
+	GameObjectInPivot
+}

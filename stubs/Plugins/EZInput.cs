@@ -1,0 +1,24 @@
+// Stand-in for EZ GUI's input types (POINTER_INFO, IUIObject, IKeyFocusable and the control delegates), written from the game's calls.
+using UnityEngine;
+
+public interface IUIObject
+{
+}
+
+public interface IKeyFocusable
+{
+}
+
+public delegate void EZInputDelegate(ref POINTER_INFO ptr);
+
+public delegate void EZValueChangedDelegate(IUIObject obj);
+
+public delegate void EZKeyboardCommitDelegate(IKeyFocusable control);
+
+public struct POINTER_INFO
+{
+	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+	public INPUT_EVENT evt;
+	public IUIObject targetObj;
+	public RaycastHit hitInfo;
+}
