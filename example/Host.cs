@@ -117,7 +117,10 @@ public static class Host
 				print("  " + control.GetType().Name + " " + o.name + ": " + control.Text + state + disabled);
 			}
 			else if (control == null && text != null && text.IsVisible() && text.Text != "")
-				print("  text " + o.name + ": " + text.Text);
+				print("  text " + o.name + ": " + text.Text + " (y " + text.screenPos.y + ")");
+			SimpleSprite sprite = o.GetComponent<SimpleSprite>();
+			if (sprite != null && sprite.IsVisible() && sprite.renderer.material.mainTexture != null)
+				print("  sprite " + o.name + ": " + sprite.renderer.material.mainTexture.name);
 		}
 		foreach (string drawn in GUI.drawn)
 			print("  gui " + drawn);

@@ -6,8 +6,20 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("mainmenu", MainMenu);
+		UnityEngine.Screen.resolutions = new Resolution[]
+		{
+			new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 720 },
+			new Resolution { width = 1920, height = 1080 }
+		};
 		Engine.RegisterResource("cursor-normal", new Texture2D(16, 16));
 		Engine.RegisterResource("cursor-wait", new Texture2D(16, 16));
+	}
+
+	static Texture2D Blank(string name)
+	{
+		Texture2D texture = new Texture2D(16, 16);
+		texture.name = name;
+		return texture;
 	}
 
 	static void MainMenu()
@@ -31,6 +43,6 @@ public static class Scenes
 		menu.panelManager = ui.AddComponent<UIPanelManager>();
 		menu.onOverSource = ui.AddComponent<AudioSource>();
 		menu.fadeParams = new AnimParams { duration = 1f, color = Color.black, color2 = Color.clear };
-		menu.helpSlides = new Texture2D[] { new Texture2D(16, 16), new Texture2D(16, 16) };
+		menu.helpSlides = new Texture2D[] { Blank("help-1"), Blank("help-2") };
 	}
 }

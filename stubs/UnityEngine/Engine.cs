@@ -27,6 +27,12 @@ namespace UnityEngine
 		{
 			dataPath = persistentDataPath;
 			Directory.CreateDirectory(dataPath);
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components)
+					c.destroyed = true;
+			}
 			objects.Clear();
 			scenes.Clear();
 			resources.Clear();

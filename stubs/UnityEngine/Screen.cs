@@ -11,10 +11,8 @@ namespace UnityEngine
 			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
 		}
 
-		public static Resolution[] resolutions
-		{
-			get { return new[] { currentResolution }; }
-		}
+		// The display's modes: the current one unless the host lists others.
+		public static Resolution[] resolutions;
 
 		public static Resolution[] GetResolution
 		{
@@ -31,6 +29,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			SetResolution(1280, 720, false);
+			resolutions = new[] { currentResolution };
 			showCursor = true;
 		}
 	}

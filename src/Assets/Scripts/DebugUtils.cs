@@ -11,7 +11,7 @@ public class DebugUtils : MonoBehaviour
 		{
 			if (_instance == null)
 			{
-				new GameObject("DebugUtils").AddComponent(typeof(DebugUtils));
+				_instance = (DebugUtils)new GameObject("DebugUtils").AddComponent(typeof(DebugUtils));
 			}
 			return _instance;
 		}
