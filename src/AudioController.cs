@@ -8,8 +8,6 @@ public class AudioController : MonoBehaviour
 
 	public static AudioController instance;
 
-	public float fadeTime = 1.0f;
-
 	void Awake()
 	{
 		instance = this;
@@ -17,18 +15,13 @@ public class AudioController : MonoBehaviour
 
 	public void FadeOut(FadeDone callback)
 	{
-		if (audio == null)
-		{
-			callback();
-			return;
-		}
 		StopAllCoroutines();
-		StartCoroutine(Fade(audio, fadeTime, 0, callback));
+		StartCoroutine(Fade(audio, 1, 0, callback));
 	}
 
 	public void FadeTo(AudioClip clip)
 	{
-		if (audio == null || clip == null || (audio.clip == clip && audio.isPlaying))
+		if (clip == null || (audio.clip == clip && audio.isPlaying))
 		{
 			return;
 		}
@@ -45,11 +38,11 @@ public class AudioController : MonoBehaviour
 	IEnumerator SwitchTo(AudioClip clip)
 	{
 		float volume = audio.volume;
-		yield return StartCoroutine(Fade(audio, fadeTime / 2, 0, null));
+		yield return StartCoroutine(Fade(audio, 0.5f, 0, null));
 		Debug.Log("Music: " + clip.name);
 		audio.clip = clip;
 		audio.Play();
-		yield return StartCoroutine(Fade(audio, fadeTime / 2, volume, null));
+		yield return StartCoroutine(Fade(audio, 0.5f, volume, null));
 	}
 
 	static IEnumerator Fade(AudioSource source, float duration, float endVolume, FadeDone callback)

@@ -7,7 +7,6 @@ public class BattleHandler : MonoBehaviour
 
 	public AudioClip bossBattleMusic;
 	public GameObject[] attackEffects;
-	public float diceDelay = 1.0f;
 
 	void Awake()
 	{
@@ -35,7 +34,7 @@ public class BattleHandler : MonoBehaviour
 	public void InitiateBattle(MapEntity attacker, MapEntity target, AttackType attackType, MapEntity.MoveDone turnEnd, Talent talent)
 	{
 		Debug.Log("Battle: " + attacker.name + " attacks " + target.name + " (" + attackType + (talent != null ? ", " + talent.name : "") + ")");
-		Battle battle = new Battle(this, attacker, target, attackType, turnEnd, talent);
+		Battle battle = new Battle(attacker, target, attackType, turnEnd, talent);
 		attacker.RunAttackAnimation(attackType, 1, battle.RollAttack, true);
 	}
 
@@ -72,16 +71,14 @@ public class BattleHandler : MonoBehaviour
 	// One exchange; its steps are the callbacks of the animations and the dice
 	class Battle
 	{
-		BattleHandler handler;
 		MapEntity attacker, target;
 		AttackType attackType;
 		MapEntity.MoveDone turnEnd;
 		Talent talent;
 		int hits, blocks;
 
-		public Battle(BattleHandler handler, MapEntity attacker, MapEntity target, AttackType attackType, MapEntity.MoveDone turnEnd, Talent talent)
+		public Battle(MapEntity attacker, MapEntity target, AttackType attackType, MapEntity.MoveDone turnEnd, Talent talent)
 		{
-			this.handler = handler;
 			this.attacker = attacker;
 			this.target = target;
 			this.attackType = attackType;
@@ -93,7 +90,7 @@ public class BattleHandler : MonoBehaviour
 		{
 			CharacterSheet sheet = attacker.characterSheet;
 			bool freeReroll = sheet.HasFreeReroll() || (talent != null && sheet.FreeRerollFor(talent));
-			attacker.Roll(Mathf.Max(0, sheet.GetCombatValue(attackType, true, talent)), attackType, AttackRolled, DiceHolder.Hit, target, handler.diceDelay, false, freeReroll);
+			attacker.Roll(Mathf.Max(0, sheet.GetCombatValue(attackType, true, talent)), attackType, AttackRolled, DiceHolder.Hit, target, 1f, false, freeReroll);
 		}
 
 		public void AttackRolled(int[] results, MapEntity roller)
@@ -104,7 +101,7 @@ public class BattleHandler : MonoBehaviour
 			{
 				defense += talent.AdjustDefense(attackType, defense);
 			}
-			target.Roll(Mathf.Max(0, defense), attackType, DefenseRolled, DiceHolder.Shield, attacker, handler.diceDelay, true, false);
+			target.Roll(Mathf.Max(0, defense), attackType, DefenseRolled, DiceHolder.Shield, attacker, 1f, true, false);
 		}
 
 		public void DefenseRolled(int[] results, MapEntity roller)

@@ -1,10 +1,9 @@
 // Stand-in for EZ GUI's control base (AutoSpriteControlBase): state, label, delegates and the tap that the host gives.
-using System.Reflection;
 using UnityEngine;
 
 public class ControlBase : SpriteRoot, IUIObject
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public enum CONTROL_STATE { NORMAL, DISABLED }
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
 	public object data;
@@ -40,8 +39,8 @@ public class ControlBase : SpriteRoot, IUIObject
 
 	public string text
 	{
-		get { return Label.Text; }
-		set { Label.Text = value; }
+		get { return Text; }
+		set { Text = value; }
 	}
 
 	public CONTROL_STATE controlState
@@ -51,19 +50,12 @@ public class ControlBase : SpriteRoot, IUIObject
 
 	public bool controlIsEnabled
 	{
-		get { return state != CONTROL_STATE.DISABLED; }
 		set { state = value ? CONTROL_STATE.NORMAL : CONTROL_STATE.DISABLED; }
 	}
 
 	public void SetControlState(CONTROL_STATE s)
 	{
 		state = s;
-	}
-
-	public override void Hide(bool hide)
-	{
-		base.Hide(hide);
-		Label.Hide(hide);
 	}
 
 	public void UpdateCollider()
@@ -73,16 +65,6 @@ public class ControlBase : SpriteRoot, IUIObject
 	public void AddInputDelegate(EZInputDelegate del)
 	{
 		inputDelegate += del;
-	}
-
-	public void RemoveInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate -= del;
-	}
-
-	public void SetValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate = del;
 	}
 
 	public void AddValueChangedDelegate(EZValueChangedDelegate del)
@@ -97,7 +79,6 @@ public class ControlBase : SpriteRoot, IUIObject
 			return;
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		ptr.targetObj = this;
 		ptr.hitInfo.collider = collider != null ? collider : gameObject.AddComponent<Collider>();
 		if (inputDelegate != null)
 			inputDelegate(ref ptr);
@@ -114,28 +95,12 @@ public class ControlBase : SpriteRoot, IUIObject
 		Changed();
 	}
 
-	// The change delegate, then methodToInvoke on scriptWithMethodToInvoke.
+	// The change delegate, then methodToInvoke on scriptWithMethodToInvoke by MonoBehaviour.Invoke, as EZ GUI does.
 	protected void Changed()
 	{
 		if (changeDelegate != null)
 			changeDelegate(this);
-		Call(scriptWithMethodToInvoke, methodToInvoke, this);
-	}
-
-	// Invokes a method by name (private ones and those of base classes too); a one-parameter method gets arg.
-	public static void Call(MonoBehaviour script, string method, object arg)
-	{
-		if (script == null || string.IsNullOrEmpty(method))
-			return;
-		for (System.Type t = script.GetType(); t != null; t = t.BaseType)
-			foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				ParameterInfo[] p = m.GetParameters();
-				if (m.Name != method || p.Length > 1 || (p.Length == 1 && !p[0].ParameterType.IsInstanceOfType(arg)))
-					continue;
-				m.Invoke(script, BindingFlags.DoNotWrapExceptions, null, p.Length == 0 ? null : new object[] { arg }, null);
-				return;
-			}
-		Debug.LogWarning("Trying to Invoke method: " + script.GetType().Name + "." + method + " couldn't be called.");
+		if (scriptWithMethodToInvoke != null && methodToInvoke != "")
+			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 	}
 }

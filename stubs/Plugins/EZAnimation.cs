@@ -3,32 +3,25 @@ using UnityEngine;
 
 public class EZAnimation
 {
-	public enum ANIM_TYPE { AnimatePosition, AnimateScale, FadeSprite, FadeText }
-	public enum EASING_TYPE { Linear, CircularIn }
+	public enum ANIM_TYPE { FadeSprite, FadeText }
+	public enum EASING_TYPE { CircularIn }
 	public delegate void CompletionDelegate(EZAnimation anim);
 	public delegate float Interpolator(float time, float start, float delta, float duration);
 	public CompletionDelegate CompletedDelegate;
 
-	// Runs for the params' delay and duration, then calls CompletedDelegate.
-	public EZAnimation Start(GameObject target, AnimParams parms)
+	// Nothing is drawn, and the game sets no CompletedDelegate to wait for the end.
+	public void Start(GameObject target, AnimParams parms)
 	{
-		EZAnimator.Run(this, parms.delay + parms.duration, delegate
-		{
-			if (CompletedDelegate != null)
-				CompletedDelegate(this);
-		});
-		return this;
 	}
 
+	// CircularIn, the one easing that the game names.
 	public static Interpolator GetInterpolator(EASING_TYPE type)
 	{
-		if (type == EASING_TYPE.CircularIn)
-			return delegate(float t, float b, float c, float d)
-			{
-				t /= d;
-				return -c * ((float)System.Math.Sqrt(1 - t * t) - 1) + b;
-			};
-		return delegate(float t, float b, float c, float d) { return c * t / d + b; };
+		return delegate(float t, float b, float c, float d)
+		{
+			t /= d;
+			return -c * ((float)System.Math.Sqrt(1 - t * t) - 1) + b;
+		};
 	}
 }
 

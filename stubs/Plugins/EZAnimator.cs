@@ -7,7 +7,7 @@ public class EZAnimator : MonoBehaviour
 {
 	class Job
 	{
-		public object owner;
+		public UIPanelBase owner;
 		public float left;
 		public System.Action done;
 	}
@@ -17,7 +17,7 @@ public class EZAnimator : MonoBehaviour
 
 	// Calls done after duration seconds (unscaled), in a later Update; a new job of the same owner replaces its pending one.
 	// The runner is made on first use and again after Engine.Reset.
-	public static void Run(object owner, float duration, System.Action done)
+	public static void Run(UIPanelBase owner, float duration, System.Action done)
 	{
 		if (instance == null || !Engine.AllObjects().Contains(instance.gameObject))
 		{
@@ -28,7 +28,7 @@ public class EZAnimator : MonoBehaviour
 		instance.jobs.Add(new Job { owner = owner, left = duration, done = done });
 	}
 
-	public static void Stop(object owner)
+	public static void Stop(UIPanelBase owner)
 	{
 		if (instance != null)
 			instance.jobs.RemoveAll(j => j.owner == owner);
@@ -40,8 +40,7 @@ public class EZAnimator : MonoBehaviour
 		{
 			if (!jobs.Contains(j))
 				continue;
-			Object o = j.owner as Object;
-			bool gone = (object)o != null && o == null; // a destroyed panel drops its job
+			bool gone = j.owner == null; // a destroyed panel drops its job
 			if (!gone && (j.left -= Engine.frameTime) > 0f)
 				continue;
 			jobs.Remove(j);

@@ -13,12 +13,9 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public delegate void EZValueChangedDelegate(IUIObject obj);
 
-public delegate void EZKeyboardCommitDelegate(IKeyFocusable control);
-
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+	public enum INPUT_EVENT { TAP, DRAG, RELEASE, RELEASE_OFF }
 	public INPUT_EVENT evt;
-	public IUIObject targetObj;
 	public RaycastHit hitInfo;
 }

@@ -4,13 +4,12 @@ public class EZTransition
 	public AnimParams[] animParams = new AnimParams[0];
 	public EZAnimation.ANIM_TYPE[] animationTypes = new EZAnimation.ANIM_TYPE[0];
 
-	public int Add()
+	public void Add()
 	{
 		int n = animParams.Length;
 		System.Array.Resize(ref animParams, n + 1);
 		System.Array.Resize(ref animationTypes, n + 1);
 		animParams[n] = new AnimParams();
-		return n;
 	}
 
 	// Until the last animation ends; 0 without animations.

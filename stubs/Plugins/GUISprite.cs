@@ -54,10 +54,6 @@ public class GUISprite
 
 public class GUITouchableSprite : GUISprite
 {
-	public GUITouchableSprite(Rect frame, int depth, UVRect uvFrame) : base(frame, depth, uvFrame)
-	{
-	}
-
 	public GUITouchableSprite(string name, Rect frame, int depth, UVRect uvFrame) : base(name, frame, depth, uvFrame)
 	{
 	}
@@ -71,7 +67,7 @@ public class GUITouchableSprite : GUISprite
 
 public class GUISpriteButton : GUITouchableSprite
 {
-	public GUISpriteButton(Rect frame, int depth, UVRect uvFrame) : base(frame, depth, uvFrame)
+	public GUISpriteButton(Rect frame, int depth, UVRect uvFrame) : base("", frame, depth, uvFrame)
 	{
 	}
 

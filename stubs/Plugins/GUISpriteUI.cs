@@ -28,9 +28,7 @@ public class GUISpriteUI : MonoBehaviour
 
 	public GUITouchableSprite addSpriteButton(Rect frame, int depth, UVRect uvFrame)
 	{
-		GUITouchableSprite button = new GUISpriteButton(frame, depth, uvFrame);
-		sprites.Add(button);
-		return button;
+		return (GUITouchableSprite)addSprite(new GUISpriteButton(frame, depth, uvFrame));
 	}
 
 	public void removeSprite(GUISprite sprite)

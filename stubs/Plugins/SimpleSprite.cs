@@ -4,8 +4,6 @@ using UnityEngine;
 public class SimpleSprite : SpriteRoot
 {
 	public float maxAlpha = 1f;
-	public Vector3 offset;
-	public Rect uvRect;
 
 	public static SimpleSprite Create(string name, Vector3 pos)
 	{
@@ -26,12 +24,10 @@ public class SimpleSprite : SpriteRoot
 
 	public void SetOffset(Vector3 o)
 	{
-		offset = o;
 	}
 
 	public void SetUVs(Rect uvs)
 	{
-		uvRect = uvs;
 	}
 
 	public void UpdateUVs()

@@ -25,7 +25,7 @@ public class SpriteRoot : MonoBehaviour
 			onStart(gameObject);
 	}
 
-	public virtual void Hide(bool hide)
+	public void Hide(bool hide)
 	{
 		hidden = hide;
 	}

@@ -4,40 +4,29 @@ using UnityEngine;
 
 public class SpriteText : SpriteRoot
 {
-	public enum Alignment_Type { Left, Center, Right }
-	public enum Anchor_Pos { Upper_Left, Upper_Center, Upper_Right, Middle_Left, Middle_Center, Middle_Right, Lower_Left, Lower_Center, Lower_Right }
+	public enum Alignment_Type { Center }
+	public enum Anchor_Pos { Upper_Center, Middle_Center, Lower_Center }
 	public Alignment_Type alignment;
 	public Anchor_Pos anchor;
 	public float maxWidth;
-	public float characterSize = 20f;
-	string content = "";
 
-	public string Text
-	{
-		get { return content; }
-		set { content = value; }
-	}
-
-	public string text
-	{
-		get { return content; }
-		set { content = value; }
-	}
+	public string Text { get; set; } = "";
 
 	// The text without its colour tags ("[#RRGGBB]" or a Color as text, "RGBA(r, g, b, a)").
 	public string PlainText
 	{
-		get { return Regex.Replace(content, @"\[#[0-9A-Fa-f]{6,8}\]|RGBA\([^)]*\)", ""); }
+		get { return Regex.Replace(Text, @"\[#[0-9A-Fa-f]{6,8}\]|RGBA\([^)]*\)", ""); }
 	}
 
+	// A line is 20 units high.
 	public float LineSpan
 	{
-		get { return characterSize; }
+		get { return 20f; }
 	}
 
 	public int GetDisplayLineCount()
 	{
-		return content.Split('\n').Length;
+		return Text.Split('\n').Length;
 	}
 
 	public Vector3 UnclippedBottomRight

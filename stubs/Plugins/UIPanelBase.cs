@@ -7,7 +7,7 @@ public class UIPanelBase : MonoBehaviour
 	public EZTransition[] transitions = { new EZTransition(), new EZTransition(), new EZTransition(), new EZTransition() };
 	public bool deactivateAllOnDismiss = true;
 	TransitionCompleteDelegate tempDelegate;
-	bool dismissed, controlsEnabled = true;
+	bool dismissed;
 
 	// For the host: active and not dismissed (a dismiss without deactivation leaves the panel active but gone).
 	public bool IsShown
@@ -26,34 +26,23 @@ public class UIPanelBase : MonoBehaviour
 		tempDelegate = del;
 	}
 
-	public void BringIn()
-	{
-		StartTransition(UIPanelManager.SHOW_MODE.BringInForward);
-	}
-
-	public void Dismiss()
-	{
-		StartTransition(UIPanelManager.SHOW_MODE.DismissForward);
-	}
-
-	// A bring-in activates the panel at once; a dismiss deactivates it at the end. Both last the transition's duration.
+	// A bring-in (the first two modes) activates the panel at once; a dismiss deactivates it at the end. Both last the transition's duration.
 	public void StartTransition(UIPanelManager.SHOW_MODE mode)
 	{
-		EZTransition t = GetTransition(mode);
-		bool bringIn = mode == UIPanelManager.SHOW_MODE.BringInForward || mode == UIPanelManager.SHOW_MODE.BringInBack;
+		bool bringIn = mode <= UIPanelManager.SHOW_MODE.BringInBack;
 		if (bringIn)
 		{
 			dismissed = false;
 			gameObject.SetActiveRecursively(true);
 		}
 		UIPanelManager.Track(this, bringIn);
-		EZAnimator.Run(this, t.Duration, delegate { EndTransition(bringIn, t); });
+		EZAnimator.Run(this, GetTransition(mode).Duration, delegate { EndTransition(mode); });
 	}
 
-	internal void EndTransition(bool bringIn, EZTransition t)
+	internal void EndTransition(UIPanelManager.SHOW_MODE mode)
 	{
 		EZAnimator.Stop(this);
-		if (!bringIn)
+		if (mode >= UIPanelManager.SHOW_MODE.DismissForward)
 		{
 			dismissed = !deactivateAllOnDismiss;
 			if (deactivateAllOnDismiss)
@@ -62,15 +51,13 @@ public class UIPanelBase : MonoBehaviour
 		TransitionCompleteDelegate del = tempDelegate;
 		tempDelegate = null;
 		if (del != null)
-			del(this, t);
+			del(this, GetTransition(mode));
 	}
 
 	public bool controlIsEnabled
 	{
-		get { return controlsEnabled; }
 		set
 		{
-			controlsEnabled = value;
 			foreach (ControlBase c in GetComponentsInChildren(typeof(ControlBase), true))
 				c.controlIsEnabled = value;
 		}

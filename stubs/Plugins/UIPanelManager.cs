@@ -4,7 +4,7 @@ using UnityEngine;
 public class UIPanelManager : MonoBehaviour
 {
 	public enum SHOW_MODE { BringInForward, BringInBack, DismissForward, DismissBack }
-	public enum MENU_DIRECTION { Forwards, Backwards, Auto }
+	public enum MENU_DIRECTION { Forwards, Backwards }
 	public static UIPanelManager instance;
 	UIPanelBase current;
 
@@ -18,15 +18,12 @@ public class UIPanelManager : MonoBehaviour
 		get { return current; }
 	}
 
-	// Among its child panels first, then all panels.
+	// Its panels are its children.
 	UIPanelBase Find(string name)
 	{
 		foreach (UIPanelBase p in GetComponentsInChildren(typeof(UIPanelBase), true))
 			if (p.name == name)
 				return p;
-		foreach (GameObject go in Engine.AllObjects())
-			if (go.name == name && go.GetComponent<UIPanelBase>() != null)
-				return go.GetComponent<UIPanelBase>();
 		return null;
 	}
 
@@ -46,19 +43,9 @@ public class UIPanelManager : MonoBehaviour
 		}
 	}
 
-	public void BringIn(string panelName)
-	{
-		BringIn(panelName, MENU_DIRECTION.Forwards);
-	}
-
 	public void BringIn(string panelName, MENU_DIRECTION dir)
 	{
 		Show(Find(panelName), dir, false);
-	}
-
-	public void BringInImmediate(string panelName)
-	{
-		BringInImmediate(panelName, MENU_DIRECTION.Forwards);
 	}
 
 	public void BringInImmediate(string panelName, MENU_DIRECTION dir)
@@ -87,22 +74,22 @@ public class UIPanelManager : MonoBehaviour
 			return;
 		if (current != panel)
 			Hide(dir, immediate);
-		bool back = dir == MENU_DIRECTION.Backwards;
-		panel.StartTransition(back ? SHOW_MODE.BringInBack : SHOW_MODE.BringInForward);
-		if (immediate)
-			panel.EndTransition(true, panel.GetTransition(back ? SHOW_MODE.BringInBack : SHOW_MODE.BringInForward));
+		Transition(panel, dir == MENU_DIRECTION.Backwards ? SHOW_MODE.BringInBack : SHOW_MODE.BringInForward, immediate);
 		current = panel;
 	}
 
 	void Hide(MENU_DIRECTION dir, bool immediate)
 	{
-		UIPanelBase panel = current;
-		if (panel == null)
+		if (current == null)
 			return;
-		SHOW_MODE mode = dir == MENU_DIRECTION.Backwards ? SHOW_MODE.DismissBack : SHOW_MODE.DismissForward;
+		Transition(current, dir == MENU_DIRECTION.Backwards ? SHOW_MODE.DismissBack : SHOW_MODE.DismissForward, immediate);
+		current = null;
+	}
+
+	static void Transition(UIPanelBase panel, SHOW_MODE mode, bool immediate)
+	{
 		panel.StartTransition(mode);
 		if (immediate)
-			panel.EndTransition(false, panel.GetTransition(mode));
-		current = null;
+			panel.EndTransition(mode);
 	}
 }

@@ -2,19 +2,15 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIScrollList : MonoBehaviour, IUIObject
+public class UIScrollList : MonoBehaviour
 {
-	public enum ORIENTATION { HORIZONTAL, VERTICAL }
+	public enum ORIENTATION { VERTICAL }
 	public ORIENTATION orientation;
 	public UISlider slider;
 	public bool activateWhenAdding = true, clipContents = true, clipWhenMoving;
 	public float itemSpacing, xOffset;
 	public bool m_started;
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
-	EZValueChangedDelegate changeDelegate;
 	List<UIListItem> items;
-	UIListItem selected;
 	float scrollPos;
 
 	void Awake()
@@ -37,31 +33,24 @@ public class UIScrollList : MonoBehaviour, IUIObject
 		get { return scrollPos; }
 	}
 
-	public UIListItem SelectedItem
-	{
-		get { return selected; }
-	}
-
 	public UIListItem CreateItem(GameObject prefab, int position, string text)
 	{
-		UIListItem item = ((GameObject)Instantiate(prefab)).GetComponent<UIListItem>();
-		items.Insert(position, item);
-		Added(item, text);
-		return item;
+		return InsertItem(((GameObject)Instantiate(prefab)).GetComponent<UIListItem>(), position, text);
 	}
 
 	public void AddItem(UIListItem item, string text)
 	{
-		items.Add(item);
-		Added(item, text);
+		InsertItem(item, items.Count, text);
 	}
 
-	void Added(UIListItem item, string text)
+	UIListItem InsertItem(UIListItem item, int position, string text)
 	{
+		items.Insert(position, item);
 		item.Text = text;
 		item.transform.parent = transform;
 		if (activateWhenAdding)
 			item.gameObject.SetActiveRecursively(true);
+		return item;
 	}
 
 	public void RemoveItem(int index, bool destroy)
@@ -74,21 +63,6 @@ public class UIScrollList : MonoBehaviour, IUIObject
 
 	public void SetSelectedItem(int index)
 	{
-		selected = items[index];
-	}
-
-	public void SetValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate = del;
-	}
-
-	// A tapped item becomes the selected one; then the list's change delegate and method.
-	public void Select(UIListItem item)
-	{
-		selected = item;
-		if (changeDelegate != null)
-			changeDelegate(this);
-		ControlBase.Call(scriptWithMethodToInvoke, methodToInvoke, this);
 	}
 
 	public void ScrollListTo(float pos)

@@ -1,13 +1,6 @@
 // Stand-in for EZ GUI's UITextField, written from the game's calls.
 public class UITextField : ControlBase, IKeyFocusable
 {
-	EZKeyboardCommitDelegate commitDelegate;
-
-	public void SetCommitDelegate(EZKeyboardCommitDelegate del)
-	{
-		commitDelegate = del;
-	}
-
 	public void HideCaret()
 	{
 	}
@@ -16,14 +9,12 @@ public class UITextField : ControlBase, IKeyFocusable
 	{
 	}
 
-	// Host: the user types text and commits it.
+	// Host: the user types text.
 	public void Type(string typed)
 	{
 		if (!Usable())
 			return;
 		Text = typed;
-		if (commitDelegate != null)
-			commitDelegate(this);
 		Changed();
 	}
 }

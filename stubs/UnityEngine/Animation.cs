@@ -5,12 +5,12 @@ namespace UnityEngine
 {
 	public enum WrapMode
 	{
-		Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8
+		Once = 1, Loop = 2, ClampForever = 8
 	}
 
 	public enum PlayMode
 	{
-		StopSameLayer = 0, StopAll = 4
+		StopAll = 4
 	}
 
 	public class AnimationClip : Object
@@ -18,7 +18,7 @@ namespace UnityEngine
 		public float length;
 	}
 
-	// Time runs lazily with Time.time; a Once (or Default) state stops and rewinds at its end, others keep playing.
+	// Time runs lazily with Time.time; a Once (or unset) state stops and rewinds at its end, others keep playing.
 	public class AnimationState
 	{
 		public string name;
@@ -59,7 +59,7 @@ namespace UnityEngine
 				bool ended = speed >= 0 ? t >= length : t <= 0f;
 				if (wrapMode == WrapMode.ClampForever)
 					t = Mathf.Clamp(t, 0f, length);
-				else if (ended && wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong)
+				else if (ended && wrapMode != WrapMode.Loop)
 					Stop();
 			}
 			last = now;
@@ -68,7 +68,6 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
 		List<AnimationState> list = new List<AnimationState>();
 		int listOf;
 		WrapMode mode;
@@ -111,16 +110,10 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
 
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.enabled;
-		}
-
+		// The default clip: the first one added.
 		public bool Play()
 		{
-			AnimationState s = states.Find(x => x.clip == clip) ?? (states.Count > 0 ? states[0] : null);
-			return s != null && Play(s.name);
+			return states.Count > 0 && Play(states[0].name);
 		}
 
 		public bool Play(string name)
@@ -143,12 +136,6 @@ namespace UnityEngine
 		public void CrossFade(string name, float fadeLength, PlayMode mode)
 		{
 			Play(name);
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in states)
-				s.Stop();
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's script attributes (AddComponentMenu, RequireComponent, HideInInspector, SerializeField) and
+// Stand-in for UnityEngine's script attributes (AddComponentMenu, RequireComponent, HideInInspector) and
 // SendMessageOptions, written from the game's uses.
 using System;
 
@@ -14,21 +14,15 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 
-		public RequireComponent(Type requiredComponent, Type requiredComponent2 = null, Type requiredComponent3 = null)
+		public RequireComponent(Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
 		}
 	}
 
 	public sealed class HideInInspector : Attribute
-	{
-	}
-
-	public sealed class SerializeField : Attribute
 	{
 	}
 

@@ -16,17 +16,14 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool loop;
-		bool looping;
 		float clipEnd = float.NegativeInfinity, shotEnd = float.NegativeInfinity;
 
-		public bool isPlaying { get { return looping || Time.time < Mathf.Max(clipEnd, shotEnd); } }
+		public bool isPlaying { get { return Time.time < Mathf.Max(clipEnd, shotEnd); } }
 
 		public void Play()
 		{
 			if (clip == null)
 				return;
-			looping = loop;
 			clipEnd = Time.time + clip.length;
 		}
 
@@ -39,12 +36,6 @@ namespace UnityEngine
 		{
 			if (clip != null)
 				shotEnd = Mathf.Max(shotEnd, Time.time + clip.length);
-		}
-
-		public void Stop()
-		{
-			looping = false;
-			clipEnd = shotEnd = float.NegativeInfinity;
 		}
 	}
 }

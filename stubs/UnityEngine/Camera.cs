@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public enum RenderingPath
 	{
-		UsePlayerSettings, VertexLit, Forward, DeferredLighting
+		DeferredLighting = 2
 	}
 
 	// Projects with the camera's transform and the screen size: perspective or orthographic.

@@ -14,13 +14,7 @@ namespace UnityEngine
 
 		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
-			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-			if (source == null)
-			{
-				Object copy = original.ShallowCopy();
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject source = ((ComponentAccess)original).go;
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject clone = CloneTree(source, null, map, pairs);
@@ -49,13 +43,9 @@ namespace UnityEngine
 				go.transform.SetParentRaw(parent);
 			foreach (Component c in source.components.Skip(1))
 			{
-				Component copy = Holder(c.GetType()) ? (Component)c.ShallowCopy() : (Component)Activator.CreateInstance(c.GetType(), true);
-				copy.awoken = copy.started = copy.destroyed = false;
+				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				if (copy is Behaviour b)
-				{
-					b.live = false;
 					b.enabled = ((Behaviour)c).enabled;
-				}
 				go.Attach(copy);
 				map[c] = copy;
 				pairs.Add(new KeyValuePair<Component, Component>(c, copy));
@@ -78,13 +68,11 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(Fields))
 					if (all ? !typeof(Delegate).IsAssignableFrom(f.FieldType) : Serialized(f))
 						f.SetValue(target, Copy(f.GetValue(source), map, all, depth));
-					else if (all)
-						f.SetValue(target, null);
 		}
 
 		static bool Serialized(FieldInfo f)
 		{
-			return (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsInitOnly && !f.IsNotSerialized && Serializable(f.FieldType);
+			return f.IsPublic && !f.IsInitOnly && !f.IsNotSerialized && Serializable(f.FieldType);
 		}
 
 		static bool Serializable(Type t)

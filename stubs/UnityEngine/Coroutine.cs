@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame (Unity engine), and the
+// Stand-in for UnityEngine.Coroutine, WaitForSeconds, WaitForEndOfFrame (Unity engine), and the
 // coroutine scheduler of Unity's player loop, written from the game's calls.
 using System;
 using System.Collections;
@@ -6,11 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 
@@ -20,15 +16,13 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
-		internal string methodName;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done, endOfFrame;
 		internal int resumeFrame;
@@ -40,24 +34,19 @@ namespace UnityEngine
 	{
 		internal static List<Coroutine> running = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
-			if (routine == null)
-			{
-				c.done = true;
-				return c;
-			}
+			Coroutine c = new Coroutine { owner = owner };
 			c.stack.Push(routine);
 			running.Add(c);
 			Step(c);
 			return c;
 		}
 
-		internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> match)
+		internal static void Stop(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in running)
-				if (c.owner == (object)owner && match(c))
+				if (c.owner == (object)owner)
 					c.done = true;
 		}
 

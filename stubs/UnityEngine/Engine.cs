@@ -21,7 +21,7 @@ namespace UnityEngine
 		internal static string pendingLevel, loadedLevelName = "";
 		internal static int loadedLevel;
 		static List<Component> pendingAwake = new List<Component>();
-		static List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
+		static List<Object> pendingDestroy = new List<Object>();
 
 		public static void Reset(string persistentDataPath)
 		{
@@ -96,18 +96,13 @@ namespace UnityEngine
 					Wake(c);
 		}
 
+		// Builds a registered scene.
 		public static void LoadScene(string name)
 		{
-			int index = scenes.FindIndex(s => s.Key == name);
-			if (index < 0)
-			{
-				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-				return;
-			}
 			loadedLevelName = name;
-			loadedLevel = index;
+			loadedLevel = scenes.FindIndex(s => s.Key == name);
 			Time.levelLoadTime = Time.exactTime;
-			Build(scenes[index].Value);
+			Build(scenes[loadedLevel].Value);
 		}
 
 		public static IEnumerable<GameObject> AllObjects()
@@ -131,7 +126,7 @@ namespace UnityEngine
 			Send("LateUpdate");
 			GUI.BeginFrame();
 			foreach (MonoBehaviour b in Live())
-				if (b.started && Running(b) && Messages.Find(b.GetType(), "OnGUI", false) != null)
+				if (b.started && Running(b))
 				{
 					GUI.BeginCall();
 					Messages.Call(b, "OnGUI");
@@ -139,10 +134,10 @@ namespace UnityEngine
 			inEndOfFrame = true;
 			Coroutines.Run(true);
 			inEndOfFrame = false;
-			KeyValuePair<Object, double>[] due = pendingDestroy.Where(p => p.Value <= Time.exactTime + 1e-6).ToArray();
-			pendingDestroy.RemoveAll(p => p.Value <= Time.exactTime + 1e-6);
-			foreach (KeyValuePair<Object, double> p in due)
-				DestroyNow(p.Key);
+			Object[] due = pendingDestroy.ToArray();
+			pendingDestroy.Clear();
+			foreach (Object obj in due)
+				DestroyNow(obj);
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;
@@ -158,7 +153,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			foreach (MonoBehaviour b in Live())
-				if (b.awoken && !b.destroyed)
+				if (b.awoken)
 					Messages.Call(b, "OnApplicationQuit");
 			quit = true;
 		}
@@ -175,24 +170,19 @@ namespace UnityEngine
 					DestroyObject(go);
 			LoadScene(name);
 			foreach (MonoBehaviour b in Live())
-				if (b.awoken && !b.destroyed && b.gameObject.active)
+				if (b.awoken && b.gameObject.active)
 					Messages.Call(b, "OnLevelWasLoaded", loadedLevel);
 		}
 
+		// The scripts of the scene's objects as the call begins (a destroyed one has left its object's components).
 		static List<MonoBehaviour> Live()
 		{
-			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in objects)
-				if (go.inScene)
-					foreach (Component c in go.components)
-						if (c is MonoBehaviour b)
-							list.Add(b);
-			return list;
+			return objects.Where(go => go.inScene).SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
 		}
 
 		static bool Running(Behaviour b)
 		{
-			return b.awoken && !b.destroyed && b.enabled && b.gameObject.active && b.gameObject.inScene;
+			return b.awoken && b.enabled && b.gameObject.active;
 		}
 
 		static void Send(string message)
@@ -264,15 +254,13 @@ namespace UnityEngine
 			Messages.Call(b, b.live ? "OnEnable" : "OnDisable");
 		}
 
-		internal static void ScheduleDestroy(Object obj, float t)
+		internal static void ScheduleDestroy(Object obj)
 		{
-			pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.exactTime + t));
+			pendingDestroy.Add(obj);
 		}
 
-		internal static void DestroyNow(Object obj)
+		static void DestroyNow(Object obj)
 		{
-			if (obj.destroyed)
-				return;
 			if (obj is GameObject go)
 				DestroyObject(go);
 			else if (obj is Component c)

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class GUIStyle
 	{
-		public string name = "";
 	}
 
 	public class GUISkin : ScriptableObject

@@ -1,12 +1,7 @@
-// Stand-in for UnityEngine.GUIElement, GUIText and GUITexture (Unity engine), written from the game's calls.
+// Stand-in for UnityEngine.GUIText and GUITexture (Unity engine), written from the game's calls.
 namespace UnityEngine
 {
-	public class GUIElement : Behaviour
-	{
-		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-	}
-
-	public class GUIText : GUIElement
+	public class GUIText : Behaviour
 	{
 		public string text = "";
 		Material mat;
@@ -29,7 +24,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class GUITexture : GUIElement
+	public class GUITexture : Behaviour
 	{
 		public Texture texture;
 		public Rect pixelInset;

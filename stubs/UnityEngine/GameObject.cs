@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public sealed class GameObject : Object
+	public sealed class GameObject : ComponentAccess
 	{
 		internal List<Component> components = new List<Component>();
 		internal bool dontDestroy, isPrefab;
@@ -20,13 +20,9 @@ namespace UnityEngine
 		public GameObject(string name)
 		{
 			this.name = name;
+			go = this;
 			Engine.objects.Add(this);
 			Attach(new Transform());
-		}
-
-		public Transform transform
-		{
-			get { return (Transform)components[0]; }
 		}
 
 		public bool active
@@ -55,16 +51,15 @@ namespace UnityEngine
 
 		internal void Attach(Component c)
 		{
-			c.gameObject = this;
+			c.go = this;
 			components.Add(c);
 		}
 
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && GetComponent(t) == null)
-						AddComponent(t);
+				if (GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
 			Engine.ComponentAdded(c);
@@ -74,81 +69,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component
 		{
 			return (T)AddComponent(typeof(T));
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return components.FirstOrDefault(c => type.IsInstanceOfType(c));
-		}
-
-		public T GetComponent<T>()
-		{
-			return (T)(object)GetComponent(typeof(T));
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return components.Where(c => type.IsInstanceOfType(c)).ToArray();
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false).FirstOrDefault();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public T[] GetComponentsInChildren<T>() where T : Component
-		{
-			return GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray();
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> found = new List<Component>();
-			Collect(type, includeInactive, found);
-			return found.ToArray();
-		}
-
-		void Collect(Type type, bool includeInactive, List<Component> found)
-		{
-			if (!includeInactive && !active)
-				return;
-			found.AddRange(GetComponents(type));
-			foreach (Transform child in transform.children)
-				child.gameObject.Collect(type, includeInactive, found);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		bool Deliver(string methodName, object value)
-		{
-			bool received = false;
-			foreach (Component c in components.ToArray())
-				received |= Messages.Call(c, methodName, value);
-			return received;
 		}
 
 		public static GameObject Find(string name)
@@ -175,6 +95,70 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.AllObjects().Where(go => go.active && go.tag == tag).ToArray();
+		}
+	}
+
+	// The members that Unity gives both GameObject and Component: each works on the GameObject go and its components.
+	public abstract class ComponentAccess : Object
+	{
+		internal GameObject go;
+
+		public Transform transform
+		{
+			get { return (Transform)go.components[0]; }
+		}
+
+		public Component GetComponent(Type type)
+		{
+			return go.components.FirstOrDefault(c => type.IsInstanceOfType(c));
+		}
+
+		public T GetComponent<T>()
+		{
+			return (T)(object)GetComponent(typeof(T));
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return go.components.Where(c => type.IsInstanceOfType(c)).ToArray();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return GetComponentsInChildren(type, false).FirstOrDefault();
+		}
+
+		public T[] GetComponentsInChildren<T>() where T : Component
+		{
+			return GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray();
+		}
+
+		// Depth first; an inactive GameObject is left out with its children unless includeInactive.
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !go.active)
+				return new Component[0];
+			return GetComponents(type).Concat(go.transform.children.SelectMany(t => t.GetComponentsInChildren(type, includeInactive))).ToArray();
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			SendMessage(methodName, null, options);
+		}
+
+		// To every component of the GameObject, private methods included.
+		void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Component c in go.components.ToArray())
+				received |= Messages.Call(c, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public Animation animation { get { return GetComponent<Animation>(); } }

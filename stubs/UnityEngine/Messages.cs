@@ -1,5 +1,6 @@
 // Stand-in for Unity's message dispatch by method name (SendMessage, Invoke, Awake/Update...) and for the Invoke scheduler.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -24,25 +25,18 @@ namespace UnityEngine
 			return cache[(type, name, withArg)] = found;
 		}
 
-		internal static object Invoke(object target, string name, object arg)
+		// Calls the method if the target has it (one that returns an IEnumerator runs as a coroutine); an exception is
+		// logged, as Unity does. Returns whether there was a method.
+		internal static bool Call(object target, string name, object arg = null)
 		{
 			MethodInfo m = Find(target.GetType(), name, arg != null);
 			if (m == null)
-				return null;
+				return false;
 			ParameterInfo[] ps = m.GetParameters();
 			object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
-			return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
-		}
-
-		// Calls the method if the target has it; an exception is logged, as Unity does. Returns whether there was a method.
-		internal static bool Call(object target, string name, object arg = null)
-		{
-			if (Find(target.GetType(), name, arg != null) == null)
-				return false;
 			try
 			{
-				object result = Invoke(target, name, arg);
-				if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb)
+				if (m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null) is IEnumerator routine && target is MonoBehaviour mb)
 					mb.StartCoroutine(routine);
 			}
 			catch (Exception e)
@@ -60,7 +54,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string name;
 			public double time;
-			public float rate;
 			public int frame;
 		}
 
@@ -71,34 +64,25 @@ namespace UnityEngine
 			entries.Clear();
 		}
 
-		internal static void Add(MonoBehaviour owner, string name, float time, float rate)
+		internal static void Add(MonoBehaviour owner, string name, float time)
 		{
-			entries.Add(new Entry { owner = owner, name = name, time = Time.exactTime + time, rate = rate, frame = Time.frameCount });
+			entries.Add(new Entry { owner = owner, name = name, time = Time.exactTime + time, frame = Time.frameCount });
 		}
 
-		internal static void Cancel(MonoBehaviour owner, string name)
+		internal static void Cancel(MonoBehaviour owner)
 		{
-			entries.RemoveAll(e => e.owner == (object)owner && (name == null || e.name == name));
+			entries.RemoveAll(e => e.owner == (object)owner);
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return entries.Any(e => e.owner == (object)owner && e.name == name);
-		}
-
+		// An invoke is due from the frame after the call, once its time has come.
 		internal static void Run()
 		{
 			foreach (Entry e in entries.ToArray())
 			{
 				if (!entries.Contains(e) || e.frame >= Time.frameCount || Time.exactTime < e.time - 1e-6)
 					continue;
-				if (e.rate < 0 || e.owner.destroyed)
-					entries.Remove(e);
-				else
-					e.time += Math.Max(e.rate, 1e-4f);
-				if (e.owner.destroyed)
-					continue;
-				if (!Messages.Call(e.owner, e.name))
+				entries.Remove(e);
+				if (!e.owner.destroyed && !Messages.Call(e.owner, e.name))
 					Debug.LogError("Trying to Invoke method: " + e.owner.GetType().Name + "." + e.name + " couldn't be called.");
 			}
 		}

@@ -1,7 +1,4 @@
 // Stand-in for UnityEngine.Object (Unity engine), written from the game's calls.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
 	public class Object
@@ -58,29 +55,16 @@ namespace UnityEngine
 			return o != null;
 		}
 
-		internal Object ShallowCopy()
-		{
-			Object o = (Object)MemberwiseClone();
-			o.id = ++nextId;
-			return o;
-		}
-
 		public static void Destroy(Object obj)
 		{
-			Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
-		{
 			if (obj != null)
-				Engine.ScheduleDestroy(obj, t);
+				Engine.ScheduleDestroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null)
-				go.transform.root.gameObject.dontDestroy = true;
+			if (target is ComponentAccess a)
+				a.transform.root.gameObject.dontDestroy = true;
 		}
 
 		public static Object Instantiate(Object original)

@@ -20,11 +20,6 @@ namespace UnityEngine
 		{
 			return origin + dir * distance;
 		}
-
-		public override string ToString()
-		{
-			return "Origin: " + origin + ", Dir: " + dir;
-		}
 	}
 
 	public struct Plane
@@ -56,8 +51,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public float distance;
 	}
 
 	// Nothing in the stand-in has physical colliders, so no ray hits anything.

@@ -32,27 +32,16 @@ namespace UnityEngine
 					foreach (string line in File.ReadAllLines(FilePath))
 					{
 						string[] f = line.Split('\t');
-						string v = Unescape(f[2]);
-						prefs[Unescape(f[1])] = f[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : f[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+						prefs[f[1]] = f[0] == "i" ? int.Parse(f[2], CultureInfo.InvariantCulture) : (object)float.Parse(f[2], CultureInfo.InvariantCulture);
 					}
 				return prefs;
 			}
 		}
 
-		static string Escape(string s)
-		{
-			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-		}
-
-		static string Unescape(string s)
-		{
-			return System.Text.RegularExpressions.Regex.Unescape(s);
-		}
-
 		static void Set(string key, object value)
 		{
 			Prefs[key] = value;
-			Save();
+			File.WriteAllLines(FilePath, Prefs.Select(p => (p.Value is int ? "i" : "f") + "\t" + p.Key + "\t" + System.Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
 		}
 
 		static T Get<T>(string key, T defaultValue)
@@ -63,28 +52,7 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value); }
 		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-
-		public static void DeleteKey(string key)
-		{
-			Prefs.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Prefs.Clear();
-			Save();
-		}
-
-		public static void Save()
-		{
-			File.WriteAllLines(FilePath, Prefs.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Escape(p.Key) + "\t"
-				+ Escape(p.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
-		}
 	}
 }

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum HideFlags
 	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13
+		HideAndDontSave = 13
 	}
 
 	public class Renderer : Component
@@ -171,14 +171,10 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public float intensity = 1f;
-		public float range = 10f;
-		public Color color = Color.white;
 	}
 
 	public class Projector : Behaviour
 	{
-		public Material material;
 	}
 
 	// Immediate-mode drawing: nothing to draw here.

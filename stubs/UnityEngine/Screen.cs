@@ -8,7 +8,7 @@ namespace UnityEngine
 
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+			get { return new Resolution { width = width, height = height }; }
 		}
 
 		// The display's modes: the current one unless the host lists others.

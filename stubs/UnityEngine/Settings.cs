@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public enum QualityLevel
 	{
-		Fastest, Fast, Simple, Good, Beautiful, Fantastic
+		Good = 3, Fantastic = 5
 	}
 
 	public static class QualitySettings
@@ -14,30 +14,20 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public class TextAsset : Object
 	{
-		public string text = "";
-
-		public TextAsset()
-		{
-		}
+		public string text;
 
 		public TextAsset(string text)
 		{
 			this.text = text;
 		}
-
-		public override string ToString()
-		{
-			return text;
-		}
 	}
 
 	public class Collider : Component
 	{
-		public bool enabled = true;
 	}
 }

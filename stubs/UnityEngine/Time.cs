@@ -3,25 +3,23 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static double exactTime, levelLoadTime, realTime;
+		internal static double exactTime, levelLoadTime;
 
 		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
 		public static float time { get { return (float)exactTime; } }
 		public static float deltaTime { get { return Engine.frameTime * timeScale; } }
 		public static float timeSinceLevelLoad { get { return (float)(exactTime - levelLoadTime); } }
-		public static float realtimeSinceStartup { get { return (float)realTime; } }
 
 		internal static void Advance()
 		{
 			frameCount++;
 			exactTime += deltaTime;
-			realTime += Engine.frameTime;
 		}
 
 		internal static void Reset()
 		{
-			exactTime = levelLoadTime = realTime = 0;
+			exactTime = levelLoadTime = 0;
 			timeScale = 1f;
 			frameCount = 0;
 		}

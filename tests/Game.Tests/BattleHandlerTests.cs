@@ -96,21 +96,15 @@ public class BattleHandlerTests : IDisposable
 		Assert.Equal(0, BattleHandler.CountHits(new[] { DiceHolder.Miss, DiceHolder.Shield }));
 	}
 
-	[Fact]
-	public void HitTakesTheAttackersPowerOffTheTargetsHP()
+	// A hit takes the attacker's power off the target's HP; a miss leaves it, and the talent's OnHit comes after both
+	[Theory]
+	[InlineData(12, 90, 10)]
+	[InlineData(0, 100, 0)]
+	public void AttackDealsThePowerOnAHitAndAlwaysCallsTheTalentsOnHit(int attackDice, int hp, int damage)
 	{
 		RecordingTalent talent;
-		Assert.Equal(90, Attack(12, out talent).GetHP());
+		Assert.Equal(hp, Attack(attackDice, out talent).GetHP());
 		Assert.Equal(1, talent.calls);
-		Assert.Equal(10, talent.damage);
-	}
-
-	[Fact]
-	public void MissLeavesHPAndStillCallsTheTalentsOnHit()
-	{
-		RecordingTalent talent;
-		Assert.Equal(100, Attack(0, out talent).GetHP());
-		Assert.Equal(1, talent.calls);
-		Assert.Equal(0, talent.damage);
+		Assert.Equal(damage, talent.damage);
 	}
 }

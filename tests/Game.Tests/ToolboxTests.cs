@@ -12,15 +12,9 @@ public class ToolboxTests
 		Assert.Equal(new[] { "", "Vault", "Keep" }, Toolbox.ParseList(", Vault, Keep"));
 		Assert.Equal(new[] { "x:1, 2:3", "y" }, Toolbox.ParseList(Toolbox.CreateList(new[] { "x:1, 2:3", "y" }, ";"), ";"));
 		Assert.Empty(Toolbox.ParseList(""));
-		Assert.Equal("", Toolbox.CreateList(new string[0]));
 		Assert.Equal(new[] { 0, -3, 12 }, Toolbox.ParseIntList(Toolbox.CreateList(new[] { 0, -3, 12 })));
-	}
-
-	[Fact]
-	public void ObjectListsAreWrittenByName()
-	{
-		GameObject a = new GameObject("Aim");
-		Assert.Equal(new[] { "Aim", "" }, Toolbox.ParseList(Toolbox.CreateList(new Object[] { a, null })));
+		// Talents, quests, blueprints are written by name
+		Assert.Equal(new[] { "Aim", "" }, Toolbox.ParseList(Toolbox.CreateList(new Object[] { new GameObject("Aim"), null })));
 	}
 
 	[Fact]

@@ -1,26 +1,9 @@
 using UnityEngine;
 
-// Debug drawing of the line-of-sight tests; made on first use, as no scene holds it
-public class DebugUtils : MonoBehaviour
+// Debug drawing of the line-of-sight tests
+public class DebugUtils
 {
-	private static DebugUtils _instance;
-
-	public static DebugUtils instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				_instance = (DebugUtils)new GameObject("DebugUtils").AddComponent(typeof(DebugUtils));
-			}
-			return _instance;
-		}
-	}
-
-	void Awake()
-	{
-		_instance = this;
-	}
+	public static DebugUtils instance = new DebugUtils();
 
 	// Nothing draws gizmos outside the editor, so there are none to clear
 	public void ClearGizmos()

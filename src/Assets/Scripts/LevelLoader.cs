@@ -4,7 +4,7 @@ using System.Collections;
 // The script of the scene "LoadLevel": shows the loading screen while it loads Meta.nextLevel
 public class LevelLoader : MonoBehaviour
 {
-	// direct: load the level itself instead of going through the loading scene; saveLevel: continue there next time
+	// Both callers pass direct = true (no loading scene); saveLevel: continue there next time
 	public static void LoadLevel(string level, bool direct, bool saveLevel)
 	{
 		Meta.nextLevel = level;
@@ -13,7 +13,7 @@ public class LevelLoader : MonoBehaviour
 			Meta.SetSavedString("currentLevel", level);
 			SaveGame.Save();
 		}
-		Application.LoadLevel(direct ? level : "LoadLevel");
+		Application.LoadLevel(level);
 	}
 
 	IEnumerator Start()

@@ -1,15 +1,12 @@
 using UnityEngine;
 
-// A trap under a tile: while active it hurts whoever ends a turn on it. Traps not active outside combat are switched by the tile as combat starts and ends
+// A trap under a tile: while active it hurts whoever ends a turn on it; the tile switches those not active outside combat
 public class Trap : MonoBehaviour
 {
 	public string trapId = "";
 	public bool disabled;
 	public bool activeOutsideCombat;
 	public int damage = 10;
-	public int togglePeriod;	// rounds between switches in combat, 0 for none
-
-	private int rounds;
 
 	public void Launch(MapEntity entity)
 	{
@@ -21,12 +18,9 @@ public class Trap : MonoBehaviour
 		entity.characterSheet.OnAttack(null, AttackType.Melee, 0, damage, 0, null);
 	}
 
+	// The tile calls it every combat round; a trap acts on turns (Launch), not rounds
 	public void RoundStart()
 	{
-		if (togglePeriod > 0 && ++rounds % togglePeriod == 0)
-		{
-			Toggle();
-		}
 	}
 
 	public void SetActive(bool active)

@@ -39,22 +39,12 @@ public static class Toolbox
 
 	public static string CreateList(string[] list, string separator)
 	{
-		string[] items = new string[list.Length];
-		for (int i = 0; i < list.Length; i++)
-		{
-			items[i] = list[i] == null ? string.Empty : list[i];
-		}
-		return string.Join(separator, items);
+		return string.Join(separator, list);
 	}
 
 	public static string CreateList(int[] list)
 	{
-		string[] items = new string[list.Length];
-		for (int i = 0; i < list.Length; i++)
-		{
-			items[i] = list[i].ToString(CultureInfo.InvariantCulture);
-		}
-		return CreateList(items);
+		return string.Join(",", list);
 	}
 
 	// Talents, quests, blueprints: written by name, read back through Resources
@@ -81,7 +71,7 @@ public static class Toolbox
 
 	public static int ParseInt(string value)
 	{
-		return int.Parse(value.Trim(), CultureInfo.InvariantCulture);
+		return int.Parse(value);
 	}
 
 	public static int Parse(object value)
@@ -97,7 +87,7 @@ public static class Toolbox
 	public static Vector2 ParseCoords(string coords)
 	{
 		string[] xy = coords.Split(',');
-		return new Vector2(float.Parse(xy[0].Trim(), CultureInfo.InvariantCulture), float.Parse(xy[1].Trim(), CultureInfo.InvariantCulture));
+		return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
 	}
 
 	// int[w, h] -> "w,h:v,v,v..." (values in x-major order)
@@ -105,20 +95,20 @@ public static class Toolbox
 	{
 		int w = map.GetLength(0);
 		int h = map.GetLength(1);
-		string[] values = new string[w * h];
+		int[] values = new int[w * h];
 		for (int x = 0; x < w; x++)
 		{
 			for (int y = 0; y < h; y++)
 			{
-				values[x * h + y] = map[x, y].ToString(CultureInfo.InvariantCulture);
+				values[x * h + y] = map[x, y];
 			}
 		}
-		return w + "," + h + ":" + string.Join(",", values);
+		return w + "," + h + ":" + CreateList(values);
 	}
 
 	public static int[,] ParseMap(string mapString)
 	{
-		if (mapString == null || mapString.Trim() == string.Empty)
+		if (mapString == string.Empty)
 		{
 			return new int[0, 0];
 		}
@@ -155,7 +145,7 @@ public static class Toolbox
 		for (int i = 0; i < pairs.Length; i++)
 		{
 			int colon = pairs[i].LastIndexOf(':');
-			names[i] = pairs[i].Substring(0, colon).Trim();
+			names[i] = pairs[i].Substring(0, colon);
 			numbers[i] = ParseInt(pairs[i].Substring(colon + 1));
 		}
 	}
@@ -178,7 +168,7 @@ public static class Toolbox
 		foreach (string pair in ParseList(list, ";"))
 		{
 			int equals = pair.IndexOf('=');
-			variables[pair.Substring(0, equals).Trim()] = pair.Substring(equals + 1).Trim();
+			variables[pair.Substring(0, equals)] = pair.Substring(equals + 1);
 		}
 		return variables;
 	}
@@ -212,32 +202,21 @@ public static class Toolbox
 	public static Hashtable ParseString(string text, ParseOptions options)
 	{
 		Hashtable result = new Hashtable();
-		string[] lines = text.Replace("\r", string.Empty).Split('\n');
+		string[] lines = text.Split('\n');
 		for (int i = 0; i < lines.Length; i++)
 		{
 			string line = lines[i];
+			int equals = line.IndexOf('=');
 			if (line.StartsWith("@"))
 			{
 				string name = line.Substring(1);
-				int depth = 0;
-				int end = i + 1;
-				for (; end < lines.Length; end++)
-				{
-					if (lines[end] == "@" + name)
-					{
-						depth++;
-					}
-					else if (lines[end] == "/" + name && depth-- == 0)
-					{
-						break;
-					}
-				}
-				result[name.Trim()] = string.Join("\n", lines, i + 1, Mathf.Min(end, lines.Length) - i - 1);
+				int end = System.Array.IndexOf(lines, "/" + name, i);
+				result[name] = string.Join("\n", lines, i + 1, end - i - 1);
 				i = end;
 			}
-			else if (options == ParseOptions.ParseComponent && line.IndexOf('=') > 0)
+			else if (options == ParseOptions.ParseComponent && equals > 0)
 			{
-				result[line.Substring(0, line.IndexOf('=')).Trim()] = line.Substring(line.IndexOf('=') + 1);
+				result[line.Substring(0, equals)] = line.Substring(equals + 1);
 			}
 		}
 		return result;

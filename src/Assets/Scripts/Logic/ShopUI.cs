@@ -6,11 +6,10 @@ public class ShopUI : WindowBaseUI
 {
 	public Shop shop;
 	public bool sellMode;
-	public Vector2 listStart = new Vector2(-200, 150);
-	public float itemSpacing = 40;
 
 	private List<GameObject> buttons = new List<GameObject>();
 	private Item selected;
+	private bool listedSellMode;
 
 	public override void OnOpen()
 	{
@@ -21,10 +20,11 @@ public class ShopUI : WindowBaseUI
 			Destroy(button);
 		}
 		buttons.Clear();
+		listedSellMode = sellMode;
 		Item[] items = sellMode ? PlayerLogic.Instance.sheet.GetAllItems(false) : shop.GetItems();
 		for (int i = 0; i < items.Length; i++)
 		{
-			GameObject slot = UIParser.instance.CreateCustomElement(panel, -200, "itemslot", new string[] { listStart.x.ToString(), (listStart.y - i * itemSpacing).ToString(), "None", "None" }, "ShopItems");
+			GameObject slot = UIParser.instance.CreateCustomElement(panel, -200, "itemslot", new string[] { "-200", (150 - i * 40).ToString(), "None", "None" }, "ShopItems");
 			UIButton button = slot.GetComponent<UIButton>();
 			button.Text = items[i].name + " - " + GetPrice(items[i]) + " gold";
 			button.data = items[i];
@@ -32,6 +32,15 @@ public class ShopUI : WindowBaseUI
 			buttons.Add(slot);
 		}
 		UIParser.instance.GetText("Shop Gold").Text = PlayerLogic.Instance.gold + " gold";
+	}
+
+	// IngameUI's Buy and Sell switch sellMode while the window is open
+	public override void OnUpdate()
+	{
+		if (sellMode != listedSellMode)
+		{
+			OnOpen();
+		}
 	}
 
 	public void ButtonDelegate(ref POINTER_INFO ptr)
@@ -44,7 +53,7 @@ public class ShopUI : WindowBaseUI
 	}
 
 	// Items sell for half their cost
-	public int GetPrice(Item item)
+	int GetPrice(Item item)
 	{
 		return sellMode ? item.cost / 2 : item.cost;
 	}

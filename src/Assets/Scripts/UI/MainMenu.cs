@@ -52,6 +52,6 @@ public class MainMenu : MonoBehaviour
 	public void PreviousMenu()
 	{
 		current.OnPreviousMenu();
-		current = previous.Count > 0 ? previous.Pop() : null;
+		current = previous.Pop();
 	}
 }

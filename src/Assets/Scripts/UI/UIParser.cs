@@ -5,7 +5,7 @@ using System.Collections.Generic;
 //   "; comment"
 //   "panel: Name"                           a new panel (a child of the screen's panelManager; hidden until brought in)
 //   "kind: x, y, name, method[, receiver]"  an element of the current panel at (x, y)
-// kinds: button, arrowleft, arrowright, itemslot (UIButton); toggle, checkbox (UIStateToggleBtn, states On/Off);
+// kinds: button, arrowleft, arrowright, itemslot (UIButton); checkbox (UIStateToggleBtn, states On/Off);
 // slider (UISlider, reports to the screen's slideValueChanged); textfield (UITextField); sprite (SimpleSprite);
 // scrolllist (UIScrollList); text (SpriteText; from the fourth argument on, the text itself).
 // name is the GameObject's name, the key of GetElement and GetText and a control's label; "None" keys it "<panel>.<kind>".
@@ -90,7 +90,7 @@ public class UIParser : MonoBehaviour
 		else
 		{
 			ControlBase control;
-			if(kind == "toggle" || kind == "checkbox")
+			if(kind == "checkbox")
 			{
 				control = go.AddComponent<UIStateToggleBtn>();
 			}

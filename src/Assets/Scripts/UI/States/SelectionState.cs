@@ -2,21 +2,15 @@ using UnityEngine;
 
 public abstract class SelectionState : MenuState
 {
-	Rect[] slotRects;
-
 	protected override void OnInitialize()
 	{
-		slotRects = new Rect[3];
-		for(int i = 0; i < slotRects.Length; i++)
-		{
-			slotRects[i] = new Rect(Screen.width / 2 - 100, Screen.height / 2 - 60 + i * 40, 200, 30);
-		}
 	}
+	// One button per save slot.
 	protected override void OnDrawGUI()
 	{
-		for(int i = 0; i < slotRects.Length; i++)
+		for(int i = 0; i < 3; i++)
 		{
-			if(GUI.Button(slotRects[i], Meta.GetSlotId(i)))
+			if(GUI.Button(new Rect(Screen.width / 2 - 100, Screen.height / 2 - 60 + i * 40, 200, 30), Meta.GetSlotId(i)))
 			{
 				OnSelection(i);
 			}
