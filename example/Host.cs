@@ -58,6 +58,7 @@ public static class Host
 			break;
 		case "screen": Screen(); break;
 		case "map": Map(); break;
+		case "level": Meta.LoadLevel(rest); Frames(1); break;
 		case "quit": Engine.Quit(); break;
 		default: print("Unknown step: " + line); break;
 		}
@@ -122,12 +123,56 @@ public static class Host
 			if (sprite != null && sprite.IsVisible() && sprite.renderer.material.mainTexture != null)
 				print("  sprite " + o.name + ": " + sprite.renderer.material.mainTexture.name);
 		}
+		if (GUISpriteUI.instance != null)
+		{
+			string hud = string.Join(", ", GUISpriteUI.instance.sprites.Where(s => !s.hidden && s.name != "").Select(s => s.name).Distinct());
+			if (hud != "")
+				print("  hud " + hud);
+		}
 		foreach (string drawn in GUI.drawn)
 			print("  gui " + drawn);
 	}
 
+	// The level grid as the camera sees it (the Up key goes up a row, Left a column left): # wall, . floor, D closed door, / open door, C chest, E exit, ^ trap, B bookstand,
+	// T trigger, V valve, P prop, @ the player, M a hostile, N another entity; ? a tile not unveiled yet.
 	static void Map()
 	{
-		print("(no map in this scene)");
+		TilemapLogic map = TilemapLogic.Instance;
+		if (map == null)
+		{
+			print("(no map in this scene)");
+			return;
+		}
+		for (int x = map.Width - 1; x >= 0; x--)
+		{
+			char[] row = new char[map.Height];
+			for (int y = map.Height - 1; y >= 0; y--)
+				row[map.Height - 1 - y] = Glyph(map, new Vector2(x, y));
+			print(new string(row));
+		}
+	}
+
+	static char Glyph(TilemapLogic map, Vector2 pos)
+	{
+		Tile tile = map.GetTileAt(pos);
+		if (tile == null)
+			return ' ';
+		MapEntity entity = EntitiesLogic.Instance == null ? null : EntitiesLogic.Instance.EntityAt(pos);
+		if (PlayerLogic.Instance != null && PlayerLogic.Instance.entity.Position == pos)
+			return '@';
+		if (entity != null && entity.gameObject.active)
+			return entity.type == EntityType.Hostile ? 'M' : 'N';
+		if (!tile.gameObject.active)
+			return '?';
+		InteractiveEntity thing = map.EntityAt(pos);
+		if (thing is Door)
+			return thing.isActive ? 'D' : '/';
+		if (thing != null && thing.isActive)
+			return thing is Treasure ? 'C' : char.ToUpper(thing.type[0]);
+		if (tile.hasExit)
+			return 'E';
+		if (tile.HasTrap())
+			return '^';
+		return tile.walkable ? '.' : '#';
 	}
 }

@@ -6,6 +6,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene("mainmenu", MainMenu);
+		Levels.Register();
 		UnityEngine.Screen.resolutions = new Resolution[]
 		{
 			new Resolution { width = 1024, height = 768 }, new Resolution { width = 1280, height = 720 },

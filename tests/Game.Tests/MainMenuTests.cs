@@ -62,7 +62,7 @@ public class MainMenuTests : IDisposable
 		Start();
 		NewGame(1, "Aria");
 		Assert.Equal("game-intro", Meta.nextLevel);
-		Assert.Contains(log, l => l.Contains("'LoadLevel'"));
+		Assert.Contains("Loading level: game-intro", log);
 		Hashtable saved = SaveGame.LoadFromFile("default.sav");
 		Assert.Equal("Aria", saved["slotName_0"]);
 		Assert.Equal("game-intro", saved["currentLevel_0"]);
@@ -111,7 +111,7 @@ public class MainMenuTests : IDisposable
 		Assert.True(Meta.continueGame);
 		Assert.Equal(2, Meta.currentSlot);
 		Assert.Equal("game-intro", Meta.nextLevel);
-		Assert.Contains(log, l => l.Contains("'LoadLevel'"));
+		Assert.Contains("Loading level: game-intro", log);
 	}
 
 	[Fact]

@@ -11,6 +11,7 @@ public class Prop : InteractiveEntity {
 
 	override public void Interact(MapEntity actor)
 	{
+		actor.EndTurn();
 	}
 
 	

@@ -134,6 +134,7 @@ public class StoryLogic : UIBase {
 
             return;
          }
+         tapped = true;
       }
    }
 

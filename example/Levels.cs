@@ -1,0 +1,364 @@
+// The level scenes: the loading screen, the intro cutscene and the dungeons, built in code as their scene files would
+// hold them, with the prefabs that they load (art is a blank placeholder).
+using System;
+using UnityEngine;
+
+public static class Levels
+{
+	public static void Register()
+	{
+		Engine.RegisterScene("LoadLevel", () => new GameObject("Level Loader").AddComponent<LevelLoader>());
+		Engine.RegisterScene("game-intro", Intro);
+		Engine.RegisterScene("dungeon-1", Dungeon1);
+		Engine.Build(Prefabs);
+	}
+
+	// An animation with clips of a short length, so that code waiting on isPlaying goes on.
+	public static Animation Animate(GameObject go, params string[] clips)
+	{
+		Animation animation = go.AddComponent<Animation>();
+		foreach (string clip in clips)
+			animation.AddClip(new AnimationClip { length = 0.5f }, clip);
+		return animation;
+	}
+
+	public static GameObject Child(GameObject parent, string name, float x = 0, float z = 0)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, 0, z);
+		return go;
+	}
+
+	// A map event on its own object, with each action on a child object as the editor holds them.
+	public static MapEvent Event(GameObject parent, string name, params MapAction[] actions)
+	{
+		MapEvent mapEvent = Child(parent, name).AddComponent<MapEvent>();
+		mapEvent.actions = actions;
+		mapEvent.conditions = new MapCondition[0];
+		mapEvent.param = "";
+		return mapEvent;
+	}
+
+	public static T Action<T>(GameObject parent, string name) where T : MapAction
+	{
+		return Child(parent, name).AddComponent<T>();
+	}
+
+	static void Intro()
+	{
+		Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		Camera guiCamera = new GameObject("GUICamera").AddComponent<Camera>();
+		guiCamera.orthographic = true;
+		GameObject ui = new GameObject("Cutscene");
+		ui.AddComponent<UIParser>().layout = (TextAsset)Resources.Load("UI/cutscene");
+		ui.AddComponent<AudioSource>().clip = new AudioClip();
+		StoryLogic story = ui.AddComponent<StoryLogic>();
+		story.GUICamera = guiCamera;
+		story.panelManager = ui.AddComponent<UIPanelManager>();
+		story.script = (TextAsset)Resources.Load("Cutscenes/game-intro");
+		story.nextScene = "dungeon-1";
+		story.backgrounds = new Texture2D[0];
+		story.voiceOvers = new AudioClip[0];
+		story.otherTracks = new AudioClip[0];
+		story.characters = new StoryCharacter[0];
+		story.backgroundFadeParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.white };
+	}
+
+	// What every level holds beside its map: the cameras, the logic, the HUD and the in-game UI.
+	public static GameObject Level(string levelName)
+	{
+		GameObject cameraObject = new GameObject("Main Camera");
+		cameraObject.tag = "MainCamera";
+		cameraObject.AddComponent<Camera>();
+		cameraObject.AddComponent<AudioSource>().clip = new AudioClip();
+		cameraObject.AddComponent<Follow>();
+		Camera guiCamera = new GameObject("GUICamera").AddComponent<Camera>();
+		guiCamera.orthographic = true;
+		guiCamera.orthographicSize = UnityEngine.Screen.height / 2;
+
+		GameObject logic = new GameObject("Logic");
+		logic.AddComponent<EntitiesLogic>().inactiveEntities = new GameObject[0];
+		logic.GetComponent<EntitiesLogic>().cutsceneCameras = new GameObject[0];
+		logic.GetComponent<EntitiesLogic>().playerId = "";
+		logic.AddComponent<GUISpriteUI>();
+		logic.AddComponent<Floaters>().floaterPrefab = (GameObject)Resources.Load("Prefabs/Floater");
+		logic.AddComponent<QuestLogic>().quests = new Quest[0];
+		logic.AddComponent<BattleHandler>();
+		SkillPanel skillPanel = logic.AddComponent<SkillPanel>();
+		ControlLogic control = logic.AddComponent<ControlLogic>();
+		control.panelLayout = (TextAsset)Resources.Load("UI/hud");
+		control.skillPanel = skillPanel;
+		control.arrowObjects = new GameObject[4];
+		string[] arrows = { "Up Arrow", "Left Arrow", "Right Arrow", "Down Arrow" };
+		for (int i = 0; i < 4; i++)
+		{
+			control.arrowObjects[i] = Prefab(arrows[i]);
+			control.arrowObjects[i].AddComponent<DirectionalControl>().direction = i;
+		}
+		control.hilightPrefab = (GUIHilight)Resources.Load("Hilight", typeof(GUIHilight));
+		control.movementMarkerPrefab = (GameObject)Resources.Load("Marker");
+		control.targetCirclePrefab = (GameObject)Resources.Load("Marker");
+		control.targetCircle2Texture = new Texture2D(16, 16);
+
+		GameObject ui = new GameObject("UI");
+		ui.AddComponent<UIParser>().layout = (TextAsset)Resources.Load("UI/ingame");
+		IngameUI ingame = ui.AddComponent<IngameUI>();
+		ingame.GUICamera = guiCamera;
+		ingame.panelManager = ui.AddComponent<UIPanelManager>();
+		ingame.onOverSource = ui.AddComponent<AudioSource>();
+		ingame.gameLogPrefab = (GameLog)Resources.Load("GameLog", typeof(GameLog));
+		ingame.fadeTexture = new Texture2D(16, 16);
+		ingame.lowHPTexture = new Texture2D(16, 16);
+		ingame.fadeParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.black };
+		ingame.lowHPParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.red };
+		ingame.alternateReceivers = new MonoBehaviour[]
+		{
+			Child(ui, "Talents").AddComponent<TalentsUI>(), Child(ui, "ShopItems").AddComponent<ShopUI>()
+		};
+		TalentsUI talents = (TalentsUI)ingame.alternateReceivers[0];
+		talents.talentTrees = (TextAsset)Resources.Load("UI/talents");
+		talents.treeBackgrounds = new Texture2D[] { new Texture2D(16, 16), new Texture2D(16, 16), new Texture2D(16, 16) };
+
+		GameObject map = new GameObject("Map");
+		TilemapLogic tilemap = map.AddComponent<TilemapLogic>();
+		tilemap.playerId = "";
+		tilemap.vaultName = "";
+		tilemap.resetVaults = new string[0];
+		tilemap.levelName = levelName;
+		tilemap.tileObjects = new GameObject[0];
+		return map;
+	}
+
+	// A tile of the map, laid by its character as the camera sees the grid (up is +x, left is +z): # wall, . floor, D door, L locked door, C chest (the key),
+	// B bookstand, T trigger, V valve, P prop, S spawn point, E exit (to the next level).
+	public static Tile Tile(GameObject map, string name, int x, int z, bool walkable)
+	{
+		GameObject go = Child(map, name, x, z);
+		go.transform.rotation = Quaternion.Euler(270, 0, 0);
+		go.AddComponent<MeshRenderer>();
+		Tile tile = go.AddComponent<Tile>();
+		tile.walkable = walkable;
+		tile.seeThrough = walkable;
+		tile.shootThrough = walkable;
+		tile.flag = "";
+		return tile;
+	}
+
+	static readonly string[] dungeon1 =
+	{
+		"##########",
+		"#S..#..V.#",
+		"#...D...B#",
+		"#TC.#...P#",
+		"#####L####",
+		"#......E.#",
+		"##########",
+	};
+
+	static void Dungeon1()
+	{
+		GameObject map = Level("The Cellar");
+		GameObject events = new GameObject("Events");
+		Door locked = null;
+		Treasure chest = null;
+		for (int row = 0; row < dungeon1.Length; row++)
+		{
+			for (int col = 0; col < dungeon1[row].Length; col++)
+			{
+				char c = dungeon1[row][col];
+				int x = dungeon1.Length - 1 - row, z = dungeon1[row].Length - 1 - col;
+				Tile tile = Tile(map, c == '#' ? "rl_inside_wallstraight" : "rl_inside_floortile", x, z, c != '#');
+				if (c == 'D' || c == 'L')
+				{
+					tile.hasDoor = true;
+					tile.seeThrough = tile.shootThrough = false;
+					Door door = Door(map, c == 'D' ? "Door" : "Locked Door", x, z);
+					if (c == 'L')
+					{
+						door.locked = true;
+						locked = door;
+					}
+				}
+				else if (c == 'C')
+				{
+					chest = Chest(map, "Chest", x, z);
+				}
+				else if (c == 'B')
+				{
+					Bookstand book = Child(map, "Bookstand", x, z).AddComponent<Bookstand>();
+					book.texts = new string[] { "BOOK_CELLAR_1", "BOOK_CELLAR_2" };
+					book.bookName = "Cellar Journal";
+					book.clip = new AudioClip();
+				}
+				else if (c == 'T')
+				{
+					Trigger trigger = Child(map, "Lever", x, z).AddComponent<Trigger>();
+					trigger.myEvent = Event(events, "Lever Event", Action<ShortMessage>(events, "Lever Message"));
+					((ShortMessage)trigger.myEvent.actions[0]).messageId = "LEVER_CLICK";
+					((ShortMessage)trigger.myEvent.actions[0]).speaker = "You";
+				}
+				else if (c == 'V')
+				{
+					Valve valve = Child(map, "Valve", x, z).AddComponent<Valve>();
+					Child(valve.gameObject, "Wheel");
+					OpenDoor open = Action<OpenDoor>(events, "Open Locked Door");
+					open.doorName = "Locked Door";
+					valve.activationEvent = Event(events, "Valve Event", open);
+				}
+				else if (c == 'P')
+				{
+					Child(Child(map, "Barrel", x, z), "Barrel Model");
+					map.transform.FindChild("Barrel").gameObject.AddComponent<Prop>();
+				}
+				else if (c == 'S')
+				{
+					SpawnPoint spawn = Child(map, "Spawn", x, z).AddComponent<SpawnPoint>();
+					spawn.gameObject.tag = "Respawn";
+					spawn.defaultSpawn = true;
+					spawn.fromLevel = "";
+				}
+				else if (c == 'E')
+				{
+					tile.hasExit = true;
+					ExitLevel exit = Action<ExitLevel>(events, "Exit Action");
+					exit.nextLevel = "dungeon-2";
+					tile.mapEvent = Event(events, "Exit Event", exit);
+				}
+			}
+		}
+		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Cellar Key", typeof(Item)));
+		locked.key = chest.treasure.items[0];
+	}
+
+	public static Door Door(GameObject map, string name, int x, int z)
+	{
+		GameObject go = Child(map, name, x, z);
+		Animate(go, "Take 001");
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<AudioSource>();
+		Door door = go.AddComponent<Door>();
+		door.openClip = new AudioClip();
+		door.closeClip = new AudioClip();
+		return door;
+	}
+
+	public static Treasure Chest(GameObject map, string name, int x, int z)
+	{
+		GameObject go = Child(map, name, x, z);
+		go.AddComponent<AudioSource>().clip = new AudioClip();
+		Treasure chest = go.AddComponent<Treasure>();
+		chest.top = Child(go, "Top");
+		Animate(chest.top, "Open");
+		return chest;
+	}
+
+	public static Loot Loot(GameObject parent, string name, int gold, params Item[] items)
+	{
+		Loot loot = Child(parent, name).AddComponent<Loot>();
+		loot.gold = gold;
+		loot.items = items;
+		return loot;
+	}
+
+	// An object that is only instantiated: a prefab, registered under "Prefabs/<name>".
+	public static GameObject Prefab(string name)
+	{
+		GameObject go = new GameObject(name);
+		Engine.RegisterResource("Prefabs/" + name, go);
+		return go;
+	}
+
+	// The prefabs that the levels load by name.
+	static void Prefabs()
+	{
+		GameObject gui = new GameObject("GUI");
+		GUILogic guiLogic = gui.AddComponent<GUILogic>();
+		guiLogic.exitMarker = Prefab("Exit Marker");
+		guiLogic.diceLight = Prefab("Dice Light");
+		guiLogic.diceLight.AddComponent<Light>();
+		guiLogic.questMarker = Prefab("Quest Marker");
+		guiLogic.speechBubble = Prefab("Speech Bubble");
+		guiLogic.noticePrefab = Prefab("Notice");
+		guiLogic.gameLogListItem = Prefab("Log Item");
+		guiLogic.gameLogListItem.AddComponent<UIListItem>();
+		guiLogic.colours = gui.AddComponent<Colours>();
+		guiLogic.colours.itemColours = new Color[] { Color.white, Color.green, Color.gray, Color.yellow };
+		guiLogic.colours.attackTypeColours = new Color[] { Color.red, Color.green, Color.gray, Color.white };
+		guiLogic.colours.terms = new Color[0];
+		Engine.RegisterResource("GUI", gui);
+		Prefab("Floater").AddComponent<SpriteText>();
+
+		GameObject log = new GameObject("Game Log");
+		log.AddComponent<GameLog>();
+		Engine.RegisterResource("GameLog", log);
+
+		GameObject marker = new GameObject("Marker");
+		marker.AddComponent<MeshRenderer>();
+		Engine.RegisterResource("Marker", marker);
+
+		GameObject hilight = new GameObject("Hilight");
+		hilight.AddComponent<SimpleSprite>();
+		hilight.AddComponent<GUIHilight>();
+		Engine.RegisterResource("Hilight", hilight);
+
+		GameObject messageWindow = new GameObject("MessageWindow");
+		messageWindow.AddComponent<MessageWindow>();
+		Engine.RegisterResource("MessageWindow", messageWindow);
+
+		GameObject screenplay = new GameObject("Screenplay");
+		Screenplay lines = screenplay.AddComponent<Screenplay>();
+		lines.dialogues = (TextAsset)Resources.Load("Screenplay/dialogues");
+		lines.descriptions = (TextAsset)Resources.Load("Screenplay/descriptions");
+		lines.blueprints = (TextAsset)Resources.Load("Screenplay/blueprints");
+		Engine.RegisterResource("Screenplay", screenplay);
+
+		Item key = new GameObject("Cellar Key").AddComponent<Item>();
+		key.itemType = ItemSlot.Other;
+		Engine.RegisterResource("Items/Cellar Key", key.gameObject);
+
+		Engine.RegisterResource("NewPlayer", Player());
+	}
+
+	// The player prefab "NewPlayer": the entity with its sheet, dice, talents, sounds, model bones and torch.
+	static GameObject Player()
+	{
+		GameObject player = new GameObject("NewPlayer");
+		player.tag = "Player";
+		Animate(player, "idle", "idle-neutral", "run", "death", "hit", "melee1", "melee2", "ranged1", "ranged2", "magic1", "magic2");
+		player.AddComponent<AudioSource>();
+		GameObject model = Child(player, "Model");
+		model.AddComponent<SkinnedMeshRenderer>();
+		Child(model, "Spine");
+		Child(model, "R Hand");
+		Child(model, "L Hand");
+		Child(player, "Torch").AddComponent<Light>();
+		MapEntity entity = player.AddComponent<MapEntity>();
+		entity.type = EntityType.Player;
+		entity.sounds = new AudioClip[0];
+		entity.entityClass = "";
+		CharacterSheet sheet = player.AddComponent<CharacterSheet>();
+		sheet.displayName = "You";
+		sheet.inventory = new Item[0];
+		sheet.equipped = new Item[4];
+		sheet.immunities = new Talent[0];
+		sheet.gunEmitter = new ParticleEmitter[0];
+		DiceHolder dice = player.AddComponent<DiceHolder>();
+		dice.diceObjects = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			dice.diceObjects[i] = Prefab("Die " + i);
+			dice.diceObjects[i].AddComponent<MeshRenderer>();
+		}
+		dice.rollClip = new AudioClip();
+		player.AddComponent<TalentLogic>().talentPrefabs = new Talent[0];
+		player.AddComponent<BlueprintLogic>();
+		PlayerLogic logic = player.AddComponent<PlayerLogic>();
+		logic.isLoaded = true;
+		logic.gameOverClip = new AudioClip();
+		logic.levelUpClip = new AudioClip();
+		logic.levelUpEffect = Prefab("Level Up Effect");
+		return player;
+	}
+}
