@@ -1,9 +1,10 @@
 // The level scenes: the loading screen, the intro cutscene and the dungeons, built in code as their scene files would
 // hold them, with the prefabs that they load (art is a blank placeholder).
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
-public static class Levels
+public static partial class Levels
 {
 	public static void Register()
 	{
@@ -113,11 +114,10 @@ public static class Levels
 		ingame.lowHPTexture = new Texture2D(16, 16);
 		ingame.fadeParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.black };
 		ingame.lowHPParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.red };
-		ingame.alternateReceivers = new MonoBehaviour[]
-		{
-			Child(ui, "Talents").AddComponent<TalentsUI>(), Child(ui, "ShopItems").AddComponent<ShopUI>()
-		};
-		TalentsUI talents = (TalentsUI)ingame.alternateReceivers[0];
+		TalentsUI talents = Child(ui, "Talents").AddComponent<TalentsUI>();
+		List<MonoBehaviour> windows = new List<MonoBehaviour> { talents, Child(ui, "ShopItems").AddComponent<ShopUI>() };
+		AddWindows(ui, windows);
+		ingame.alternateReceivers = windows.ToArray();
 		talents.talentTrees = (TextAsset)Resources.Load("UI/talents");
 		talents.treeBackgrounds = new Texture2D[] { new Texture2D(16, 16), new Texture2D(16, 16), new Texture2D(16, 16) };
 
@@ -146,15 +146,17 @@ public static class Levels
 		return tile;
 	}
 
+	// Each issue's part of the level places its own characters (Place* and *Prefabs in the files beside this one):
+	// m melee monster, r ranged monster, ^ trap (combat); N friendly NPC, e event NPC (story); K shop keeper (shop).
 	static readonly string[] dungeon1 =
 	{
-		"##########",
-		"#S..#..V.#",
-		"#...D...B#",
-		"#TC.#...P#",
-		"#####L####",
-		"#......E.#",
-		"##########",
+		"##############",
+		"#S.N#..V.#...#",
+		"#...D...B#.r.#",
+		"#TC.#...PD...#",
+		"#####L####^m.#",
+		"#K..e..E.#####",
+		"##############",
 	};
 
 	static void Dungeon1()
@@ -162,6 +164,7 @@ public static class Levels
 		GameObject map = Level("The Cellar");
 		GameObject events = new GameObject("Events");
 		Door locked = null;
+		int doors = 0;
 		Treasure chest = null;
 		for (int row = 0; row < dungeon1.Length; row++)
 		{
@@ -174,7 +177,7 @@ public static class Levels
 				{
 					tile.hasDoor = true;
 					tile.seeThrough = tile.shootThrough = false;
-					Door door = Door(map, c == 'D' ? "Door" : "Locked Door", x, z);
+					Door door = Door(map, c == 'D' ? "Door " + (++doors) : "Locked Door", x, z);
 					if (c == 'L')
 					{
 						door.locked = true;
@@ -226,6 +229,9 @@ public static class Levels
 					exit.nextLevel = "dungeon-2";
 					tile.mapEvent = Event(events, "Exit Event", exit);
 				}
+				PlaceCombat(c, map, events, tile, x, z);
+				PlaceStory(c, map, events, tile, x, z);
+				PlaceShop(c, map, events, tile, x, z);
 			}
 		}
 		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Cellar Key", typeof(Item)));
@@ -319,6 +325,9 @@ public static class Levels
 		Engine.RegisterResource("Items/Cellar Key", key.gameObject);
 
 		Engine.RegisterResource("NewPlayer", Player());
+		CombatPrefabs();
+		StoryPrefabs();
+		ShopPrefabs();
 	}
 
 	// The player prefab "NewPlayer": the entity with its sheet, dice, talents, sounds, model bones and torch.

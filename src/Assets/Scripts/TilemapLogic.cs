@@ -1028,7 +1028,7 @@ public class TilemapLogic : MonoBehaviour
     
     private void SpawnPlayer()
     {
-        GameObject spawn = GetSpawnPoints()[0].gameObject;
+        GameObject spawn = GetSpawnPoints().Length > 0 ? GetSpawnPoints()[0].gameObject : gameObject;
         
         foreach(SpawnPoint el in GetSpawnPoints()) if (el.defaultSpawn)
         {

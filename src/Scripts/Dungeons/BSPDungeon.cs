@@ -90,7 +90,7 @@ public class BSPDungeon : RandomDungeon
 
 		CorridorsToTiles(allRooms, corridors, doors, tiles);
 		RoomsToTiles(allRooms, doors, tiles);
-		CreateLights(allRooms);
+		map.SetLights(CreateLights(allRooms));
 		PadMap(tiles);
 		
 		PlaceEntryExit(start, tiles, doors, true);

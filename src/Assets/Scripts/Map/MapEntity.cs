@@ -315,6 +315,7 @@ public class MapEntity : MonoBehaviour {
 		Tile tile = TilemapLogic.Instance.GetTileAt(mapPosition);
 		
 		if(firstTurn) {
+			firstTurn = false;
 			if(tile.RunEvent(this)) {
 				return;
 			}
@@ -327,6 +328,7 @@ public class MapEntity : MonoBehaviour {
 		if(skippedTurns > 0) {
 			skippedTurns--;
 			EndTurn();
+			return;
 		}
 		
 		if(mySheet != null) { mySheet.TurnStart(); }
