@@ -162,14 +162,14 @@ public static class Host
 			return '@';
 		if (entity != null && entity.gameObject.active)
 			return entity.type == EntityType.Hostile ? 'M' : 'N';
-		if (!tile.gameObject.active)
+		if (!tile.gameObject.active && Environment.GetEnvironmentVariable("NOFOG") == null)
 			return '?';
 		InteractiveEntity thing = map.EntityAt(pos);
 		if (thing is Door)
 			return thing.isActive ? 'D' : '/';
 		if (thing != null && thing.isActive)
 			return thing is Treasure ? 'C' : char.ToUpper(thing.type[0]);
-		if (tile.hasExit)
+		if (tile.hasExit || (tile.mapEvent != null && tile.mapEvent.actions.Any(a => a is ExitLevel)))
 			return 'E';
 		if (tile.HasTrap())
 			return '^';

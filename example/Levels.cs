@@ -11,6 +11,7 @@ public static partial class Levels
 		Engine.RegisterScene("LoadLevel", () => new GameObject("Level Loader").AddComponent<LevelLoader>());
 		Engine.RegisterScene("game-intro", Intro);
 		Engine.RegisterScene("dungeon-1", Dungeon1);
+		RegisterDungeons();
 		Engine.Build(Prefabs);
 	}
 
@@ -72,6 +73,7 @@ public static partial class Levels
 	{
 		GameObject cameraObject = new GameObject("Main Camera");
 		cameraObject.tag = "MainCamera";
+		cameraObject.transform.rotation = Quaternion.Euler(45, 47, 0);
 		cameraObject.AddComponent<Camera>();
 		cameraObject.AddComponent<AudioSource>().clip = new AudioClip();
 		cameraObject.AddComponent<Follow>();
@@ -186,7 +188,7 @@ public static partial class Levels
 				}
 				else if (c == 'C')
 				{
-					chest = Chest(map, "Chest", x, z);
+					chest = Chest(Child(map, "Chest", x, z));
 				}
 				else if (c == 'B')
 				{
@@ -234,13 +236,18 @@ public static partial class Levels
 				PlaceShop(c, map, events, tile, x, z);
 			}
 		}
-		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Cellar Key", typeof(Item)));
+		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Other/Cellar Key", typeof(Item)));
 		locked.key = chest.treasure.items[0];
 	}
 
 	public static Door Door(GameObject map, string name, int x, int z)
 	{
-		GameObject go = Child(map, name, x, z);
+		return Door(Child(map, name, x, z));
+	}
+
+	// A door: its opening animation "Take 001" and its sounds.
+	public static Door Door(GameObject go)
+	{
 		Animate(go, "Take 001");
 		go.AddComponent<MeshRenderer>();
 		go.AddComponent<AudioSource>();
@@ -250,9 +257,9 @@ public static partial class Levels
 		return door;
 	}
 
-	public static Treasure Chest(GameObject map, string name, int x, int z)
+	// A chest: its lid "Top" opens with an animation, and a sound plays.
+	public static Treasure Chest(GameObject go)
 	{
-		GameObject go = Child(map, name, x, z);
 		go.AddComponent<AudioSource>().clip = new AudioClip();
 		Treasure chest = go.AddComponent<Treasure>();
 		chest.top = Child(go, "Top");
@@ -322,9 +329,10 @@ public static partial class Levels
 
 		Item key = new GameObject("Cellar Key").AddComponent<Item>();
 		key.itemType = ItemSlot.Other;
-		Engine.RegisterResource("Items/Cellar Key", key.gameObject);
+		Engine.RegisterResource("Items/Other/Cellar Key", key.gameObject);
 
 		Engine.RegisterResource("NewPlayer", Player());
+		TilePrefabs();
 		CombatPrefabs();
 		StoryPrefabs();
 		ShopPrefabs();

@@ -246,7 +246,7 @@ public class GridDungeon : RandomDungeon
 			{
 				start = rooms[idx];
 			}
-			else if(gridCell.index == count-1)
+			else if(gridCell.index == count)
 			{
 				end = rooms[idx];
 			}
