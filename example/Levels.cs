@@ -234,7 +234,7 @@ public static partial class Levels
 				PlaceShop(c, map, events, tile, x, z);
 			}
 		}
-		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Cellar Key", typeof(Item)));
+		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Other/Cellar Key", typeof(Item)));
 		locked.key = chest.treasure.items[0];
 	}
 
@@ -322,7 +322,7 @@ public static partial class Levels
 
 		Item key = new GameObject("Cellar Key").AddComponent<Item>();
 		key.itemType = ItemSlot.Other;
-		Engine.RegisterResource("Items/Cellar Key", key.gameObject);
+		Engine.RegisterResource("Items/Other/Cellar Key", key.gameObject);
 
 		Engine.RegisterResource("NewPlayer", Player());
 		CombatPrefabs();

@@ -683,9 +683,11 @@ public class CharacterSheet : MonoBehaviour, Savable
     public void Equip(Item item)
     {
         int slot = (int)item.itemType;
+        if (equipped[slot] != null && equipped[slot].myEffect != null) equipped[slot].myEffect.OnUnequip(this);
 
         //Actually do the equipping
         equipped[slot] = item;
+        if (item.myEffect != null) item.myEffect.OnEquip(this);
 
         RefreshWeapons();
     }
@@ -697,6 +699,7 @@ public class CharacterSheet : MonoBehaviour, Savable
     {
         if (item != null && equipped != null)
         {
+            if (item.myEffect != null) item.myEffect.OnUnequip(this);
             equipped[(int)item.itemType] = null;
         }
 

@@ -604,9 +604,9 @@ public class IngameUI : UIBase
         currentWindowName = windowName;
         currentWindow = newWindow;
 
-        if (setSellMode)
+        if (currentWindow is ShopUI)
         {
-            ((ShopUI)currentWindow).sellMode = true;
+            ((ShopUI)currentWindow).sellMode = setSellMode;
         }
         UIPanelManager.instance.BringInImmediate(currentWindowName, UIPanelManager.MENU_DIRECTION.Backwards);
         currentWindow.OnOpen();

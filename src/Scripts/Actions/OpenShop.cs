@@ -9,4 +9,9 @@ public class OpenShop : MapAction
 		IngameUI.instance.ShowShop(myEvent.entity.GetComponent<Shop>());
 		return false;
 	}
+
+	void Update ()
+	{
+		if (myEvent != null && !IngameUI.instance.isOpen) EndAction();
+	}
 }

@@ -24,7 +24,7 @@ public class ShopUI : WindowBaseUI
 		Item[] items = sellMode ? PlayerLogic.Instance.sheet.GetAllItems(false) : shop.GetItems();
 		for (int i = 0; i < items.Length; i++)
 		{
-			GameObject slot = UIParser.instance.CreateCustomElement(panel, -200, "itemslot", new string[] { "-200", (150 - i * 40).ToString(), "None", "None" }, "ShopItems");
+			GameObject slot = UIParser.instance.CreateCustomElement(panel, -200, "itemslot", new string[] { "-200", (150 - i * 40).ToString(), items[i].name, "None" }, "ShopItems");
 			UIButton button = slot.GetComponent<UIButton>();
 			button.Text = items[i].name + " - " + GetPrice(items[i]) + " gold";
 			button.data = items[i];
@@ -78,6 +78,7 @@ public class ShopUI : WindowBaseUI
 		{
 			IngameUI.instance.ShowNotice("Not enough gold");
 		}
+		IngameUI.instance.UpdateShopButtons();
 		OnOpen();
 	}
 }
