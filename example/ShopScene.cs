@@ -32,8 +32,8 @@ public static partial class Levels
 		return (Item)Resources.Load("Items/" + path, typeof(Item));
 	}
 
-	// Item prefabs at "Items/<ItemSlot>/<name>" (the path that the save and Item.LoadItem use), and the blueprint of the Steam Pistol,
-	// which the player knows from the start.
+	// Item prefabs at "Items/<ItemSlot>/<name>" (the path that the save and Item.LoadItem use), and blueprints at "Blueprints/<name>":
+	// the player knows the Steam Pistol's from the start.
 	static void ShopPrefabs()
 	{
 		Item cutlass = NewItem<Item>("Brass Cutlass", ItemSlot.Melee, 2);
@@ -68,13 +68,20 @@ public static partial class Levels
 		pistol.rangedPower = 5;
 		pistol.model = Prefab("Steam Pistol Model");
 
-		Blueprint blueprint = new GameObject("Steam Pistol Blueprint").AddComponent<Blueprint>();
-		blueprint.item = pistol;
-		blueprint.brass = 2;
-		blueprint.gears = 1;
+		((GameObject)Resources.Load("NewPlayer")).GetComponent<BlueprintLogic>().blueprints = new Blueprint[] { NewBlueprint(pistol, 0, 2, 1) };
+		NewBlueprint(musket, 1, 1, 2);
+	}
+
+	static Blueprint NewBlueprint(Item item, int amber, int brass, int gears)
+	{
+		Blueprint blueprint = new GameObject(item.name + " Blueprint").AddComponent<Blueprint>();
+		blueprint.item = item;
+		blueprint.amber = amber;
+		blueprint.brass = brass;
+		blueprint.gears = gears;
 		blueprint.serialNumber = "";
-		Engine.RegisterResource("Blueprints/Steam Pistol Blueprint", blueprint.gameObject);
-		((GameObject)Resources.Load("NewPlayer")).GetComponent<BlueprintLogic>().blueprints = new Blueprint[] { blueprint };
+		Engine.RegisterResource("Blueprints/" + blueprint.name, blueprint.gameObject);
+		return blueprint;
 	}
 
 	static T NewItem<T>(string name, ItemSlot slot, int cost) where T : Item
