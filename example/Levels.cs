@@ -221,6 +221,10 @@ public static partial class Levels
 					spawn.gameObject.tag = "Respawn";
 					spawn.defaultSpawn = true;
 					spawn.fromLevel = "";
+					ShowTutorial tutorial = Action<ShowTutorial>(events, "Movement Tutorial");
+					tutorial.tutorialName = "TUTORIAL_MOVEMENT";
+					tutorial.hilightButton = "";
+					tile.mapEvent = Event(events, "Tutorial Event", tutorial);
 				}
 				else if (c == 'E')
 				{
@@ -323,6 +327,7 @@ public static partial class Levels
 		Item key = new GameObject("Cellar Key").AddComponent<Item>();
 		key.itemType = ItemSlot.Other;
 		Engine.RegisterResource("Items/Cellar Key", key.gameObject);
+		Engine.RegisterResource("Items/Other/Cellar Key", key.gameObject);
 
 		Engine.RegisterResource("NewPlayer", Player());
 		CombatPrefabs();

@@ -188,11 +188,13 @@ public class IngameUI : UIBase
     public void ToggleFastRolls()
     {
         Settings.fastDice = !Settings.fastDice;
+        Settings.SaveSettings();
     }
 
     public void ToggleGore()
     {
         Settings.gore = !Settings.gore;
+        Settings.SaveSettings();
     }
 
     public void AudioOptions()

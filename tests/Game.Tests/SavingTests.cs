@@ -1,0 +1,249 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Saving and loading in the game, the in-game menu and the HUD, played from the main menu through the host's scenes.
+public class SavingTests : IDisposable
+{
+	readonly string data = Path.Combine(Path.GetTempPath(), "saving-test-" + Guid.NewGuid().ToString("N"));
+	readonly List<string> log = new List<string>();
+
+	// From the spawn: the lever, the chest with the key, the first door; the player stops before the open door.
+	static readonly string[] lootAndOpen =
+	{
+		"press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2", "press Right", "wait 1", "press Down", "wait 3",
+		"press Right", "wait 1", "press Right", "wait 2"
+	};
+
+	// From there: through the first door, the locked door (the key opens it) and along the corridor onto the exit.
+	static readonly string[] toExit =
+	{
+		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Down", "wait 1",
+		"press Down", "wait 1", "press Right", "wait 1"
+	};
+
+	public void Dispose()
+	{
+		Directory.Delete(data, true);
+	}
+
+	void Start()
+	{
+		log.Clear();
+		Host.Start(data, log.Add);
+		Host.Run("wait 1");
+	}
+
+	void Play(params string[] script)
+	{
+		foreach (string line in script)
+			Host.Run(line);
+	}
+
+	List<string> Shown(string step)
+	{
+		int from = log.Count;
+		Host.Run(step);
+		return log.Skip(from + 1).ToList();
+	}
+
+	void NewGame(int slot, string name, bool tutorials = true)
+	{
+		Play("tap New Game", "wait 1", "tap Slot " + slot, "wait 1", "type Rose " + name);
+		if (!tutorials)
+			Play("tap CreateChar.checkbox");
+		Play("tap Play", "wait 2", "key Escape", "wait 4");
+	}
+
+	void ToMainMenu()
+	{
+		Play("key Escape", "wait 2", "tap Main Menu", "wait 3");
+	}
+
+	void Continue(int slot)
+	{
+		Play("tap Continue", "wait 1", "tap Slot " + slot, "wait 6");
+	}
+
+	void Die()
+	{
+		PlayerLogic.Instance.entity.Die(); // as the KillPlayer map action does
+		Play("wait 6");
+	}
+
+	static List<string> LogLines()
+	{
+		return Engine.AllObjects().Where(o => o.GetComponent<UIListItem>() != null && o.GetComponent<UIListItem>().IsVisible())
+			.Select(o => o.GetComponent<UIListItem>().Text).ToList();
+	}
+
+	[Fact]
+	public void TheInGameMenuOpensClosesSavesAndKeepsItsOptions()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Play("click 1248 690", "wait 2");
+		Assert.Contains("panel Main", Shown("screen"));
+		Play("key Escape", "wait 2");
+		List<string> screen = Shown("screen");
+		Assert.DoesNotContain("panel Main", screen);
+		Assert.Contains(screen, l => l.StartsWith("  hud ") && l.Contains("healthbar"));
+		Play("key Escape", "wait 2", "tap Options", "wait 1", "tap Game Options", "wait 1", "tap FastRolls", "tap Gore");
+		Assert.Equal(1, PlayerPrefs.GetInt("fastDice", 0));
+		Assert.Equal(0, PlayerPrefs.GetInt("gore", 1));
+		Play("tap Back", "wait 1", "tap Audio Options", "wait 1", "slide Volume 0.5", "slide MusicVolume 0.25");
+		Assert.Equal(0.5f, PlayerPrefs.GetFloat("volume", 1));
+		Assert.Equal(0.25f, Camera.main.audio.volume);
+		Play("tap Back", "wait 1", "tap Back", "wait 1", "tap Resume", "wait 2");
+		Assert.DoesNotContain("panel Options", Shown("screen"));
+		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		Assert.Contains("Progress saved", log);
+		Assert.DoesNotContain("panel Main", Shown("screen"));
+		ToMainMenu();
+		Assert.Equal("mainmenu", Application.loadedLevelName);
+		Assert.True(Settings.fastDice);
+		Assert.False(Settings.gore);
+	}
+
+	[Fact]
+	public void ContinueRestoresTheLevelAndThePlayerOfTheSlotChosen()
+	{
+		Start();
+		NewGame(1, "Aria");
+		List<string> fresh = Shown("map");
+		Play(lootAndOpen);
+		PlayerLogic.Instance.sheet.OnAttack(null, AttackType.Melee, 0, 10, 0, null);
+		List<string> left = Shown("map");
+		Vector2 place = PlayerLogic.Instance.entity.Position;
+		ToMainMenu();
+		NewGame(2, "Brom");
+		ToMainMenu();
+		Start();
+		Continue(1);
+		Assert.Equal(left, Shown("map"));
+		Assert.Equal(place, PlayerLogic.Instance.entity.Position);
+		Assert.Equal(20, PlayerLogic.Instance.sheet.GetHP());
+		Assert.Equal(5, PlayerLogic.Instance.gold);
+		Assert.Equal(new[] { "Cellar Key" }, PlayerLogic.Instance.sheet.inventory.Select(i => i.name));
+		ToMainMenu();
+		Continue(2);
+		Assert.Equal(fresh, Shown("map"));
+		Assert.Equal(0, PlayerLogic.Instance.gold);
+		Assert.DoesNotContain(PlayerLogic.Instance.sheet.inventory, i => i != null);
+	}
+
+	[Fact]
+	public void GameOverRestartsTheLevelFromItsStartAndLoadGoesBackToTheSave()
+	{
+		Start();
+		NewGame(1, "Aria");
+		List<string> start = Shown("map");
+		Play(lootAndOpen);
+		Die();
+		Assert.Contains("panel GameOver", Shown("screen"));
+		Assert.Equal(1, Meta.GetSavedInt("dead", 0));
+		Play("tap Restart", "wait 6");
+		Assert.True(Meta.restarted);
+		Assert.Equal(0, Meta.GetSavedInt("dead", 1));
+		Assert.Equal(start, Shown("map"));
+		Assert.Equal(0, PlayerLogic.Instance.gold);
+		Play(lootAndOpen);
+		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		List<string> saved = Shown("map");
+		Die();
+		Play("tap Load", "wait 6");
+		Assert.Equal(saved, Shown("map"));
+		Assert.Equal(5, PlayerLogic.Instance.gold);
+	}
+
+	// dungeon-2 is the lead's generated level; until it lands, a room whose start tile leads back, as a generated level's does.
+	static void StandInDungeon2()
+	{
+		GameObject map = Levels.Level("Stand-in");
+		GameObject events = new GameObject("Events");
+		Tile tile = Levels.Tile(map, "rl_inside_floortile", 0, 0, true);
+		ExitLevel back = Levels.Action<ExitLevel>(events, "Back");
+		back.nextLevel = "dungeon-1";
+		tile.mapEvent = Levels.Event(events, "Back Event", back);
+		SpawnPoint spawn = Levels.Child(map, "Spawn").AddComponent<SpawnPoint>();
+		spawn.gameObject.tag = "Respawn";
+		spawn.fromLevel = "";
+	}
+
+	[Fact]
+	public void LeavingByTheExitAndComingBackFindsTheLevelAsLeft()
+	{
+		Start();
+		Engine.RegisterScene("dungeon-2", StandInDungeon2);
+		NewGame(1, "Aria");
+		Play(lootAndOpen);
+		Play(toExit);
+		List<string> left = Shown("map");
+		Play("press Right", "wait 4");
+		Assert.Contains("Loading level: dungeon-2", log);
+		Play("wait 8");
+		Assert.Equal("dungeon-1", Application.loadedLevelName);
+		List<string> back = Shown("map");
+		Assert.Equal(left.Select(l => l.Replace('@', '.')), back.Select(l => l.Replace('@', '.')));
+		Assert.Equal(5, PlayerLogic.Instance.gold);
+	}
+
+	[Fact]
+	public void TheHudQueuesNoticesAndLogsEachTutorialOnce()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Floaters.instance.CreateStatic("First", Color.white);
+		Floaters.instance.CreateStatic("Second", Color.white);
+		SpriteText notice = UIParser.instance.GetText("NoticeText");
+		List<string> shown = new List<string>();
+		for (int i = 0; i < 16; i++)
+		{
+			if (notice.IsVisible() && !shown.Contains(notice.Text))
+				shown.Add(notice.Text);
+			Play("wait 1");
+		}
+		Assert.Equal(new[] { "The Cellar", "First", "Second" }, shown);
+		string tutorial = "Move with the arrow keys, or click a tile to walk there.";
+		Assert.Equal(new[] { tutorial }, LogLines());
+		Play("press Right", "wait 1", "press Left", "wait 2");
+		Assert.Equal(new[] { tutorial }, LogLines());
+		for (int i = 1; i <= 3; i++)
+		{
+			IngameUI.instance.Log("Line " + i);
+			Play("frames 2");
+		}
+		Assert.Equal(new[] { "Line 1", "Line 2", "Line 3" }, LogLines().OrderBy(l => l));
+	}
+
+	[Fact]
+	public void FloatersRiseAndFadeAndTheBarsFollowThePlayer()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Play("wait 6");
+		GUISprite health = GUISpriteUI.instance.sprites.First(s => s.name == "healthbar");
+		GUISprite xp = GUISpriteUI.instance.sprites.First(s => s.name == "experiencebar");
+		float fullHealth = health.height;
+		Assert.Equal(0f, xp.width);
+		PlayerLogic.Instance.sheet.OnAttack(null, AttackType.Melee, 0, 25, 0, null);
+		PlayerLogic.Instance.AwardXP(25);
+		Assert.Equal(fullHealth * 5 / 30, health.height, 3);
+		Assert.Equal(100f, xp.width); // half the 200-pixel bar: 25 of the 50 XP to level 2
+		Assert.Contains("panel Fullscreen Panel", Shown("screen"));
+		Play("frames 15");
+		SpriteText floater = Engine.AllObjects().Select(o => o.GetComponent<SpriteText>()).First(t => t != null && t.Text == "25");
+		float y = floater.screenPos.y, alpha = floater.renderer.material.GetColor("_TintColor").a;
+		Play("frames 20");
+		Assert.True(floater.screenPos.y < y);
+		Assert.True(floater.renderer.material.GetColor("_TintColor").a < alpha);
+		Play("wait 2");
+		Assert.False(floater.gameObject.active);
+		PlayerLogic.Instance.sheet.RecoverHP(25);
+		Assert.DoesNotContain("panel Fullscreen Panel", Shown("screen"));
+	}
+}
