@@ -117,6 +117,7 @@ public class SavingTests : IDisposable
 		List<string> fresh = Shown("map");
 		Play(lootAndOpen);
 		PlayerLogic.Instance.sheet.OnAttack(null, AttackType.Melee, 0, 10, 0, null);
+		PlayerLogic.Instance.AwardXP(25);
 		List<string> left = Shown("map");
 		Vector2 place = PlayerLogic.Instance.entity.Position;
 		ToMainMenu();
@@ -127,6 +128,7 @@ public class SavingTests : IDisposable
 		Assert.Equal(left, Shown("map"));
 		Assert.Equal(place, PlayerLogic.Instance.entity.Position);
 		Assert.Equal(20, PlayerLogic.Instance.sheet.GetHP());
+		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 		Assert.Equal(new[] { "Cellar Key" }, PlayerLogic.Instance.sheet.inventory.Select(i => i.name));
 		ToMainMenu();
@@ -245,5 +247,72 @@ public class SavingTests : IDisposable
 		Assert.False(floater.gameObject.active);
 		PlayerLogic.Instance.sheet.RecoverHP(25);
 		Assert.DoesNotContain("panel Fullscreen Panel", Shown("screen"));
+	}
+
+	// The save rules: every key carries the slot, a level's keys its name; Save snapshots the level and the variables
+	// that game over goes back to; the shown tutorials belong to the slot's game.
+	[Fact]
+	public void EachSlotKeepsItsGameAndALevelItsStateUnderItsName()
+	{
+		Start();
+		NewGame(1, "Aria");
+		ToMainMenu();
+		NewGame(2, "Brom");
+		Play(lootAndOpen);
+		GameObject events = new GameObject("Test Events");
+		RemoveEntity remove = Levels.Action<RemoveEntity>(events, "Remove Barrel");
+		remove.target = "Barrel";
+		remove.removePermanently = true;
+		Levels.Event(events, "Remove Event", remove).Check(PlayerLogic.Instance.entity, null);
+		Play("frames 2", "quit");
+		Hashtable saved = SaveGame.LoadFromFile("default.sav");
+		Assert.Equal("Barrel", saved["levelSave_removables_dungeon-1_1"]);
+		Assert.Contains("dungeon-1", Toolbox.ParseList((string)saved["savedLevels_1"]));
+		Assert.NotEqual(saved["levelSave_levelDoors_dungeon-1_0"], saved["levelSave_levelDoors_dungeon-1_1"]);
+		Assert.Contains("gold=0", (string)saved["playerData_0"]);
+		Assert.Contains("gold=5", (string)saved["playerData_1"]);
+		Start();
+		Continue(2);
+		Assert.Null(GameObject.Find("Barrel"));
+		Assert.DoesNotContain(Shown("map"), l => l.Contains("P"));
+	}
+
+	[Fact]
+	public void SaveTakesTheSnapshotThatGameOverGoesBackTo()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Assert.Contains("storyPhase=0??", SaveGame.GetString("savedVariables_0"));
+		Meta.storyPhase = 2;
+		Play(lootAndOpen);
+		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		Assert.Contains("storyPhase=2??", SaveGame.GetString("savedVariables_0"));
+		Assert.Contains("Position=" + PlayerLogic.Instance.entity.Position.x, SaveGame.GetString("playerLevelSave_0"));
+		Assert.NotEqual("", SaveGame.GetString("levelTemp_doors_0"));
+		Assert.Equal("", SaveGame.GetString("levelSave_levelDoors_dungeon-1_0"));
+		Meta.storyPhase = 3;
+		Die();
+		Play("tap Restart", "wait 6");
+		Assert.Equal(2, Meta.storyPhase);
+	}
+
+	[Fact]
+	public void ShownTutorialsAreSavedWithTheSlotsGame()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Assert.Equal("TUTORIAL_MOVEMENT", Meta.GetSavedString("tutorials", ""));
+		ToMainMenu();
+		NewGame(2, "Brom", false);
+		Assert.Empty(LogLines());
+		Assert.Equal("", Meta.GetSavedString("tutorials", ""));
+		ToMainMenu();
+		Start();
+		Continue(1);
+		Play("press Right", "wait 1", "press Left", "wait 2");
+		Assert.Empty(LogLines());
+		ToMainMenu();
+		Play("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
+		Assert.Single(LogLines());
 	}
 }
