@@ -162,15 +162,11 @@ public class SavingTests : IDisposable
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 	}
 
-	// dungeon-2 is the lead's generated level; until it lands, a room whose start tile leads back, as a generated level's does.
+	// dungeon-2 is the lead's generated level; until it lands, a room to arrive in (a registered dungeon-2 comes first).
 	static void StandInDungeon2()
 	{
 		GameObject map = Levels.Level("Stand-in");
-		GameObject events = new GameObject("Events");
-		Tile tile = Levels.Tile(map, "rl_inside_floortile", 0, 0, true);
-		ExitLevel back = Levels.Action<ExitLevel>(events, "Back");
-		back.nextLevel = "dungeon-1";
-		tile.mapEvent = Levels.Event(events, "Back Event", back);
+		Levels.Tile(map, "rl_inside_floortile", 0, 0, true);
 		SpawnPoint spawn = Levels.Child(map, "Spawn").AddComponent<SpawnPoint>();
 		spawn.gameObject.tag = "Respawn";
 		spawn.fromLevel = "";
@@ -185,12 +181,15 @@ public class SavingTests : IDisposable
 		Play(lootAndOpen);
 		Play(toExit);
 		List<string> left = Shown("map");
-		Play("press Right", "wait 4");
-		Assert.Contains("Loading level: dungeon-2", log);
+		Play("press Right", "wait 8");
+		Assert.Equal("dungeon-2", Application.loadedLevelName);
+		GameObject events = new GameObject("Test Events");
+		ExitLevel back = Levels.Action<ExitLevel>(events, "Back");
+		back.nextLevel = "dungeon-1";
+		Levels.Event(events, "Back Event", back).Check(PlayerLogic.Instance.entity, null); // as a generated level's start tile does
 		Play("wait 8");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
-		List<string> back = Shown("map");
-		Assert.Equal(left.Select(l => l.Replace('@', '.')), back.Select(l => l.Replace('@', '.')));
+		Assert.Equal(left.Select(l => l.Replace('@', '.')), Shown("map").Select(l => l.Replace('@', '.')));
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 	}
 
