@@ -223,6 +223,10 @@ public static partial class Levels
 					spawn.gameObject.tag = "Respawn";
 					spawn.defaultSpawn = true;
 					spawn.fromLevel = "";
+					ShowTutorial tutorial = Action<ShowTutorial>(events, "Movement Tutorial");
+					tutorial.tutorialName = "TUTORIAL_MOVEMENT";
+					tutorial.hilightButton = "";
+					tile.mapEvent = Event(events, "Tutorial Event", tutorial);
 				}
 				else if (c == 'E')
 				{
