@@ -234,6 +234,9 @@ public static partial class Levels
 					ExitLevel exit = Action<ExitLevel>(events, "Exit Action");
 					exit.nextLevel = "dungeon-2";
 					tile.mapEvent = Event(events, "Exit Event", exit);
+					SpawnPoint back = Child(map, "Spawn From dungeon-2", x, z + 1).AddComponent<SpawnPoint>();
+					back.gameObject.tag = "Respawn";
+					back.fromLevel = "dungeon-2";
 				}
 				PlaceCombat(c, map, events, tile, x, z);
 				PlaceStory(c, map, events, tile, x, z);

@@ -162,31 +162,18 @@ public class SavingTests : IDisposable
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 	}
 
-	// dungeon-2 is the lead's generated level; until it lands, a room to arrive in (a registered dungeon-2 comes first).
-	static void StandInDungeon2()
-	{
-		GameObject map = Levels.Level("Stand-in");
-		Levels.Tile(map, "rl_inside_floortile", 0, 0, true);
-		SpawnPoint spawn = Levels.Child(map, "Spawn").AddComponent<SpawnPoint>();
-		spawn.gameObject.tag = "Respawn";
-		spawn.fromLevel = "";
-	}
-
 	[Fact]
 	public void LeavingByTheExitAndComingBackFindsTheLevelAsLeft()
 	{
 		Start();
-		Engine.RegisterScene("dungeon-2", StandInDungeon2);
 		NewGame(1, "Aria");
 		Play(lootAndOpen);
 		Play(toExit);
 		List<string> left = Shown("map");
 		Play("press Right", "wait 8");
 		Assert.Equal("dungeon-2", Application.loadedLevelName);
-		GameObject events = new GameObject("Test Events");
-		ExitLevel back = Levels.Action<ExitLevel>(events, "Back");
-		back.nextLevel = "dungeon-1";
-		Levels.Event(events, "Back Event", back).Check(PlayerLogic.Instance.entity, null); // as a generated level's start tile does
+		RandomDungeon dungeon = TilemapLogic.Instance.GetComponent<RandomDungeon>();
+		PlayerLogic.Instance.entity.MoveTo(Toolbox.ParseCoords(dungeon.GetLevelStart())); // onto the start tile, back to dungeon-1
 		Play("wait 8");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
 		Assert.Equal(left.Select(l => l.Replace('@', '.')), Shown("map").Select(l => l.Replace('@', '.')));
