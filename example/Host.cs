@@ -59,6 +59,7 @@ public static class Host
 		case "screen": Screen(); break;
 		case "map": Map(); break;
 		case "level": Meta.LoadLevel(rest); Frames(1); break;
+		case "seed": UnityEngine.Random.seed = int.Parse(rest); break;
 		case "quit": Engine.Quit(); break;
 		default: print("Unknown step: " + line); break;
 		}
@@ -129,6 +130,7 @@ public static class Host
 			if (hud != "")
 				print("  hud " + hud);
 		}
+		Levels.CombatScreen(print);
 		foreach (string drawn in GUI.drawn)
 			print("  gui " + drawn);
 	}

@@ -86,7 +86,7 @@ public static partial class Levels
 		logic.AddComponent<GUISpriteUI>();
 		logic.AddComponent<Floaters>().floaterPrefab = (GameObject)Resources.Load("Prefabs/Floater");
 		logic.AddComponent<QuestLogic>().quests = new Quest[0];
-		logic.AddComponent<BattleHandler>();
+		logic.AddComponent<BattleHandler>().attackEffects = AttackEffects();
 		SkillPanel skillPanel = logic.AddComponent<SkillPanel>();
 		ControlLogic control = logic.AddComponent<ControlLogic>();
 		control.panelLayout = (TextAsset)Resources.Load("UI/hud");
@@ -153,7 +153,7 @@ public static partial class Levels
 		"##############",
 		"#S.N#..V.#...#",
 		"#...D...B#.r.#",
-		"#TC.#...PD...#",
+		"#TC.#.P..D...#",
 		"#####L####^m.#",
 		"#K..e..E.#####",
 		"##############",

@@ -416,8 +416,8 @@ public class PlayerLogic : EntityController, Savable {
 		}
 		UpdateStatusBar();
 		if (level == 2) {
-			if (firstLevelEvent != null) {
-				firstLevelEvent.Check(entity, new MapEvent.EventDone(OpenLevelUpMenu));
+			if (firstLevelEvent == null || !firstLevelEvent.Check(entity, new MapEvent.EventDone(OpenLevelUpMenu))) {
+				Invoke("OpenLevelUpMenu", 1.5f);
 			}
 		}
 		else {
