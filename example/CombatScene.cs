@@ -12,6 +12,16 @@ public static partial class Levels
 		{
 			GameObject monster = Monster(c == 'm' ? "Ghoul" : "Archer", events);
 			monster.transform.position = new Vector3(x, 0, z);
+			if (c == 'm')
+			{
+				// The ghoul's death is remembered in the story's variables.
+				SetVariable slain = Action<SetVariable>(events, "Ghoul Slain");
+				slain.variable = "GhoulSlain";
+				slain.value = "Yes";
+				EnemyAI ai = monster.GetComponent<EnemyAI>();
+				ai.deathEvent = Event(events, "Ghoul Death Event", slain);
+				ai.executeDeathEventImmediately = true;
+			}
 		}
 		else if (c == '^')
 		{
