@@ -10,7 +10,7 @@ public static partial class Levels
 	{
 		if (c == 'm' || c == 'r')
 		{
-			GameObject monster = Monster(c == 'm' ? "Ghoul" : "Archer", events);
+			GameObject monster = Monster(c == 'm' ? "Ghoul" : "Archer");
 			monster.transform.position = new Vector3(x, 0, z);
 			if (c == 'm')
 			{
@@ -32,7 +32,7 @@ public static partial class Levels
 	}
 
 	// The monsters: a ghoul that fights in melee, an archer that shoots; each drops its loot.
-	static GameObject Monster(string name, GameObject events)
+	static GameObject Monster(string name)
 	{
 		bool archer = name == "Archer";
 		GameObject go = new GameObject(name);
@@ -108,14 +108,15 @@ public static partial class Levels
 		Item bow = NewItem("Short Bow", ItemSlot.Ranged);
 		bow.minimumDamage = 1;
 		bow.maximumDamage = 2;
-		((Potion)NewItem("Healing Potion", ItemSlot.Potion)).type = PotionType.Healing;
+		Potion healing = (Potion)NewItem("Healing Potion", ItemSlot.Potion);
+		healing.type = PotionType.Healing;
 		Potion mana = (Potion)NewItem("Mana Potion", ItemSlot.Potion);
 		mana.type = PotionType.Mana;
 		mana.amount = 3;
 
 		// The player starts with the sword and the crossbow in hand and a potion of each kind.
 		CharacterSheet player = ((GameObject)Resources.Load("NewPlayer")).GetComponent<CharacterSheet>();
-		player.inventory = new Item[] { sword, crossbow, Item.LoadItem(ItemSlot.Potion, "Healing Potion"), mana };
+		player.inventory = new Item[] { sword, crossbow, healing, mana };
 		player.equipped = new Item[] { sword, crossbow, null, null };
 		player.melee = 3;
 		player.ranged = 2;
@@ -123,7 +124,7 @@ public static partial class Levels
 		player.rangedPower = 3;
 
 		foreach (string name in new[] { "Ghoul", "Archer" })
-			Engine.RegisterResource("Monsters/" + name, Monster(name, null));
+			Engine.RegisterResource("Monsters/" + name, Monster(name));
 	}
 
 	// The monster prefabs that the generated levels' bestiary draws from.
