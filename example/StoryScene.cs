@@ -1,13 +1,265 @@
 // The story part of the levels: the NPCs of dungeon-1 with their events, and the quest prefabs.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Levels
 {
+	// dungeon-1: the hermit N gives a kill quest and an item quest; the ghost e, called up by the hermit, gives the ring back;
+	// the spawn tile greets the player once, the first tile of the second room shakes the cellar once, the key turns in the locked door.
 	static void PlaceStory(char c, GameObject map, GameObject events, Tile tile, int x, int z)
 	{
+		if (c == 'N')
+			Hermit(events, x, z);
+		else if (c == 'e')
+			Ghost(events, x, z);
+		else if (c == 'S')
+		{
+			tile.mapEvent = Event(events, "Cellar Start", Message<ShortMessage>(events, "Start Message", "You", "CELLAR_START"),
+				Tutorial(events, "Movement Tutorial", "TUTORIAL_MOVEMENT"));
+			tile.mapEvent.disposable = true;
+		}
+		else if (c == 'L')
+			map.transform.FindChild("Locked Door").GetComponent<Door>().hasKeyEvent = Event(events, "Cellar Key Turns",
+				Message<ShortMessage>(events, "Key Message", "You", "CELLAR_KEY"));
+		else if (x == 4 && z == 8)
+		{
+			CameraShake stop = Action<CameraShake>(events, "Stop Shaking");
+			stop.endShake = true;
+			ShowMessage rumble = Message<ShowMessage>(events, "Rumble Message", "You", "CELLAR_RUMBLE_1", "CELLAR_RUMBLE_2");
+			rumble.preAction = Action<CameraShake>(events, "Start Shaking");
+			FadeTo fade = Action<FadeTo>(events, "Dust");
+			fade.fadeToColor = Color.gray;
+			fade.fadeOut = true;
+			fade.fadeOutDelay = 0.5f;
+			CloseDoor slam = Action<CloseDoor>(events, "Door Slams");
+			slam.doorName = "Door 1";
+			TrapActivation trap = Action<TrapActivation>(events, "Trap Armed");
+			trap.trapId = "Cellar Trap";
+			trap.on = true;
+			tile.mapEvent = Event(events, "Cellar Rumble", fade, Wait(events, 0.5f), rumble, stop, slam, trap);
+			tile.mapEvent.disposable = true;
+			tile.mapEvent.showBorder = true;
+		}
 	}
 
 	static void StoryPrefabs()
 	{
+		Item ring = new GameObject("Silver Ring").AddComponent<Item>();
+		ring.itemType = ItemSlot.Other;
+		Engine.RegisterResource("Items/Other/Silver Ring", ring.gameObject);
+		Quest("Rats in the Cellar", QuestType.KillEnemy, "Rat", 25);
+		Quest("The Lost Ring", QuestType.FindObject, "Silver Ring", 25);
+
+		GameObject borders = new GameObject("Borders");
+		Child(borders, "Top").AddComponent<GUITexture>();
+		Child(borders, "Bottom").AddComponent<GUITexture>();
+		borders.AddComponent<Borders>();
+		Engine.RegisterResource("Borders", borders);
+
+		GUILogic gui = ((GameObject)Resources.Load("GUI")).GetComponent<GUILogic>();
+		gui.questMarker.AddComponent<MeshRenderer>();
+		gui.questMarker.AddComponent<SimpleSprite>();
+		gui.mainQuestTexture = new Texture2D(16, 16) { name = "main quest" };
+		gui.sideQuestTexture = new Texture2D(16, 16) { name = "side quest" };
+
+		// The player's event on reaching level 2, on the player prefab.
+		GameObject player = (GameObject)Resources.Load("NewPlayer");
+		GameObject levelUp = Child(player, "Level Up Events");
+		player.GetComponent<PlayerLogic>().firstLevelEvent = Event(levelUp, "First Level", Message<ShortMessage>(levelUp, "Level Up Message", "You", "FIRST_LEVEL"));
+		Engine.RegisterResource("NewPlayer", player);
+	}
+
+	static Quest Quest(string name, QuestType type, string target, int xp)
+	{
+		Quest quest = new GameObject(name).AddComponent<Quest>();
+		quest.description = "";
+		quest.plotline = "";
+		quest.type = type;
+		quest.targetType = target;
+		quest.quantity = 1;
+		quest.xpReward = xp;
+		Engine.RegisterResource("Quests/" + name, quest.gameObject);
+		return quest;
+	}
+
+	// A friendly or event NPC standing on the map: model, animations, entity and its controller.
+	static T NPC<T>(string name, EntityType type, int x, int z) where T : EntityController
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, 0, z);
+		Animate(go, "idle", "idle-neutral", "run");
+		go.AddComponent<AudioSource>();
+		Child(go, "Model").AddComponent<MeshRenderer>();
+		MapEntity entity = go.AddComponent<MapEntity>();
+		entity.type = type;
+		entity.sounds = new AudioClip[0];
+		entity.entityClass = "";
+		return go.AddComponent<T>();
+	}
+
+	static void Hermit(GameObject events, int x, int z)
+	{
+		FriendlyNPC hermit = NPC<FriendlyNPC>("Hermit", EntityType.Friendly, x, z);
+		Quest rats = (Quest)Resources.Load("Quests/Rats in the Cellar", typeof(Quest));
+		Quest ring = (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest));
+		hermit.hasQuest = true;
+		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Variable(events, "Nothing Asked", "hermit", "", false) };
+
+		// Notice: once, when the hermit comes back into view after the quests were given.
+		ShortMessage calls = Message<ShortMessage>(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
+		TurnTo look = Action<TurnTo>(events, "Hermit Looks Up");
+		look.useLookAt = true;
+		look.target = "Hermit";
+		look.whom = "Player";
+		calls.preAction = look;
+		hermit.noticeEvent = Event(events, "Hermit Notice", calls, SetVariable(events, "Hermit Noticed", "hermit_noticed", "yes"));
+		hermit.noticeEvent.conditions = new MapCondition[] { Variable(events, "Quests Out", "hermit", "asked", false),
+			Variable(events, "Not Noticed Yet", "hermit_noticed", "", false) };
+
+		// Talk: a gate on the story phase, then the offer, the turn-in of the kill quest, the thanks, and the waiting line.
+		MapEvent farewell = Event(events, "Hermit Farewell", Say(events, "Farewell Dialogue", "Hermit : The cellar is quiet again. The way down is yours, friend."));
+		farewell.conditions = new MapCondition[] { Variable(events, "Hermit Thanked", "hermit", "thanked", false) };
+
+		GiveQuest giveRats = Action<GiveQuest>(events, "Give Rats Quest");
+		giveRats.quest = rats;
+		GiveQuest giveRing = Action<GiveQuest>(events, "Give Ring Quest");
+		giveRing.quest = ring;
+		ActivateEntity ghost = Action<ActivateEntity>(events, "Call The Ghost");
+		ghost.entityName = "Ghost";
+		MapEvent offer = Event(events, "Hermit Offer",
+			Say(events, "Offer Dialogue", "Hermit : A visitor! Rats have taken the cellar, and one of them is bigger than a dog.",
+				"Player : I could deal with it.", "Hermit : And my silver ring... the ghost behind the iron door took it. Bring it back to me."),
+			giveRats, giveRing, SetVariable(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
+		offer.conditions = new MapCondition[] { Variable(events, "Not Asked Yet", "hermit", "", false) };
+
+		CompleteQuest completeRats = Action<CompleteQuest>(events, "Complete Rats Quest");
+		completeRats.quest = rats;
+		IsDead ratDead = Condition<IsDead>(events, "Rat Is Dead", false);
+		ratDead.target = "Rat";
+		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more squeaking down there. Well done!"), completeRats);
+		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, true), ratDead };
+
+		AreDead ratsDead = Condition<AreDead>(events, "Rats Are Dead", false);
+		ratsDead.target = "Rat";
+		HasItem hasRing = Condition<HasItem>(events, "Has The Ring", false);
+		hasRing.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));
+		SetStoryPhase phase = Action<SetStoryPhase>(events, "Cellar Cleared");
+		phase.phase = 1;
+		TurnTo turn = Action<TurnTo>(events, "Hermit Faces The Stairs");
+		turn.target = "Hermit";
+		turn.lookAt = TurnTo.Direction.Down;
+		MoveNPC step = Action<MoveNPC>(events, "Hermit Steps Aside");
+		step.entityName = "Hermit";
+		step.flag = "";
+		step.x = x;
+		step.y = z + 1;
+		step.postMove = turn;
+		MapEvent thanks = Event(events, "Hermit Thanks",
+			Say(events, "Thanks Dialogue", "Hermit : My ring! And the rats are gone. Take this as my thanks.", "Player : Glad to help."),
+			phase, SetVariable(events, "Hermit Thanks You", "hermit", "thanked"), step);
+		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
+
+		MapEvent waiting = Event(events, "Hermit Waiting", Say(events, "Waiting Dialogue", "Hermit : The rats, and my ring. Don't forget."));
+
+		MapEvent talk = Event(events, "Hermit Talk");
+		TestStoryPhase cleared = Condition<TestStoryPhase>(events, "Cellar Is Cleared", false);
+		cleared.phase = 1;
+		talk.conditions = new MapCondition[] { cleared };
+		talk.nextEvent = farewell;
+		talk.alternativeEvent = offer;
+		offer.alternativeEvent = turnIn;
+		turnIn.alternativeEvent = thanks;
+		thanks.alternativeEvent = waiting;
+		hermit.myEvent = talk;
+	}
+
+	// The ghost takes a turn each round once the hermit has called it up: it gives the ring back once, and drifts towards the exit.
+	static void Ghost(GameObject events, int x, int z)
+	{
+		EventNPC ghost = NPC<EventNPC>("Ghost", EntityType.Interactive, x, z);
+		ghost.targetName = "";
+		GiveItem give = Action<GiveItem>(events, "Ghost Gives The Ring");
+		give.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));
+		MoveEntity drift = Action<MoveEntity>(events, "Ghost Drifts");
+		drift.y = -1;
+		ghost.myEvent = Event(events, "Ghost Turn",
+			Say(events, "Ghost Dialogue", "Ghost : The old man wants his ring? Then take it. I have no use for silver any more."),
+			give, SetVariable(events, "Ghost Is Gone", "ghost", "gone"), drift);
+		CanSee sees = Condition<CanSee>(events, "Ghost Sees The Player", false);
+		sees.lookAt = CanSee.Direction.Left;
+		ghost.myEvent.conditions = new MapCondition[] { Variable(events, "Ghost Still Here", "ghost", "", false), sees };
+		ghost.gameObject.SetActiveRecursively(false);
+		EntitiesLogic logic = GameObject.Find("Logic").GetComponent<EntitiesLogic>();
+		logic.inactiveEntities = new List<GameObject>(logic.inactiveEntities) { ghost.gameObject }.ToArray();
+	}
+
+	static T Condition<T>(GameObject parent, string name, bool not) where T : MapCondition
+	{
+		T condition = Child(parent, name).AddComponent<T>();
+		condition.not = not;
+		return condition;
+	}
+
+	static HasQuest Has(GameObject parent, string name, Quest quest, bool not)
+	{
+		HasQuest has = Condition<HasQuest>(parent, name, not);
+		has.quest = quest;
+		return has;
+	}
+
+	static TestVariable Variable(GameObject parent, string name, string variable, string value, bool not)
+	{
+		TestVariable test = Condition<TestVariable>(parent, name, not);
+		test.variable = variable;
+		test.value = value;
+		return test;
+	}
+
+	static SetVariable SetVariable(GameObject parent, string name, string variable, string value)
+	{
+		SetVariable set = Action<SetVariable>(parent, name);
+		set.variable = variable;
+		set.value = value;
+		return set;
+	}
+
+	// A Dialogue with "speaker : text" lines, as its Create reads them.
+	static Dialogue Say(GameObject parent, string name, params string[] lines)
+	{
+		Dialogue dialogue = Action<Dialogue>(parent, name);
+		dialogue.Create(lines);
+		return dialogue;
+	}
+
+	// A ShortMessage (one id) or ShowMessage (several ids) from the Screenplay.
+	static T Message<T>(GameObject parent, string name, string speaker, params string[] ids) where T : MapAction
+	{
+		T action = Action<T>(parent, name);
+		if (action is ShortMessage)
+		{
+			((ShortMessage)(MapAction)action).speaker = speaker;
+			((ShortMessage)(MapAction)action).messageId = ids[0];
+		}
+		else
+		{
+			((ShowMessage)(MapAction)action).speaker = speaker;
+			((ShowMessage)(MapAction)action).lines = ids;
+		}
+		return action;
+	}
+
+	static ShowTutorial Tutorial(GameObject parent, string name, string id)
+	{
+		ShowTutorial tutorial = Action<ShowTutorial>(parent, name);
+		tutorial.tutorialName = id;
+		tutorial.hilightButton = "";
+		return tutorial;
+	}
+
+	static Wait Wait(GameObject parent, float delay)
+	{
+		Wait wait = Action<Wait>(parent, "Wait");
+		wait.delay = delay;
+		return wait;
 	}
 }

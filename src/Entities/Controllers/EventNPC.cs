@@ -21,9 +21,7 @@ public class EventNPC : EntityController
 	
 	public override void RunTurn()
 	{
-		if(myEvent != null)
-			myEvent.Check(myEntity, EndTurn);
-		else
+		if(myEvent == null || !myEvent.Check(myEntity, EndTurn))
 			EndTurn();
 	}
 	

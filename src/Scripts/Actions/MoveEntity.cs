@@ -46,7 +46,7 @@ public class MoveEntity : MapAction
 			}
 		}
 		
-		myEvent.entity.Move(new Vector2(x,y),new MapEntity.MoveDone(EndAction));
+		if(!myEvent.entity.Move(new Vector2(x,y),new MapEntity.MoveDone(EndAction))) return true;
 		return false;
 	}
 }

@@ -47,7 +47,7 @@ public class MoveNPC : MapAction
 	{
 		if(postMove != null)
 		{
-			postMove.Run(myEvent);
+			postMove.OnRun();
 		}
 		
 		EndAction();
