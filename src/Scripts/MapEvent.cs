@@ -111,6 +111,8 @@ public class MapEvent : MonoBehaviour
 			previousAction = (MapAction)Instantiate(actions[currentAction]);
 			previousAction.Run(this);
 		}
+		else
+			EndAction();
 	}
 
 	public bool Check(MapEntity entity, EventDone callback)

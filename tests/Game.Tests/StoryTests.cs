@@ -162,4 +162,158 @@ public class StoryTests : IDisposable
 		Assert.Contains("onrun exitlevel", log);
 		Assert.Equal("dungeon-2", Meta.nextLevel);
 	}
+
+	// Rules of the event engine, on events set up in the running level as the editor would set them.
+	GameObject root;
+	int done;
+
+	MapEvent Event(string name, params MapAction[] actions)
+	{
+		if (root == null)
+			root = new GameObject("Test Events");
+		return Levels.Event(root, name, actions);
+	}
+
+	SetVariable Set(string variable, string value)
+	{
+		SetVariable set = Levels.Action<SetVariable>(root ?? (root = new GameObject("Test Events")), "Set " + variable);
+		set.variable = variable;
+		set.value = value;
+		return set;
+	}
+
+	static T Condition<T>(MapEvent mapEvent, string name, bool not) where T : MapCondition
+	{
+		T condition = Levels.Child(mapEvent.gameObject, name).AddComponent<T>();
+		condition.not = not;
+		mapEvent.conditions = mapEvent.conditions.Concat(new MapCondition[] { condition }).ToArray();
+		return condition;
+	}
+
+	static TestVariable Test(MapEvent mapEvent, string variable, string value, bool not)
+	{
+		TestVariable test = Condition<TestVariable>(mapEvent, variable + " is " + value, not);
+		test.variable = variable;
+		test.value = value;
+		return test;
+	}
+
+	bool Check(MapEvent mapEvent)
+	{
+		return mapEvent.Check(PlayerLogic.Instance.entity, () => done++);
+	}
+
+	[Fact]
+	public void ConditionsWithNotChooseTheNextOrTheAlternativeEvent()
+	{
+		StartInDungeon();
+		MapEvent gate = Event("Gate", Set("result", "gate"));
+		Test(gate, "door", "open", true);
+		gate.nextEvent = Event("Through", Set("result", "next"));
+		gate.alternativeEvent = Event("Around", Set("result", "alternative"));
+		Assert.True(Check(gate));
+		Assert.Equal("next", Meta.GetVariable("result"));
+		Assert.Equal(1, Count("End event: Through"));
+
+		Meta.SetVariable("door", "open");
+		Assert.True(Check(gate));
+		Assert.Contains("door is open = false", log);
+		Assert.Equal("alternative", Meta.GetVariable("result"));
+		Assert.Equal(2, done);
+
+		gate.alternativeEvent = null;
+		Assert.False(Check(gate));
+		Assert.Equal(2, done);
+		Assert.False(Meta.eventRunning);
+		Assert.Equal(0, Count("End event: Gate"));
+	}
+
+	[Fact]
+	public void ActionsRunInTurnAndTheEventEndsOnceEvenWithSubActionsBlockedMovesOrNoActions()
+	{
+		StartInDungeon();
+		Wait wait = Levels.Action<Wait>(root = new GameObject("Test Events"), "Wait");
+		wait.delay = 1;
+		MapEvent timed = Event("Timed", wait, Set("step", "after wait"));
+		Assert.True(Check(timed));
+		Host.Run("wait 0.5");
+		Assert.True(Meta.eventRunning);
+		Assert.Equal("", Meta.GetVariable("step"));
+		Host.Run("wait 1");
+		Assert.Equal("after wait", Meta.GetVariable("step"));
+		Assert.False(Meta.eventRunning);
+		Assert.Equal(1, done);
+		Assert.DoesNotContain(Engine.AllObjects(), o => o.name.EndsWith("(Clone)") && o.GetComponent<MapAction>() != null);
+
+		Assert.True(Check(Event("Nothing To Do")));
+		Assert.Equal(2, done);
+		Assert.False(Meta.eventRunning);
+
+		MoveEntity intoWall = Levels.Action<MoveEntity>(root, "Into The Wall");
+		intoWall.x = 1;
+		Check(Event("Blocked", intoWall, Set("moved", "tried")));
+		Host.Run("wait 1");
+		Assert.Equal("tried", Meta.GetVariable("moved"));
+		Assert.Equal(3, done);
+
+		// The hermit calls out when he comes back into range; his line turns him towards the player first.
+		Play(takeQuests);
+		GameObject.Find("Hermit").GetComponent<MapEntity>().enabled = false;
+		Play("press Down", "wait 1");
+		Assert.Contains("  text DialogueText: You're back! Come here, tell me what you found! (y -220)", Screen());
+		Assert.Equal(0, Count("End event: Hermit Notice"));
+		Play("press Accept", "wait 1");
+		Assert.Equal(1, Count("End event: Hermit Notice"));
+		Assert.Equal("yes", Meta.GetVariable("hermit_noticed"));
+	}
+
+	[Fact]
+	public void AOnceOnlyTileEventIsUsedUpOnlyWhenItRuns()
+	{
+		StartInDungeon();
+		MapEvent once = Event("Once", Set("count", "1"));
+		once.disposable = true;
+		Test(once, "ready", "yes", false);
+		TilemapLogic.Instance.GetTileAt(new Vector2(4, 12)).mapEvent = once;
+		Play("press Down", "wait 1", "press Up", "wait 1");
+		Assert.Equal("", Meta.GetVariable("count"));
+		Meta.SetVariable("ready", "yes");
+		Play("press Down", "wait 1", "press Up", "wait 1");
+		Assert.Equal(1, Count("End event: Once"));
+		Play("press Down", "wait 1", "press Up", "wait 1");
+		Assert.Equal(1, Count("End event: Once"));
+		Assert.Equal(new Vector2(5, 12), PlayerAt());
+	}
+
+	[Fact]
+	public void AKillCountsForEveryKillQuestOfItsClassUpToTheQuantity()
+	{
+		StartInDungeon();
+		Quest twoRats = new GameObject("Two Rats").AddComponent<Quest>();
+		twoRats.type = QuestType.KillEnemy;
+		twoRats.targetType = "Rat";
+		twoRats.quantity = 2;
+		twoRats.xpReward = 10;
+		QuestLogic.instance.AddQuest(Quest.LoadQuest("Rats in the Cellar"));
+		QuestLogic.instance.AddQuest(twoRats);
+		QuestLogic.instance.AddQuest(twoRats);
+		Assert.Equal(2, QuestLogic.instance.quests.Length);
+		GameObject body = new GameObject("Rat");
+		body.SetActiveRecursively(false);
+		MapEntity rat = body.AddComponent<MapEntity>();
+		rat.entityClass = "Rat";
+		MapEntity bat = body.AddComponent<MapEntity>();
+		bat.entityClass = "Bat";
+
+		QuestLogic.instance.EnemyKilled(bat);
+		Assert.Equal(2, QuestLogic.instance.quests.Length);
+		QuestLogic.instance.EnemyKilled(rat);
+		Assert.Contains("Show notice: Quest Completed: Rats in the Cellar", log);
+		Assert.Equal(new[] { twoRats }, QuestLogic.instance.quests);
+		Assert.Equal(1, twoRats.progress);
+		QuestLogic.instance.EnemyKilled(rat);
+		Assert.Contains("Show notice: Quest Completed: Two Rats", log);
+		Assert.Empty(QuestLogic.instance.quests);
+		Assert.Equal(35, PlayerLogic.Instance.experience);
+	}
 }

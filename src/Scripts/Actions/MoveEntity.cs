@@ -46,7 +46,8 @@ public class MoveEntity : MapAction
 			}
 		}
 		
-		if(!myEvent.entity.Move(new Vector2(x,y),new MapEntity.MoveDone(EndAction))) return true;
+		if(!myEvent.entity.CanMoveTo(new Vector2(x,y))) return true;
+		myEvent.entity.Move(new Vector2(x,y),new MapEntity.MoveDone(EndAction));
 		return false;
 	}
 }

@@ -15,7 +15,7 @@ public class ShortMessage : MapAction
 	{
 		if(preAction != null)
 		{
-			preAction.Run(myEvent);
+			preAction.OnRun();
 		}
 		
 		if(myEvent.entity != null)

@@ -84,6 +84,7 @@ public class QuestLogic : MonoBehaviour, Savable	{
 			Quest q = quests[i];
 			if(q.type == QuestType.KillEnemy && q.CheckCondition(entity))	{
 				CompleteQuest(q);
+				i--;
 				actionTaken = true;
 			}
 		}
