@@ -14,18 +14,20 @@ public static partial class Levels
 			Ghost(events, x, z);
 		else if (c == 'S')
 		{
-			tile.mapEvent = Event(events, "Cellar Start", Message<ShortMessage>(events, "Start Message", "You", "CELLAR_START"),
+			tile.mapEvent = Event(events, "Cellar Start", Short(events, "Start Message", "You", "CELLAR_START"),
 				Tutorial(events, "Movement Tutorial", "TUTORIAL_MOVEMENT"));
 			tile.mapEvent.disposable = true;
 		}
 		else if (c == 'L')
 			map.transform.FindChild("Locked Door").GetComponent<Door>().hasKeyEvent = Event(events, "Cellar Key Turns",
-				Message<ShortMessage>(events, "Key Message", "You", "CELLAR_KEY"));
+				Short(events, "Key Message", "You", "CELLAR_KEY"));
 		else if (x == 4 && z == 8)
 		{
 			CameraShake stop = Action<CameraShake>(events, "Stop Shaking");
 			stop.endShake = true;
-			ShowMessage rumble = Message<ShowMessage>(events, "Rumble Message", "You", "CELLAR_RUMBLE_1", "CELLAR_RUMBLE_2");
+			ShowMessage rumble = Action<ShowMessage>(events, "Rumble Message");
+			rumble.speaker = "You";
+			rumble.lines = new string[] { "CELLAR_RUMBLE_1", "CELLAR_RUMBLE_2" };
 			rumble.preAction = Action<CameraShake>(events, "Start Shaking");
 			FadeTo fade = Action<FadeTo>(events, "Dust");
 			fade.fadeToColor = Color.gray;
@@ -65,11 +67,11 @@ public static partial class Levels
 		// The player's event on reaching level 2, on the player prefab.
 		GameObject player = (GameObject)Resources.Load("NewPlayer");
 		GameObject levelUp = Child(player, "Level Up Events");
-		player.GetComponent<PlayerLogic>().firstLevelEvent = Event(levelUp, "First Level", Message<ShortMessage>(levelUp, "Level Up Message", "You", "FIRST_LEVEL"));
+		player.GetComponent<PlayerLogic>().firstLevelEvent = Event(levelUp, "First Level", Short(levelUp, "Level Up Message", "You", "FIRST_LEVEL"));
 		Engine.RegisterResource("NewPlayer", player);
 	}
 
-	static Quest Quest(string name, QuestType type, string target, int xp)
+	static void Quest(string name, QuestType type, string target, int xp)
 	{
 		Quest quest = new GameObject(name).AddComponent<Quest>();
 		quest.description = "";
@@ -79,7 +81,6 @@ public static partial class Levels
 		quest.quantity = 1;
 		quest.xpReward = xp;
 		Engine.RegisterResource("Quests/" + name, quest.gameObject);
-		return quest;
 	}
 
 	// A friendly or event NPC standing on the map: model, animations, entity and its controller.
@@ -106,7 +107,7 @@ public static partial class Levels
 		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Variable(events, "Nothing Asked", "hermit", "", false) };
 
 		// Notice: once, when the hermit comes back into view after the quests were given.
-		ShortMessage calls = Message<ShortMessage>(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
+		ShortMessage calls = Short(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
 		TurnTo look = Action<TurnTo>(events, "Hermit Looks Up");
 		look.useLookAt = true;
 		look.target = "Hermit";
@@ -231,21 +232,13 @@ public static partial class Levels
 		return dialogue;
 	}
 
-	// A ShortMessage (one id) or ShowMessage (several ids) from the Screenplay.
-	static T Message<T>(GameObject parent, string name, string speaker, params string[] ids) where T : MapAction
+	// A one-line message from the Screenplay.
+	static ShortMessage Short(GameObject parent, string name, string speaker, string id)
 	{
-		T action = Action<T>(parent, name);
-		if (action is ShortMessage)
-		{
-			((ShortMessage)(MapAction)action).speaker = speaker;
-			((ShortMessage)(MapAction)action).messageId = ids[0];
-		}
-		else
-		{
-			((ShowMessage)(MapAction)action).speaker = speaker;
-			((ShowMessage)(MapAction)action).lines = ids;
-		}
-		return action;
+		ShortMessage message = Action<ShortMessage>(parent, name);
+		message.speaker = speaker;
+		message.messageId = id;
+		return message;
 	}
 
 	static ShowTutorial Tutorial(GameObject parent, string name, string id)
