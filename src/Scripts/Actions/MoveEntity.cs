@@ -46,6 +46,7 @@ public class MoveEntity : MapAction
 			}
 		}
 		
+		if(!myEvent.entity.CanMoveTo(new Vector2(x,y))) return true;
 		myEvent.entity.Move(new Vector2(x,y),new MapEntity.MoveDone(EndAction));
 		return false;
 	}
