@@ -46,7 +46,7 @@ public static partial class Levels
 		Child(model, "L Hand");
 		MapEntity entity = go.AddComponent<MapEntity>();
 		entity.type = EntityType.Hostile;
-		entity.entityClass = "";
+		entity.entityClass = name;
 		entity.sounds = new AudioClip[8];
 		string[] sounds = { "hit", "miss", "block", "death", "shoot", "melee", "magic", "enemy" };
 		for (int i = 0; i < sounds.Length; i++)

@@ -14,14 +14,13 @@ public static partial class Levels
 			Ghost(events, x, z);
 		else if (c == 'S')
 		{
-			tile.mapEvent = Event(events, "Cellar Start", Short(events, "Start Message", "You", "CELLAR_START"),
-				Tutorial(events, "Movement Tutorial", "TUTORIAL_MOVEMENT"));
+			tile.mapEvent = Event(events, "Cellar Start", Tutorial(events, "Movement Tutorial", "TUTORIAL_MOVEMENT"));
 			tile.mapEvent.disposable = true;
 		}
 		else if (c == 'L')
 			map.transform.FindChild("Locked Door").GetComponent<Door>().hasKeyEvent = Event(events, "Cellar Key Turns",
 				Short(events, "Key Message", "You", "CELLAR_KEY"));
-		else if (x == 4 && z == 8)
+		else if (x == 5 && z == 8)
 		{
 			CameraShake stop = Action<CameraShake>(events, "Stop Shaking");
 			stop.endShake = true;
@@ -36,7 +35,7 @@ public static partial class Levels
 			CloseDoor slam = Action<CloseDoor>(events, "Door Slams");
 			slam.doorName = "Door 1";
 			TrapActivation trap = Action<TrapActivation>(events, "Trap Armed");
-			trap.trapId = "Cellar Trap";
+			trap.trapId = "Spikes";
 			trap.on = true;
 			tile.mapEvent = Event(events, "Cellar Rumble", fade, Wait(events, 0.5f), rumble, stop, slam, trap);
 			tile.mapEvent.disposable = true;
@@ -49,7 +48,7 @@ public static partial class Levels
 		Item ring = new GameObject("Silver Ring").AddComponent<Item>();
 		ring.itemType = ItemSlot.Other;
 		Engine.RegisterResource("Items/Other/Silver Ring", ring.gameObject);
-		Quest("Rats in the Cellar", QuestType.KillEnemy, "Rat", 25);
+		Quest("The Cellar Ghoul", QuestType.KillEnemy, "Ghoul", 25);
 		Quest("The Lost Ring", QuestType.FindObject, "Silver Ring", 25);
 
 		GameObject borders = new GameObject("Borders");
@@ -101,7 +100,7 @@ public static partial class Levels
 	static void Hermit(GameObject events, int x, int z)
 	{
 		FriendlyNPC hermit = NPC<FriendlyNPC>("Hermit", EntityType.Friendly, x, z);
-		Quest rats = (Quest)Resources.Load("Quests/Rats in the Cellar", typeof(Quest));
+		Quest rats = (Quest)Resources.Load("Quests/The Cellar Ghoul", typeof(Quest));
 		Quest ring = (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest));
 		hermit.hasQuest = true;
 		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Variable(events, "Nothing Asked", "hermit", "", false) };
@@ -128,7 +127,7 @@ public static partial class Levels
 		ActivateEntity ghost = Action<ActivateEntity>(events, "Call The Ghost");
 		ghost.entityName = "Ghost";
 		MapEvent offer = Event(events, "Hermit Offer",
-			Say(events, "Offer Dialogue", "Hermit : A visitor! Rats have taken the cellar, and one of them is bigger than a dog.",
+			Say(events, "Offer Dialogue", "Hermit : A visitor! A ghoul has taken the cellar, behind the door by the barrel.",
 				"Player : I could deal with it.", "Hermit : And my silver ring... the ghost behind the iron door took it. Bring it back to me."),
 			giveRats, giveRing, SetVariable(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
 		offer.conditions = new MapCondition[] { Variable(events, "Not Asked Yet", "hermit", "", false) };
@@ -136,12 +135,12 @@ public static partial class Levels
 		CompleteQuest completeRats = Action<CompleteQuest>(events, "Complete Rats Quest");
 		completeRats.quest = rats;
 		IsDead ratDead = Condition<IsDead>(events, "Rat Is Dead", false);
-		ratDead.target = "Rat";
-		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more squeaking down there. Well done!"), completeRats);
+		ratDead.target = "Ghoul";
+		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more groaning down there. Well done!"), completeRats);
 		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, true), ratDead };
 
 		AreDead ratsDead = Condition<AreDead>(events, "Rats Are Dead", false);
-		ratsDead.target = "Rat";
+		ratsDead.target = "Ghoul";
 		HasItem hasRing = Condition<HasItem>(events, "Has The Ring", false);
 		hasRing.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));
 		SetStoryPhase phase = Action<SetStoryPhase>(events, "Cellar Cleared");
@@ -156,11 +155,11 @@ public static partial class Levels
 		step.y = z + 1;
 		step.postMove = turn;
 		MapEvent thanks = Event(events, "Hermit Thanks",
-			Say(events, "Thanks Dialogue", "Hermit : My ring! And the rats are gone. Take this as my thanks.", "Player : Glad to help."),
+			Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help."),
 			phase, SetVariable(events, "Hermit Thanks You", "hermit", "thanked"), step);
 		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
 
-		MapEvent waiting = Event(events, "Hermit Waiting", Say(events, "Waiting Dialogue", "Hermit : The rats, and my ring. Don't forget."));
+		MapEvent waiting = Event(events, "Hermit Waiting", Say(events, "Waiting Dialogue", "Hermit : The ghoul, and my ring. Don't forget."));
 
 		MapEvent talk = Event(events, "Hermit Talk");
 		TestStoryPhase cleared = Condition<TestStoryPhase>(events, "Cellar Is Cleared", false);

@@ -65,7 +65,7 @@ public class DungeonTests : IDisposable
 		Play("press Accept", "wait 1", "key Escape", "wait 4");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
 		Assert.True(PlayerLogic.Instance.gameObject.active);
-		Assert.StartsWith("#@..#", Map()[1]);
+		Assert.StartsWith("#@.N#", Map()[1]);
 	}
 
 	List<string> Screen()
@@ -117,6 +117,8 @@ public class DungeonTests : IDisposable
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 		Assert.StartsWith("#T..#", Map()[3]);
 		Play("press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2");
+		Assert.Contains("  text DialogueText: The cellar key turns with a screech. (y -220)", Screen());
+		Play("press Accept", "wait 2");
 		List<string> map = Map();
 		Assert.StartsWith("#####/####", map[4]);
 		Assert.Equal('E', map[5][7]);

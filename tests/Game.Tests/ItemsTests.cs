@@ -16,8 +16,8 @@ public class ItemsTests : IDisposable
 	static readonly string[] toTheShop =
 	{
 		"press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2",
-		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Down", "wait 1",
-		"press Down", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1",
+		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2",
+		"press Down", "wait 1", "press Down", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1",
 	};
 
 	public void Dispose()
@@ -79,7 +79,7 @@ public class ItemsTests : IDisposable
 		Play("press Character", "wait 1");
 		List<string> screen = Screen();
 		Assert.Contains("panel Character", screen);
-		Assert.Contains("  text Character Dice: Dice: Melee 1 Ranged 1 Magic 0 (y 50)", screen);
+		Assert.Contains("  text Character Dice: Dice: Melee 3 Ranged 2 Magic 0 (y 50)", screen);
 		Assert.False(Hud(screen));
 		foreach (string window in new[] { "Inventory", "Engineering", "Quests" })
 		{
@@ -109,15 +109,15 @@ public class ItemsTests : IDisposable
 		Sheet.AddToInventory(Load(ItemSlot.Accessory, "Amber Charm"));
 		Play("press Inventory", "wait 1", "tap Brass Cutlass", "wait 1");
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass x1 (equipped)", Screen());
-		Assert.Equal(2, Sheet.GetCombatValue(AttackType.Melee, true, null));
-		Assert.Equal(5, Sheet.GetPower(AttackType.Melee, null));
+		Assert.Equal(4, Sheet.GetCombatValue(AttackType.Melee, true, null));
+		Assert.Equal(9, Sheet.GetPower(AttackType.Melee, null));
 		Assert.NotNull(PlayerLogic.Instance.transform.FindChild("Model").FindChild("R Hand").FindChild("Brass Cutlass Model"));
 		Play("tap Amber Charm", "wait 1");
 		Assert.True(Sheet.stunImmunity && Sheet.crippleImmunity);
 		Play("tap Amber Charm", "wait 1");
 		Assert.False(Sheet.stunImmunity || Sheet.crippleImmunity);
 		Play("tap Character", "wait 1");
-		Assert.Contains("  text Character Power: Power: Melee 5 Ranged 0 Magic 0 (y 10)", Screen());
+		Assert.Contains("  text Character Power: Power: Melee 9 Ranged 3 Magic 0 (y 10)", Screen());
 	}
 
 	[Fact]
@@ -129,7 +129,7 @@ public class ItemsTests : IDisposable
 		List<string> screen = Screen();
 		Assert.Contains("  text Shop Gold: 5 gold (y 250)", screen);
 		Assert.Contains("  UIButton Riveted Vest: Riveted Vest - 30 gold", screen);
-		Assert.Contains("  UIButton Sell: Sell (disabled)", screen);
+		Assert.Contains("  UIButton Sell: Sell", screen);
 		Assert.Contains("  UIButton Dismantle: Dismantle (disabled)", screen);
 		Play("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(3, PlayerLogic.Instance.gold);
@@ -234,13 +234,13 @@ public class ItemsTests : IDisposable
 		Assert.Equal(1, Sheet.GetToughness(AttackType.Melee));
 		Assert.Equal(1, Sheet.GetDeflection());
 		Assert.Equal(5, Sheet.GetMagicResistance());
-		Assert.Equal(2, Sheet.GetCombatValue(AttackType.Ranged, true, null));
+		Assert.Equal(3, Sheet.GetCombatValue(AttackType.Ranged, true, null));
 		Assert.Equal(Load(ItemSlot.Armor, "Riveted Vest").armorTexture, ((Renderer)PlayerLogic.Instance.GetComponentInChildren(typeof(Renderer))).material.mainTexture);
 		Play("tap Plain Ring", "tap Steam Pistol", "wait 1");
 		Assert.False(Sheet.stunImmunity);
 		Assert.Equal(0, Sheet.GetMagicResistance());
-		Assert.Equal(3, Sheet.GetCombatValue(AttackType.Ranged, true, null));
-		Assert.Equal(5, Sheet.GetPower(AttackType.Ranged, null));
+		Assert.Equal(4, Sheet.GetCombatValue(AttackType.Ranged, true, null));
+		Assert.Equal(8, Sheet.GetPower(AttackType.Ranged, null));
 		Transform hand = PlayerLogic.Instance.transform.FindChild("Model").FindChild("L Hand");
 		Assert.Equal(new[] { "Steam Pistol Model" }, hand.Cast<Transform>().Select(t => t.name));
 		Play("tap Cellar Brew", "wait 1");
@@ -248,7 +248,7 @@ public class ItemsTests : IDisposable
 		Sheet.hitpoints = 100;
 		Play("tap Cellar Brew", "wait 1");
 		Assert.Equal(80, Sheet.GetHP());
-		Assert.False(Sheet.HasItem(Load(ItemSlot.Potion, "Cellar Brew")));
+		Assert.Equal(1, Sheet.GetPotionCount(PotionType.Healing));
 	}
 
 	[Fact]

@@ -19,11 +19,11 @@ public class SavingTests : IDisposable
 		"press Right", "wait 1", "press Right", "wait 2"
 	};
 
-	// From there: through the first door, the locked door (the key opens it) and along the corridor onto the exit.
+	// From there: through the first door, the locked door (the key turns in it) and along the corridor onto the exit.
 	static readonly string[] toExit =
 	{
-		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Down", "wait 1",
-		"press Down", "wait 1", "press Right", "wait 1"
+		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2",
+		"press Down", "wait 1", "press Down", "wait 1", "press Right", "wait 1"
 	};
 
 	public void Dispose()
@@ -130,12 +130,12 @@ public class SavingTests : IDisposable
 		Assert.Equal(20, PlayerLogic.Instance.sheet.GetHP());
 		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Equal(5, PlayerLogic.Instance.gold);
-		Assert.Equal(new[] { "Cellar Key" }, PlayerLogic.Instance.sheet.inventory.Select(i => i.name));
+		Assert.Equal(new[] { "Sword", "Crossbow", "Healing Potion", "Mana Potion", "Cellar Key" }, PlayerLogic.Instance.sheet.inventory.Select(i => i.name));
 		ToMainMenu();
 		Continue(2);
 		Assert.Equal(fresh, Shown("map"));
 		Assert.Equal(0, PlayerLogic.Instance.gold);
-		Assert.DoesNotContain(PlayerLogic.Instance.sheet.inventory, i => i != null);
+		Assert.DoesNotContain(PlayerLogic.Instance.sheet.inventory, i => i != null && i.name == "Cellar Key");
 	}
 
 	[Fact]

@@ -12,9 +12,9 @@ public class StoryTests : IDisposable
 	readonly List<string> log = new List<string>();
 
 	static readonly string[] takeQuests = { "press Right", "wait 1", "press Right", "wait 2", "press Accept", "wait 1", "press Accept", "wait 1", "press Accept", "wait 2" };
-	static readonly string[] toRumble = { "press Down", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 3" };
+	static readonly string[] toRumble = { "press Down", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1", "press Up", "wait 3" };
 	static readonly string[] rumbleDone = { "press Accept", "wait 1", "press Accept", "wait 2" };
-	static readonly string[] toGhost = { "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2" };
+	static readonly string[] toGhost = { "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2" };
 	static readonly string[] backToHermit = { "press Up", "wait 1", "press Up", "wait 1", "press Up", "wait 1", "press Left", "wait 2", "press Left", "wait 1", "press Left", "wait 1" };
 	static readonly string[] turnInAndThanks = { "press Up", "wait 2", "press Accept", "wait 2", "press Up", "wait 2", "press Accept", "wait 1", "press Accept", "wait 3" };
 
@@ -23,12 +23,12 @@ public class StoryTests : IDisposable
 		Directory.Delete(data, true);
 	}
 
-	// New game in slot 1, the intro skipped, the spawn tile's message read: the player stands at the start of dungeon-1.
+	// New game in slot 1, the intro skipped: the player stands at the start of dungeon-1.
 	void StartInDungeon()
 	{
 		log.Clear();
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4", "press Accept", "wait 1");
+		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
 	}
 
 	void Play(params string[] script)
@@ -92,7 +92,7 @@ public class StoryTests : IDisposable
 		List<string> screen = Screen();
 		Assert.Contains("panel Dialogue", screen);
 		Assert.Contains("  text DialogueTopic: Hermit (y -180)", screen);
-		Assert.Contains("  text DialogueText: A visitor! Rats have taken the cellar, and one of them is bigger than a dog. (y -220)", screen);
+		Assert.Contains("  text DialogueText: A visitor! A ghoul has taken the cellar, behind the door by the barrel. (y -220)", screen);
 		Play("press Accept", "wait 1");
 		Assert.Contains("  text DialogueTopic: Aria Cristo (y -180)", Screen());
 		Play("click 400 300", "wait 1");
@@ -109,16 +109,16 @@ public class StoryTests : IDisposable
 	{
 		StartInDungeon();
 		Play(takeQuests);
-		Assert.Contains("Show notice: New Quest: Rats in the Cellar", log);
+		Assert.Contains("Show notice: New Quest: The Cellar Ghoul", log);
 		Assert.Contains("Show notice: New Quest: The Lost Ring", log);
-		Assert.Equal(new[] { "Rats in the Cellar", "The Lost Ring" }, QuestLogic.instance.quests.Select(q => q.name));
+		Assert.Equal(new[] { "The Cellar Ghoul", "The Lost Ring" }, QuestLogic.instance.quests.Select(q => q.name));
 		Play(toRumble, rumbleDone, toGhost);
 		Assert.Contains("Show notice: Quest Completed: The Lost Ring", log);
 		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Contains("  text Cellar Key: Silver Ring (y -85.39281)", Screen());
 		Play(backToHermit);
 		Play("press Up", "wait 2", "press Accept", "wait 2");
-		Assert.Contains("Show notice: Quest Completed: Rats in the Cellar", log);
+		Assert.Contains("Show notice: Quest Completed: The Cellar Ghoul", log);
 		Assert.Contains("  text Cellar Key: +25 XP (y -85.39281)", Screen());
 		Assert.Equal(50, PlayerLogic.Instance.experience);
 		Assert.Empty(QuestLogic.instance.quests);
@@ -128,6 +128,9 @@ public class StoryTests : IDisposable
 	public void TheStoryStateIsReadBackAfterContinue()
 	{
 		StartInDungeon();
+		MapEntity ghoul = EntitiesLogic.Instance.GetAll().First(e => e.name == "Ghoul");
+		EntitiesLogic.Instance.RemoveEntity(ghoul); // slain in the monster room, as the combat tests fight it
+		ghoul.gameObject.SetActiveRecursively(false);
 		Play(takeQuests, toRumble, rumbleDone, toGhost, backToHermit, turnInAndThanks);
 		Assert.Equal(1, Meta.storyPhase);
 		Assert.Equal(1, Count("End event: Hermit Thanks"));
@@ -153,10 +156,11 @@ public class StoryTests : IDisposable
 	{
 		StartInDungeon();
 		// the valve opens the locked door, the exit tile leaves the level
-		Play("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 3");
+		Play("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1");
+		Play("press Up", "wait 3");
 		Play(rumbleDone);
 		Assert.Contains("End event: Cellar Rumble", log);
-		Play("press Up", "wait 1", "press Right", "wait 1", "press Right", "wait 2");
+		Play("press Right", "wait 1", "press Right", "wait 2");
 		Assert.Contains("End event: Valve Event", log);
 		Assert.False(GameObject.Find("Locked Door").GetComponent<Door>().isActive);
 		Play("press Left", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 3");
@@ -292,24 +296,24 @@ public class StoryTests : IDisposable
 		StartInDungeon();
 		Quest twoRats = new GameObject("Two Rats").AddComponent<Quest>();
 		twoRats.type = QuestType.KillEnemy;
-		twoRats.targetType = "Rat";
+		twoRats.targetType = "Ghoul";
 		twoRats.quantity = 2;
 		twoRats.xpReward = 10;
-		QuestLogic.instance.AddQuest(Quest.LoadQuest("Rats in the Cellar"));
+		QuestLogic.instance.AddQuest(Quest.LoadQuest("The Cellar Ghoul"));
 		QuestLogic.instance.AddQuest(twoRats);
 		QuestLogic.instance.AddQuest(twoRats);
 		Assert.Equal(2, QuestLogic.instance.quests.Length);
 		GameObject body = new GameObject("Rat");
 		body.SetActiveRecursively(false);
 		MapEntity rat = body.AddComponent<MapEntity>();
-		rat.entityClass = "Rat";
+		rat.entityClass = "Ghoul";
 		MapEntity bat = body.AddComponent<MapEntity>();
 		bat.entityClass = "Bat";
 
 		QuestLogic.instance.EnemyKilled(bat);
 		Assert.Equal(2, QuestLogic.instance.quests.Length);
 		QuestLogic.instance.EnemyKilled(rat);
-		Assert.Contains("Show notice: Quest Completed: Rats in the Cellar", log);
+		Assert.Contains("Show notice: Quest Completed: The Cellar Ghoul", log);
 		Assert.Equal(new[] { twoRats }, QuestLogic.instance.quests);
 		Assert.Equal(1, twoRats.progress);
 		QuestLogic.instance.EnemyKilled(rat);
