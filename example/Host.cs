@@ -49,7 +49,10 @@ public static class Host
 		case "rclick": Click(1, float.Parse(words[1]), float.Parse(words[2])); break;
 		case "tap": Tap(rest); break;
 		case "type":
-			Control(words[1]).GetComponent<UITextField>().Type(string.Join(" ", words.Skip(2)));
+			if (Control(words[1]) != null)
+				Control(words[1]).GetComponent<UITextField>().Type(string.Join(" ", words.Skip(2)));
+			else if (!GUI.Type(words[1], string.Join(" ", words.Skip(2))))
+				print("Nothing to type into: " + words[1]);
 			Frames(1);
 			break;
 		case "slide":

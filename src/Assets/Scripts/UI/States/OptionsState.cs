@@ -21,7 +21,7 @@ public class OptionsState : MenuState
 			MainMenu.instance.audio.PlayOneShot(MainMenu.instance.selectClip);
 			if(Meta.yes){
 				MainMenu.instance.audio.PlayOneShot(MainMenu.instance.selectClip);
-				SaveGame.DeleteAll();
+				SaveGame.DeleteAll(); SaveGame.Save();
 			}
 		}
 		if(!showConfirm){

@@ -1,6 +1,18 @@
 using UnityEngine;
 
-public class PreGame : MonoBehaviour
+public class PreGame : MenuState
 {
+	string characterName = "Rose";
+	protected override void OnInitialize ()
+	{
 	
+	}
+	protected override void OnDrawGUI ()
+	{
+		characterName = GUI.TextField(new Rect(Screen.width / 2 - 100, Screen.height / 2 - 40, 200, 30), characterName);
+		if(GUI.Button(new Rect(Screen.width / 2 - 100, Screen.height / 2, 200, 30), "Play"))
+		{
+			Meta.StartNewGame(Meta.currentSlot, characterName, true);
+		}
+	}
 }
