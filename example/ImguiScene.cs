@@ -30,7 +30,7 @@ public static partial class Levels
 
 	static T MenuState<T>(GameObject menu, string buttonName, string title) where T : MenuState
 	{
-		T state = Child(menu, buttonName + title).AddComponent<T>();
+		T state = Child(menu, buttonName != "" ? buttonName : title).AddComponent<T>();
 		state.buttonName = buttonName;
 		state.title = title;
 		return state;
