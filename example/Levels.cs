@@ -88,7 +88,6 @@ public static partial class Levels
 		logic.GetComponent<EntitiesLogic>().playerId = "";
 		logic.AddComponent<GUISpriteUI>();
 		logic.AddComponent<Floaters>().floaterPrefab = (GameObject)Resources.Load("Prefabs/Floater");
-		logic.AddComponent<QuestLogic>().quests = new Quest[0];
 		logic.AddComponent<BattleHandler>().attackEffects = AttackEffects();
 		SkillPanel skillPanel = logic.AddComponent<SkillPanel>();
 		ControlLogic control = logic.AddComponent<ControlLogic>();
@@ -379,6 +378,7 @@ public static partial class Levels
 		dice.rollClip = new AudioClip();
 		player.AddComponent<TalentLogic>().talentPrefabs = new Talent[0];
 		player.AddComponent<BlueprintLogic>();
+		player.AddComponent<QuestLogic>().quests = new Quest[0];
 		PlayerLogic logic = player.AddComponent<PlayerLogic>();
 		logic.isLoaded = true;
 		logic.gameOverClip = new AudioClip();

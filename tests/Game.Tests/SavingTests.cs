@@ -118,6 +118,7 @@ public class SavingTests : IDisposable
 		Play(lootAndOpen);
 		PlayerLogic.Instance.sheet.OnAttack(null, AttackType.Melee, 0, 10, 0, null);
 		PlayerLogic.Instance.AwardXP(25);
+		QuestLogic.instance.AddQuest(Quest.LoadQuest("The Lost Ring"));
 		List<string> left = Shown("map");
 		Vector2 place = PlayerLogic.Instance.entity.Position;
 		ToMainMenu();
@@ -131,6 +132,7 @@ public class SavingTests : IDisposable
 		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 		Assert.Equal(new[] { "Sword", "Crossbow", "Healing Potion", "Mana Potion", "Cellar Key" }, PlayerLogic.Instance.sheet.inventory.Select(i => i.name));
+		Assert.Equal(new[] { "The Lost Ring" }, QuestLogic.instance.quests.Select(q => q.name));
 		ToMainMenu();
 		Continue(2);
 		Assert.Equal(fresh, Shown("map"));
