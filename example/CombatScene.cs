@@ -21,6 +21,11 @@ public static partial class Levels
 				EnemyAI ai = monster.GetComponent<EnemyAI>();
 				ai.deathEvent = Event(events, "Ghoul Death Event", slain);
 				ai.executeDeathEventImmediately = true;
+				// Hit, the ghoul calls out: its notice event.
+				SetVariable roused = Action<SetVariable>(events, "Ghoul Roused");
+				roused.variable = "GhoulRoused";
+				roused.value = "Yes";
+				ai.noticeEvent = Event(events, "Ghoul Notice Event", roused);
 			}
 		}
 		else if (c == '^')

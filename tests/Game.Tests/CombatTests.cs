@@ -176,6 +176,7 @@ public class CombatTests : IDisposable
 		Assert.Equal(8, PlayerLogic.Instance.gold);
 		Assert.Equal(3, Player.GetPotionCount(PotionType.Healing));
 		Assert.Contains(log, l => l.StartsWith("  text +25 XP: +25 XP"));
+		Assert.Contains("End event: Ghoul Notice Event", log);
 		Assert.Contains("End event: Ghoul Death Event", log);
 		Assert.Equal("Yes", Meta.GetVariable("GhoulSlain"));
 		Assert.Contains("Trap Spikes off", log);
