@@ -136,7 +136,7 @@ public static class Host
 	}
 
 	// The level grid as the camera sees it (the Up key goes up a row, Left a column left): # wall, . floor, D closed door, / open door, C chest, E exit, ^ trap, B bookstand,
-	// T trigger, V valve, P prop, @ the player, M a hostile, N another entity; ? a tile not unveiled yet.
+	// T trigger, V valve, P prop, @ the player, M a hostile, N another entity, * a storm, ! lightning; ? a tile not unveiled yet.
 	static void Map()
 	{
 		TilemapLogic map = TilemapLogic.Instance;
@@ -164,6 +164,9 @@ public static class Host
 			return '@';
 		if (entity != null && entity.gameObject.active)
 			return entity.type == EntityType.Hostile ? 'M' : 'N';
+		char storm = Levels.Storm(pos);
+		if (storm != ' ')
+			return storm;
 		if (!tile.gameObject.active && Environment.GetEnvironmentVariable("NOFOG") == null)
 			return '?';
 		InteractiveEntity thing = map.EntityAt(pos);

@@ -12,6 +12,7 @@ public static partial class Levels
 		Engine.RegisterScene("game-intro", Intro);
 		Engine.RegisterScene("dungeon-1", Dungeon1);
 		RegisterDungeons();
+		RegisterBoss();
 		Engine.Build(Prefabs);
 	}
 

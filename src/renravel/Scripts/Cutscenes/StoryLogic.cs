@@ -205,6 +205,11 @@ public class StoryLogic : UIBase {
 
       if(Application.isEditor)
          GUI.Label(new Rect(10, 10, 200, 30), "Time elapsed: " + Time.timeSinceLevelLoad);
+
+      if(buttonsVisible)
+         foreach(Button button in buttons)
+            if(GUI.Button(button.rect, button.title))
+               HandleButton(button);
    }
 
    public IEnumerator FadeLabel(GUIText label, Color start, Color end, float speed) {

@@ -21,12 +21,13 @@ public class DefenseStrike : MapAction {
 
       StartCoroutine(LightningStrike());
 
-      return true;
+      return false;
    }
 
    public IEnumerator LightningStrike() {
       yield return new WaitForSeconds(1);
 
       lightning.SetActiveRecursively(false);
+      EndAction();
    }
 }
