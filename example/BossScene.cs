@@ -1,5 +1,4 @@
 // The boss level "dungeon-6": Hermann, the storm warden, in his hall, and the demo's end "demo-over".
-using System;
 using System.Linq;
 using UnityEngine;
 
