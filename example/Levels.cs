@@ -13,6 +13,7 @@ public static partial class Levels
 		Engine.RegisterScene("dungeon-1", Dungeon1);
 		RegisterDungeons();
 		RegisterImgui();
+		RegisterBoss();
 		Engine.Build(Prefabs);
 	}
 
