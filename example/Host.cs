@@ -63,6 +63,8 @@ public static class Host
 		case "map": Map(); break;
 		case "level": Meta.LoadLevel(rest); Frames(1); break;
 		case "seed": UnityEngine.Random.seed = int.Parse(rest); break;
+		case "xp": PlayerLogic.Instance.AwardXP(int.Parse(rest)); break;
+		case "drag": Drag(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
 		case "quit": Engine.Quit(); break;
 		default: print("Unknown step: " + line); break;
 		}
@@ -78,11 +80,30 @@ public static class Host
 		Frames(1);
 	}
 
-	// An EZ GUI control by its name among the visible ones, else an IMGUI button by its text.
+	// An EZ GUI control by its name among the visible ones, else the visible control under a sprite of that name (a talent's
+	// icon on its slot), else one hidden.
 	static GameObject Control(string name)
 	{
+		SimpleSprite icon = Engine.AllObjects().Where(o => o.name == name).Select(o => o.GetComponent<SimpleSprite>()).FirstOrDefault(s => s != null && s.IsVisible());
 		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null && o.GetComponent<ControlBase>().IsVisible())
+			?? (icon == null ? null : Engine.AllObjects().FirstOrDefault(o => o.GetComponent<ControlBase>() != null && o.GetComponent<ControlBase>().IsVisible()
+				&& (Vector2)o.GetComponent<ControlBase>().screenPos == (Vector2)icon.screenPos))
 			?? Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null);
+	}
+
+	// A control dragged with the mouse button held and let go at a screen point.
+	static void Drag(string name, float x, float y)
+	{
+		ControlBase control = Control(name).GetComponent<ControlBase>();
+		Input.SetMouseButton(0, true);
+		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);
+		Frames(1);
+		Input.SetMousePosition(new Vector3(x, y, 0));
+		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);
+		Frames(1);
+		Input.SetMouseButton(0, false);
+		control.Pointer(POINTER_INFO.INPUT_EVENT.RELEASE);
+		Frames(1);
 	}
 
 	static void Tap(string name)
@@ -134,6 +155,7 @@ public static class Host
 				print("  hud " + hud);
 		}
 		Levels.CombatScreen(print);
+		Levels.TalentsScreen(print);
 		foreach (string drawn in GUI.drawn)
 			print("  gui " + drawn);
 	}

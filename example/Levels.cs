@@ -123,6 +123,7 @@ public static partial class Levels
 		ingame.alternateReceivers = windows.ToArray();
 		talents.talentTrees = (TextAsset)Resources.Load("UI/talents");
 		talents.treeBackgrounds = new Texture2D[] { new Texture2D(16, 16), new Texture2D(16, 16), new Texture2D(16, 16) };
+		TalentsWindow(talents);
 
 		GameObject map = new GameObject("Map");
 		TilemapLogic tilemap = map.AddComponent<TilemapLogic>();
@@ -344,6 +345,7 @@ public static partial class Levels
 		CombatPrefabs();
 		StoryPrefabs();
 		ShopPrefabs();
+		TalentPrefabs();
 	}
 
 	// The player prefab "NewPlayer": the entity with its sheet, dice, talents, sounds, model bones and torch.

@@ -169,7 +169,7 @@ public class DiceHolder: MonoBehaviour {
 		if (sheetConverted != null) converted = sheetConverted;
 
 		// Should dice rotate? Depends are where they'll face target.
-		Vector2 target = new Vector2(opponent.transform.position.x, opponent.transform.position.z);
+		Vector2 target = opponent != null ? new Vector2(opponent.transform.position.x, opponent.transform.position.z) : new Vector2(owner.transform.position.x, owner.transform.position.z);
 		Vector2 me = new Vector2(owner.transform.position.x, owner.transform.position.z);
 		Vector2 dir = (target - me);
 		float angle = Mathf.Atan2(dir.x, dir.y) * 180 / Mathf.PI;

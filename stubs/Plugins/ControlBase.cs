@@ -1,4 +1,4 @@
-// Stand-in for EZ GUI's control base (AutoSpriteControlBase): state, label, delegates and the tap that the host gives.
+// Stand-in for EZ GUI's control base (AutoSpriteControlBase): state, label, delegates and the taps and drags that the host gives.
 using UnityEngine;
 
 public class ControlBase : SpriteRoot, IUIObject
@@ -75,14 +75,21 @@ public class ControlBase : SpriteRoot, IUIObject
 	// Host: a tap as EZ GUI delivers it. Ignored when the control is disabled or not visible.
 	public void Tap()
 	{
+		if (Pointer(POINTER_INFO.INPUT_EVENT.TAP))
+			OnTap();
+	}
+
+	// Host: a pointer event (TAP, DRAG, RELEASE) on this control, to its input delegates.
+	public bool Pointer(POINTER_INFO.INPUT_EVENT evt)
+	{
 		if (!Usable())
-			return;
+			return false;
 		POINTER_INFO ptr = new POINTER_INFO();
-		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+		ptr.evt = evt;
 		ptr.hitInfo.collider = collider != null ? collider : gameObject.AddComponent<Collider>();
 		if (inputDelegate != null)
 			inputDelegate(ref ptr);
-		OnTap();
+		return true;
 	}
 
 	protected bool Usable()

@@ -117,7 +117,7 @@ public class ItemsTests : IDisposable
 		Play("tap Amber Charm", "wait 1");
 		Assert.False(Sheet.stunImmunity || Sheet.crippleImmunity);
 		Play("tap Character", "wait 1");
-		Assert.Contains("  text Character Power: Power: Melee 9 Ranged 3 Magic 0 (y 10)", Screen());
+		Assert.Contains("  text Character Power: Power: Melee 9 Ranged 3 Magic 4 (y 10)", Screen());
 	}
 
 	[Fact]

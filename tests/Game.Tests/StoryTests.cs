@@ -134,7 +134,7 @@ public class StoryTests : IDisposable
 		Play(takeQuests, toRumble, rumbleDone, toGhost, backToHermit, turnInAndThanks);
 		Assert.Equal(1, Meta.storyPhase);
 		Assert.Equal(1, Count("End event: Hermit Thanks"));
-		Play("press Left", "wait 2", "press Accept", "wait 3", "tap Barbarian", "wait 2");
+		Play("press Left", "wait 2", "press Accept", "wait 3", "tap Barbarian", "wait 2", "tap Battle Charge", "tap Accept", "tap Done", "wait 2");
 		Assert.Contains("End event: First Level", log);
 		Play("key Escape", "wait 2", "tap Main Menu", "wait 2");
 		Meta.SetVariable("hermit", "");

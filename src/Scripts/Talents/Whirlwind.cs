@@ -102,7 +102,7 @@ public class Whirlwind : Talent
 				if (entity.type == EntityType.Enemy)
 				{
 					int dummy; 
-					int damage = entity.characterSheet.GetDamage(AttackType.Melee, 1, this, out dummy);
+					int damage = talents.entity.characterSheet.GetDamage(AttackType.Melee, 1, this, out dummy);
 
 					ret = entity.characterSheet.OnAttack(talents.entity, AttackType.Melee, value, damage, 0, this); 
 					if (ret > 0)
