@@ -243,6 +243,7 @@ public static partial class Levels
 				PlaceCombat(c, map, events, tile, x, z);
 				PlaceStory(c, map, events, tile, x, z);
 				PlaceShop(c, map, events, tile, x, z);
+				PlaceTalents(c, map, events, tile, x, z);
 			}
 		}
 		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Other/Cellar Key", typeof(Item)));

@@ -94,7 +94,10 @@ public static partial class Levels
 
 		// The monsters' own: the healer of the weakest monster, and the summoning of ghouls.
 		NewTalent<HealingWave>("Healer", true, true, 0);
-		NewTalent<Summon>("Summon", true, false, 0).summonables = new MapEntity[] { (MapEntity)Resources.Load("Monsters/Ghoul", typeof(MapEntity)) };
+		Summon summon = NewTalent<Summon>("Summon", true, false, 0);
+		summon.summonables = new MapEntity[] { (MapEntity)Resources.Load("Monsters/Ghoul", typeof(MapEntity)) };
+		summon.maxSummonsActive = 1;
+		Talent.Load("Circle of Runes").dontEndTurn = true;
 
 		GameObject circle = new GameObject("Circle of Runes");
 		circle.AddComponent<CircleOfRunes>();
@@ -106,6 +109,43 @@ public static partial class Levels
 		PlayerLogic paths = player.GetComponent<PlayerLogic>();
 		paths.warriorLevel = paths.rangerLevel = paths.mageLevel = 1;
 		player.GetComponent<CharacterSheet>().magicPower = 4;
+	}
+
+	// dungeon-1: a hooded figure waits in the far corner of the monsters' room. Once the ghoul and the archer are dead,
+	// stepping into the room's other corner (left of it) shows it as a bone shaman, who summons a ghoul, heals the weakest
+	// monster and draws a circle of runes.
+	static void PlaceTalents(char c, GameObject map, GameObject events, Tile tile, int x, int z)
+	{
+		if (x != 5 || z != 3)
+			return;
+		GameObject shaman = Monster("Ghoul");
+		shaman.name = "Bone Shaman";
+		shaman.transform.position = new Vector3(x, 0, z - 2);
+		shaman.animation.AddClip(new AnimationClip { length = 0.5f }, "magic1");
+		shaman.animation.AddClip(new AnimationClip { length = 0.5f }, "magic2");
+		MapEntity entity = shaman.GetComponent<MapEntity>();
+		entity.type = EntityType.Friendly;
+		entity.entityClass = "Bone Shaman";
+		shaman.GetComponent<EnemyAI>().noHealthBars = true;
+		CharacterSheet sheet = shaman.GetComponent<CharacterSheet>();
+		sheet.displayName = "Bone Shaman";
+		sheet.hitpoints = 20;
+		sheet.magicPower = 4;
+		shaman.AddComponent<TalentLogic>().talentPrefabs = new Talent[] { Talent.Load("Summon"), Talent.Load("Healer"), Talent.Load("Circle of Runes") };
+
+		ShortMessage message = Action<ShortMessage>(events, "Shaman Message");
+		message.speaker = "You";
+		message.messageId = "SHAMAN_RISES";
+		SetEntityType hostile = Action<SetEntityType>(events, "Shaman Turns");
+		hostile.entityName = "Bone Shaman";
+		hostile.newType = EntityType.Enemy;
+		Aggrevate attack = Action<Aggrevate>(events, "Shaman Attacks");
+		attack.targetName = "Bone Shaman";
+		tile.mapEvent = Event(events, "Shaman Rises", message, hostile, attack);
+		tile.mapEvent.disposable = true;
+		tile.mapEvent.conditions = new[] { "Ghoul", "Archer" }.Select(name => Condition<IsDead>(events, name + " Is Dead", false)).ToArray();
+		((IsDead)tile.mapEvent.conditions[0]).target = "Ghoul";
+		((IsDead)tile.mapEvent.conditions[1]).target = "Archer";
 	}
 
 	// The talent window's icons.

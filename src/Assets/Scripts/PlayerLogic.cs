@@ -334,7 +334,7 @@ public class PlayerLogic : EntityController, Savable {
 			break;
 			
 			case Advantages.HitPoints:
-				mySheet.hitpoints += 30;
+				mySheet.hitpoints += hitpointsPerLevel[advLevel];
 				UpdateStatusBar();
 			break;
 			

@@ -16,6 +16,6 @@ public class IsDead : MapCondition
 		
 		MapEntity m = (MapEntity)go.GetComponent(typeof(MapEntity));
 		
-		return !m.isAlive;
+		return m == null || !m.isAlive;
 	}
 }

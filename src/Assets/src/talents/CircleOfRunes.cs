@@ -21,7 +21,7 @@ public class CoRTalent : Talent	{
 	
 	// Basic turn end for after activation
 	public void EndTurn()	{
-		ControlLogic.Instance.ShowControls();
+		if(talents.entity.type == EntityType.Player) ControlLogic.Instance.ShowControls();
 	}
 	
 	// Basic stubs for the rest of the methods
