@@ -64,7 +64,7 @@ public static class Host
 		case "level": Meta.LoadLevel(rest); Frames(1); break;
 		case "seed": UnityEngine.Random.seed = int.Parse(rest); break;
 		case "xp": PlayerLogic.Instance.AwardXP(int.Parse(rest)); break;
-		case "drag": Drag(words[1], float.Parse(words[2]), float.Parse(words[3])); break;
+		case "drag": Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3)), float.Parse(words[words.Length - 2]), float.Parse(words[words.Length - 1])); break;
 		case "quit": Engine.Quit(); break;
 		default: print("Unknown step: " + line); break;
 		}
