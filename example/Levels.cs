@@ -123,6 +123,7 @@ public static partial class Levels
 		ingame.alternateReceivers = windows.ToArray();
 		talents.talentTrees = (TextAsset)Resources.Load("UI/talents");
 		talents.treeBackgrounds = new Texture2D[] { new Texture2D(16, 16), new Texture2D(16, 16), new Texture2D(16, 16) };
+		TalentsWindow(talents);
 
 		GameObject map = new GameObject("Map");
 		TilemapLogic tilemap = map.AddComponent<TilemapLogic>();
@@ -242,6 +243,7 @@ public static partial class Levels
 				PlaceCombat(c, map, events, tile, x, z);
 				PlaceStory(c, map, events, tile, x, z);
 				PlaceShop(c, map, events, tile, x, z);
+				PlaceTalents(c, map, events, tile, x, z);
 			}
 		}
 		chest.treasure = Loot(events, "Cellar Key Loot", 5, (Item)Resources.Load("Items/Other/Cellar Key", typeof(Item)));
@@ -344,6 +346,7 @@ public static partial class Levels
 		CombatPrefabs();
 		StoryPrefabs();
 		ShopPrefabs();
+		TalentPrefabs();
 	}
 
 	// The player prefab "NewPlayer": the entity with its sheet, dice, talents, sounds, model bones and torch.
