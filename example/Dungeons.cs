@@ -21,7 +21,11 @@ public static partial class Levels
 	static void RegisterDungeons()
 	{
 		Engine.RegisterScene("dungeon-2", () => Generated<BSPDungeon>("dungeon-2", "The Old Vaults", "dungeon-1", "dungeon-3"));
-		Engine.RegisterScene("dungeon-3", () => Generated<GridDungeon>("dungeon-3", "The Cisterns", "dungeon-2", "dungeon-4"));
+		Engine.RegisterScene("dungeon-3", () =>
+		{
+			GridDungeon grid = Generated<GridDungeon>("dungeon-3", "The Cisterns", "dungeon-2", "dungeon-4");
+			grid.maxRoomWidth = grid.maxRoomHeight = grid.cellSize; // a room keeps inside its cell
+		});
 		Engine.RegisterScene("dungeon-4", () => Generated<PathDungeon>("dungeon-4", "The Pipeworks", "dungeon-3", "dungeon-5"));
 		Engine.RegisterScene("dungeon-5", () => Generated<SetDungeon>("dungeon-5", "The Deep Halls", "dungeon-4", "dungeon-6")
 			.mySet = (DungeonSet)Resources.Load("Sets", typeof(DungeonSet)));
