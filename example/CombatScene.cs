@@ -107,17 +107,21 @@ public static partial class Levels
 		Item sword = NewItem("Sword", ItemSlot.Melee);
 		sword.minimumDamage = 2;
 		sword.maximumDamage = 4;
+		sword.cost = 4;
 		Item crossbow = NewItem("Crossbow", ItemSlot.Ranged);
 		crossbow.minimumDamage = 1;
 		crossbow.maximumDamage = 3;
+		crossbow.cost = 6;
 		Item bow = NewItem("Short Bow", ItemSlot.Ranged);
 		bow.minimumDamage = 1;
 		bow.maximumDamage = 2;
 		Potion healing = (Potion)NewItem("Healing Potion", ItemSlot.Potion);
 		healing.type = PotionType.Healing;
+		healing.cost = 2;
 		Potion mana = (Potion)NewItem("Mana Potion", ItemSlot.Potion);
 		mana.type = PotionType.Mana;
 		mana.amount = 3;
+		mana.cost = 2;
 
 		// The player starts with the sword and the crossbow in hand and a potion of each kind.
 		CharacterSheet player = ((GameObject)Resources.Load("NewPlayer")).GetComponent<CharacterSheet>();
