@@ -7,49 +7,12 @@ using Xunit;
 
 // The boss level and the demo's end, played through the host's scenes with the example scripts (the fight's dice and
 // storms follow the seed it sets), then the rules of Hermann's phases, his power field, his storms and the altar.
-public class BossTests : IDisposable
+public class BossTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "boss-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		Levels.seed = 0;
-		Directory.Delete(data, true);
-	}
-
-	static string Example(string name)
-	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "example", name)))
-			dir = Path.GetDirectoryName(dir);
-		return Path.Combine(dir, "example", name);
-	}
-
-	// Plays an example script from the main menu up to its comment that starts with `until` (all of it without).
-	void Play(string script, string until = null)
-	{
-		log.Clear();
-		Host.Start(data, log.Add);
-		foreach (string line in File.ReadLines(Example(script)))
-		{
-			if (until != null && line.StartsWith("# " + until))
-				return;
-			Host.Run(line);
-		}
-	}
-
-	void Run(params string[] steps)
-	{
-		foreach (string step in steps)
-			Host.Run(step);
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
+		base.Dispose();
 	}
 
 	static BossAI Hermann

@@ -7,11 +7,8 @@ using Xunit;
 
 // The combat jobs in dungeon-1, played from the main menu through the host's scenes with the example scripts of a fight
 // won and a fight lost (their dice follow the seed each sets at the door), then the rules that the fights rest on.
-public class CombatTests : IDisposable
+public class CombatTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "combat-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
 	// Dice faces forced on a sheet through a talented state, as a talent that converts rolls does
 	class LoadedDice : Talent
 	{
@@ -28,60 +25,6 @@ public class CombatTests : IDisposable
 			int[] faces = isDefensive ? defence : attack;
 			return results.Select((r, i) => i < faces.Length ? faces[i] : DiceHolder.Miss).ToArray();
 		}
-	}
-
-	public void Dispose()
-	{
-		if (Directory.Exists(data))
-		{
-			Directory.Delete(data, true);
-		}
-	}
-
-	static string Example(string name)
-	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "example", name)))
-		{
-			dir = Path.GetDirectoryName(dir);
-		}
-		return Path.Combine(dir, "example", name);
-	}
-
-	// Plays an example script from the main menu up to its comment that starts with `until` (all of it without).
-	void Play(string script, string until = null)
-	{
-		log.Clear();
-		Host.Start(data, log.Add);
-		foreach (string line in File.ReadLines(Example(script)))
-		{
-			if (until != null && line.StartsWith("# " + until))
-			{
-				return;
-			}
-			Host.Run(line);
-		}
-	}
-
-	void Run(params string[] steps)
-	{
-		foreach (string step in steps)
-		{
-			Host.Run(step);
-		}
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
-	}
-
-	// The lines logged since the last step that starts with `step`
-	List<string> Since(string step)
-	{
-		return log.Skip(log.FindLastIndex(l => l.StartsWith("> " + step))).ToList();
 	}
 
 	static MapEntity Monster(string name)

@@ -6,47 +6,36 @@ using UnityEngine;
 using Xunit;
 
 // Into the dungeon: the loading screen, the intro, the levels and exploring them, from the main menu as a player would.
-public class DungeonTests : IDisposable
+public class DungeonTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "dungeon-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
-	public void Dispose()
+	public override void Dispose()
 	{
 		Levels.seed = 0;
-		Directory.Delete(data, true);
-	}
-
-	void Play(params string[] script)
-	{
-		foreach (string line in script)
-			Host.Run(line);
+		base.Dispose();
 	}
 
 	// From the main menu through New Game and the intro (skipped) into dungeon-1.
 	void EnterDungeon()
 	{
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
 	}
 
 	List<string> Map()
 	{
-		int from = log.Count;
-		Host.Run("map");
-		return log.Skip(from + 1).ToList();
+		return Shown("map");
 	}
 
 	[Fact]
 	public void TheLoadingScreenStaysUpUntilTheLevelRuns()
 	{
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play");
+		Run("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play");
 		while (Application.loadedLevelName != "LoadLevel")
 			Host.Frames(1);
 		Host.Frames(1);
 		Assert.True(Meta.loadingScreenVisible);
-		Play("wait 1");
+		Run("wait 1");
 		Assert.False(Meta.loadingScreenVisible);
 		Assert.Equal(Meta.nextLevel, Application.loadedLevelName);
 		Assert.Equal("game-intro", Application.loadedLevelName);
@@ -56,23 +45,16 @@ public class DungeonTests : IDisposable
 	public void TheIntroWaitsForATapAndEscapeSkipsToTheLevel()
 	{
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2");
+		Run("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2");
 		Assert.Contains("  text MainText: The old city sleeps above a maze of cellars and vaults. (y 0)", Screen());
-		Play("wait 3");
+		Run("wait 3");
 		Assert.Contains("  text MainText: Something stirs in the dark below. (y 0)", Screen());
-		Play("wait 3");
+		Run("wait 3");
 		Assert.Equal("game-intro", Application.loadedLevelName);
-		Play("press Accept", "wait 1", "key Escape", "wait 4");
+		Run("press Accept", "wait 1", "key Escape", "wait 4");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
 		Assert.True(PlayerLogic.Instance.gameObject.active);
 		Assert.StartsWith("#@.N#", Map()[1]);
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
 	}
 
 	[Fact]
@@ -84,7 +66,7 @@ public class DungeonTests : IDisposable
 			for (int seed = 1; seed <= 12; seed++)
 			{
 				Levels.seed = seed;
-				Play("level " + level, "wait 3");
+				Run("level " + level, "wait 3");
 				TilemapLogic map = TilemapLogic.Instance;
 				Assert.Equal(level, Application.loadedLevelName);
 				List<Vector2> exits = new List<Vector2>();
@@ -107,18 +89,18 @@ public class DungeonTests : IDisposable
 	public void ExploringOpensDoorsTheLockedDoorWantsTheKeyFromTheChest()
 	{
 		EnterDungeon();
-		Play("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2");
+		Run("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2");
 		Assert.StartsWith("#..@/...B#", Map()[2]);
-		Play("press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2");
+		Run("press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2");
 		Assert.StartsWith("#####D####", Map()[4]);
 		Assert.DoesNotContain(log, l => l.StartsWith("Loot:"));
-		Play("press Up", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Down", "wait 3");
+		Run("press Up", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Down", "wait 3");
 		Assert.Contains("Loot: Cellar Key", log);
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 		Assert.StartsWith("#T..#", Map()[3]);
-		Play("press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2");
+		Run("press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2");
 		Assert.Contains("  text DialogueText: The cellar key turns with a screech. (y -220)", Screen());
-		Play("press Accept", "wait 2");
+		Run("press Accept", "wait 2");
 		List<string> map = Map();
 		Assert.StartsWith("#####/####", map[4]);
 		Assert.Equal('E', map[5][7]);

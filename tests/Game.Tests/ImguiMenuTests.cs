@@ -7,45 +7,24 @@ using UnityEngine;
 using Xunit;
 
 // The IMGUI menu (MainMenu with its MenuStates) in the scene "imgui-menu", reached with the step `level imgui-menu`.
-public class ImguiMenuTests : IDisposable
+public class ImguiMenuTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "imgui-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
-	public void Dispose()
-	{
-		Directory.Delete(data, true);
-	}
-
 	void Start()
 	{
 		log.Clear();
 		Host.Start(data, log.Add);
-		Play("wait 2", "level imgui-menu", "wait 1");
-	}
-
-	void Play(params string[] script)
-	{
-		foreach (string line in script)
-			Host.Run(line);
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
+		Run("wait 2", "level imgui-menu", "wait 1");
 	}
 
 	[Fact]
 	public void NewGameInAnEmptySlotNamesTheCharacterAndGoesToTheIntro()
 	{
 		Start();
-		Play("tap New Game");
+		Run("tap New Game");
 		Assert.Equal(3, Screen().Count(l => l == "  gui Button 'Empty'"));
-		Play("tap Empty", "type Rose Aria");
+		Run("tap Empty", "type Rose Aria");
 		Assert.Contains("  gui TextField 'Aria'", Screen());
-		Play("tap Play", "wait 2");
+		Run("tap Play", "wait 2");
 		Assert.Equal("game-intro", Application.loadedLevelName);
 		Assert.Contains("Level loaded: game-intro", log);
 		Hashtable saved = SaveGame.LoadFromFile("default.sav");
@@ -57,18 +36,18 @@ public class ImguiMenuTests : IDisposable
 	public void AUsedSlotAsksBeforeItsCharacterOpens()
 	{
 		Start();
-		Play("tap New Game", "tap Empty", "type Rose Aria", "tap Play", "wait 2", "level imgui-menu", "wait 1");
+		Run("tap New Game", "tap Empty", "type Rose Aria", "tap Play", "wait 2", "level imgui-menu", "wait 1");
 		Meta.currentSlot = 2;
-		Play("tap New Game", "tap Aria");
+		Run("tap New Game", "tap Aria");
 		Assert.Contains("  gui Label 'Overwrite this save?'", Screen());
-		Play("tap No");
+		Run("tap No");
 		List<string> screen = Screen();
 		Assert.DoesNotContain("  gui Label 'Overwrite this save?'", screen);
 		Assert.Contains("  gui Button 'Aria'", screen);
-		Play("tap Aria", "tap Yes");
+		Run("tap Aria", "tap Yes");
 		Assert.Equal(0, Meta.currentSlot);
 		Assert.Contains("  gui TextField 'Rose'", Screen());
-		Play("type Rose Brom", "tap Play", "wait 2");
+		Run("type Rose Brom", "tap Play", "wait 2");
 		Assert.Equal("game-intro", Application.loadedLevelName);
 		Assert.Equal("Brom", SaveGame.LoadFromFile("default.sav")["slotName_0"]);
 	}
@@ -77,14 +56,14 @@ public class ImguiMenuTests : IDisposable
 	public void OptionsToggleAndAreSavedOnBack()
 	{
 		Start();
-		Play("tap Options", "tap Sound", "tap Fast Dice Rolls", "tap High End Effects", "tap Weather Effects");
+		Run("tap Options", "tap Sound", "tap Fast Dice Rolls", "tap High End Effects", "tap Weather Effects");
 		List<string> screen = Screen();
 		Assert.Contains("  gui Toggle 'Sound' off", screen);
 		Assert.Contains("  gui Toggle 'Fast Dice Rolls' on", screen);
 		Assert.Contains("  gui Toggle 'High End Effects' off", screen);
 		Assert.Contains("  gui Toggle 'Weather Effects' off", screen);
 		Assert.Equal(0, PlayerPrefs.GetInt("fastDice", 0));
-		Play("tap Back");
+		Run("tap Back");
 		Assert.Contains("Settings Saved", log);
 		Assert.Equal(0, PlayerPrefs.GetInt("sound", 1));
 		Assert.Equal(1, PlayerPrefs.GetInt("fastDice", 0));
@@ -98,14 +77,14 @@ public class ImguiMenuTests : IDisposable
 	public void ResetAsksThenRemovesEverySave()
 	{
 		Start();
-		Play("tap New Game", "tap Empty", "type Rose Aria", "tap Play", "wait 2", "level imgui-menu", "wait 1");
+		Run("tap New Game", "tap Empty", "type Rose Aria", "tap Play", "wait 2", "level imgui-menu", "wait 1");
 		bool highEnd = Settings.highendEffects;
-		Play("tap Options", "tap Reset");
+		Run("tap Options", "tap Reset");
 		Assert.Contains("  gui Label 'Remove ALL saved games?'", Screen());
-		Play("tap Yes");
+		Run("tap Yes");
 		Assert.Equal(highEnd, Settings.highendEffects);
 		Assert.Null(SaveGame.LoadFromFile("default.sav")["slotName_0"]);
-		Play("tap Back", "tap New Game");
+		Run("tap Back", "tap New Game");
 		Assert.Equal(3, Screen().Count(l => l == "  gui Button 'Empty'"));
 	}
 
@@ -113,11 +92,11 @@ public class ImguiMenuTests : IDisposable
 	public void MoreGamesAsksThenLogsTheAddress()
 	{
 		Start();
-		Play("tap More Games");
+		Run("tap More Games");
 		Assert.Contains("  gui Label 'Open browser?'", Screen());
-		Play("tap No");
+		Run("tap No");
 		Assert.DoesNotContain(log, l => l.StartsWith("OpenURL"));
-		Play("tap More Games", "tap Yes");
+		Run("tap More Games", "tap Yes");
 		Assert.Contains("OpenURL http://www.moregames.example/mg/moregames.php", log);
 		Assert.Contains("  gui Button 'More Games'", Screen());
 	}
@@ -128,12 +107,12 @@ public class ImguiMenuTests : IDisposable
 		Start();
 		foreach (string state in new[] { "New Game", "Options", "More Games" })
 		{
-			Play("tap " + state, "tap Back");
+			Run("tap " + state, "tap Back");
 			Assert.Contains("  gui Button 'Exit'", Screen());
 		}
-		Play("tap New Game", "tap Empty", "tap Back");
+		Run("tap New Game", "tap Empty", "tap Back");
 		Assert.Contains("  gui Label 'New Game'", Screen());
-		Play("tap Back", "tap Exit");
+		Run("tap Back", "tap Exit");
 		Assert.True(Engine.quit);
 	}
 }

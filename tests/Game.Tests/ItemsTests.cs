@@ -7,11 +7,8 @@ using Xunit;
 
 // Items in dungeon-1, played through the host's scenes: the character windows, equipping, the shop keeper, dismantling,
 // engineering and their save; then the rules they rest on.
-public class ItemsTests : IDisposable
+public class ItemsTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "items-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
 	// From the spawn point of dungeon-1: the chest (the key and 5 gold), the locked door, the tile right of the shop keeper.
 	static readonly string[] toTheShop =
 	{
@@ -19,25 +16,6 @@ public class ItemsTests : IDisposable
 		"press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2",
 		"press Down", "wait 1", "press Down", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1",
 	};
-
-	public void Dispose()
-	{
-		if (Directory.Exists(data))
-			Directory.Delete(data, true);
-	}
-
-	void Play(params string[] script)
-	{
-		foreach (string line in script)
-			Host.Run(line);
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
-	}
 
 	static bool Hud(List<string> screen)
 	{
@@ -57,14 +35,14 @@ public class ItemsTests : IDisposable
 	void Dungeon()
 	{
 		Host.Start(data, log.Add);
-		Play("wait 1", "level dungeon-1", "wait 3");
+		Run("wait 1", "level dungeon-1", "wait 3");
 	}
 
 	// Talking to the shop keeper from where the player stands, as the talk control does.
 	void Talk()
 	{
 		EntitiesLogic.Instance.GetAll().First(entity => entity.GetComponent<Shop>() != null).GetComponent<FriendlyNPC>().TalkTo();
-		Play("wait 1");
+		Run("wait 1");
 	}
 
 	[Fact]
@@ -76,28 +54,28 @@ public class ItemsTests : IDisposable
 		quest.quantity = 3;
 		quest.progress = 1;
 		QuestLogic.instance.quests = new Quest[] { quest };
-		Play("press Character", "wait 1");
+		Run("press Character", "wait 1");
 		List<string> screen = Screen();
 		Assert.Contains("panel Character", screen);
 		Assert.Contains("  text Character Dice: Dice: Melee 3 Ranged 2 Magic 0 (y 50)", screen);
 		Assert.False(Hud(screen));
 		foreach (string window in new[] { "Inventory", "Engineering", "Quests" })
 		{
-			Play("tap " + window, "wait 1");
+			Run("tap " + window, "wait 1");
 			Assert.Contains("panel " + window, Screen());
 		}
 		Assert.Contains(Screen(), line => line.StartsWith("  text Rats: Rats: ") && line.Contains(" 1/3"));
-		Play("tap Close", "wait 2");
+		Run("tap Close", "wait 2");
 		Assert.True(Hud(Screen()));
 		foreach (string window in new[] { "Inventory", "Engineering", "Quests" })
 		{
-			Play("press " + window, "wait 1");
+			Run("press " + window, "wait 1");
 			screen = Screen();
 			Assert.Contains("panel " + window, screen);
 			Assert.False(Hud(screen));
-			Play("tap Close", "wait 2");
+			Run("tap Close", "wait 2");
 		}
-		Play("click 1172 32", "wait 1");
+		Run("click 1172 32", "wait 1");
 		Assert.Contains("panel Character", Screen());
 	}
 
@@ -107,16 +85,16 @@ public class ItemsTests : IDisposable
 		Dungeon();
 		Sheet.AddToInventory(Load(ItemSlot.Melee, "Brass Cutlass"));
 		Sheet.AddToInventory(Load(ItemSlot.Accessory, "Amber Charm"));
-		Play("press Inventory", "wait 1", "tap Brass Cutlass", "wait 1");
+		Run("press Inventory", "wait 1", "tap Brass Cutlass", "wait 1");
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass x1 (equipped)", Screen());
 		Assert.Equal(4, Sheet.GetCombatValue(AttackType.Melee, true, null));
 		Assert.Equal(9, Sheet.GetPower(AttackType.Melee, null));
 		Assert.NotNull(PlayerLogic.Instance.transform.FindChild("Model").FindChild("R Hand").FindChild("Brass Cutlass Model"));
-		Play("tap Amber Charm", "wait 1");
+		Run("tap Amber Charm", "wait 1");
 		Assert.True(Sheet.stunImmunity && Sheet.crippleImmunity);
-		Play("tap Amber Charm", "wait 1");
+		Run("tap Amber Charm", "wait 1");
 		Assert.False(Sheet.stunImmunity || Sheet.crippleImmunity);
-		Play("tap Character", "wait 1");
+		Run("tap Character", "wait 1");
 		Assert.Contains("  text Character Power: Power: Melee 9 Ranged 3 Magic 4 (y 10)", Screen());
 	}
 
@@ -124,33 +102,33 @@ public class ItemsTests : IDisposable
 	public void TheShopKeeperBuysSellsAndLetsTheEventEnd()
 	{
 		Dungeon();
-		Play(toTheShop);
-		Play("press Left", "wait 2");
+		Run(toTheShop);
+		Run("press Left", "wait 2");
 		List<string> screen = Screen();
 		Assert.Contains("  text Shop Gold: 5 gold (y 250)", screen);
 		Assert.Contains("  UIButton Riveted Vest: Riveted Vest - 30 gold", screen);
 		Assert.Contains("  UIButton Sell: Sell", screen);
 		Assert.Contains("  UIButton Dismantle: Dismantle (disabled)", screen);
-		Play("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
+		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(3, PlayerLogic.Instance.gold);
 		Assert.Contains("  UIButton Dismantle: Dismantle", Screen());
-		Play("tap Sell", "wait 1");
+		Run("tap Sell", "wait 1");
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass - 1 gold", Screen());
-		Play("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
+		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(4, PlayerLogic.Instance.gold);
 		Assert.False(Sheet.HasItem(Load(ItemSlot.Melee, "Brass Cutlass")));
-		Play("tap Leave", "wait 2");
+		Run("tap Leave", "wait 2");
 		Assert.Contains("End event: Shop Event", log);
 		Assert.False(Meta.eventRunning);
 		Meta.SetShopLevel(1);
 		Sheet.AddToInventory(Load(ItemSlot.Melee, "Brass Cutlass"));
-		Play("press Left", "wait 2");
+		Run("press Left", "wait 2");
 		screen = Screen();
 		Assert.Contains("  UIButton Tin Musket: Tin Musket - 20 gold", screen);
 		Assert.DoesNotContain("  UIButton Riveted Vest: Riveted Vest - 30 gold", screen);
-		Play("tap Dismantle", "wait 1");
+		Run("tap Dismantle", "wait 1");
 		Assert.Contains("panel Dismantle", Screen());
-		Play("tap Leave", "wait 2");
+		Run("tap Leave", "wait 2");
 		Assert.False(Meta.eventRunning);
 	}
 
@@ -158,11 +136,11 @@ public class ItemsTests : IDisposable
 	public void DismantledResourcesBuildTheBlueprintsItem()
 	{
 		Dungeon();
-		Play(toTheShop);
-		Play("press Left", "wait 2", "tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
-		Play("tap Dismantle", "wait 1", "tap Brass Cutlass", "wait 1", "tap Leave", "wait 2");
+		Run(toTheShop);
+		Run("press Left", "wait 2", "tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
+		Run("tap Dismantle", "wait 1", "tap Brass Cutlass", "wait 1", "tap Leave", "wait 2");
 		Assert.Equal(new[] { 2, 1, 0 }, BlueprintLogic.instance.GetResources());
-		Play("press Engineering", "wait 1", "tap Steam Pistol Blueprint", "wait 1");
+		Run("press Engineering", "wait 1", "tap Steam Pistol Blueprint", "wait 1");
 		Assert.Contains("Show notice: New item: Steam Pistol", log);
 		Assert.True(Sheet.HasItem(Load(ItemSlot.Ranged, "Steam Pistol")));
 		Assert.Equal(new[] { 0, 0, 0 }, BlueprintLogic.instance.GetResources());
@@ -172,7 +150,7 @@ public class ItemsTests : IDisposable
 	public void SavingAndContinuingKeepItemsTheirStatesBlueprintsAndResources()
 	{
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
 		Item cutlass = Load(ItemSlot.Melee, "Brass Cutlass");
 		Sheet.AddToInventory(cutlass);
 		Sheet.AddToInventory(cutlass);
@@ -182,7 +160,7 @@ public class ItemsTests : IDisposable
 		BlueprintLogic.instance.amber = 1;
 		BlueprintLogic.instance.brass = 2;
 		BlueprintLogic.instance.gears = 3;
-		Play("key Escape", "wait 2", "tap Main Menu", "wait 3", "tap Continue", "wait 1", "tap Slot 1", "wait 6");
+		Run("key Escape", "wait 2", "tap Main Menu", "wait 3", "tap Continue", "wait 1", "tap Slot 1", "wait 6");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
 		Assert.Equal(2, Sheet.GetItemQuantity(cutlass));
 		Assert.Equal(cutlass, Sheet.equipped[0]);
@@ -198,26 +176,26 @@ public class ItemsTests : IDisposable
 		Dungeon();
 		PlayerLogic.Instance.gold = 3;
 		Talk();
-		Play("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
+		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(1, PlayerLogic.Instance.gold);
-		Play("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
+		Run("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
 		Assert.Contains("Show notice: Not enough gold", log);
 		Assert.Equal(1, PlayerLogic.Instance.gold);
 		Assert.False(Sheet.HasItem(Load(ItemSlot.Potion, "Cellar Brew")));
 		PlayerLogic.Instance.gold = 2;
-		Play("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
+		Run("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(0, PlayerLogic.Instance.gold);
 		Sheet.AddToInventory(Load(ItemSlot.Armor, "Riveted Vest"));
 		Sheet.AddToInventory(Load(ItemSlot.Potion, "Cellar Brew"));
 		Sheet.Equip(Load(ItemSlot.Melee, "Brass Cutlass"));
-		Play("tap Sell", "wait 1");
+		Run("tap Sell", "wait 1");
 		List<string> screen = Screen();
 		Assert.Contains("  UIButton Riveted Vest: Riveted Vest - 15 gold", screen);
 		Assert.DoesNotContain(screen, line => line.Contains("Brass Cutlass"));
-		Play("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
+		Run("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(1, PlayerLogic.Instance.gold);
 		Assert.Equal(1, Sheet.GetItemQuantity(Load(ItemSlot.Potion, "Cellar Brew")));
-		Play("tap Leave", "wait 2");
+		Run("tap Leave", "wait 2");
 	}
 
 	[Fact]
@@ -229,24 +207,24 @@ public class ItemsTests : IDisposable
 		Item ring = new GameObject("Plain Ring").AddComponent<Item>();
 		ring.itemType = ItemSlot.Accessory;
 		Sheet.AddToInventory(ring);
-		Play("press Inventory", "wait 1", "tap Riveted Vest", "tap Amber Charm", "tap Tin Musket", "wait 1");
+		Run("press Inventory", "wait 1", "tap Riveted Vest", "tap Amber Charm", "tap Tin Musket", "wait 1");
 		Assert.Equal(10, Sheet.GetArmorValue(AttackType.Melee));
 		Assert.Equal(1, Sheet.GetToughness(AttackType.Melee));
 		Assert.Equal(1, Sheet.GetDeflection());
 		Assert.Equal(5, Sheet.GetMagicResistance());
 		Assert.Equal(3, Sheet.GetCombatValue(AttackType.Ranged, true, null));
 		Assert.Equal(Load(ItemSlot.Armor, "Riveted Vest").armorTexture, ((Renderer)PlayerLogic.Instance.GetComponentInChildren(typeof(Renderer))).material.mainTexture);
-		Play("tap Plain Ring", "tap Steam Pistol", "wait 1");
+		Run("tap Plain Ring", "tap Steam Pistol", "wait 1");
 		Assert.False(Sheet.stunImmunity);
 		Assert.Equal(0, Sheet.GetMagicResistance());
 		Assert.Equal(4, Sheet.GetCombatValue(AttackType.Ranged, true, null));
 		Assert.Equal(8, Sheet.GetPower(AttackType.Ranged, null));
 		Transform hand = PlayerLogic.Instance.transform.FindChild("Model").FindChild("L Hand");
 		Assert.Equal(new[] { "Steam Pistol Model" }, hand.Cast<Transform>().Select(t => t.name));
-		Play("tap Cellar Brew", "wait 1");
+		Run("tap Cellar Brew", "wait 1");
 		Assert.Contains("Drink Cellar Brew: False", log);
 		Sheet.hitpoints = 100;
-		Play("tap Cellar Brew", "wait 1");
+		Run("tap Cellar Brew", "wait 1");
 		Assert.Equal(80, Sheet.GetHP());
 		Assert.Equal(1, Sheet.GetPotionCount(PotionType.Healing));
 	}
@@ -262,20 +240,20 @@ public class ItemsTests : IDisposable
 		Sheet.Equip(cutlass);
 		BlueprintLogic.instance.amber = 4;
 		Talk();
-		Play("tap Dismantle", "wait 1");
+		Run("tap Dismantle", "wait 1");
 		List<string> screen = Screen();
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass - Amber: 0 Brass: 2 Gears: 1", screen);
 		Assert.DoesNotContain(screen, line => line.Contains("Riveted Vest"));
-		Play("tap Brass Cutlass", "wait 1");
+		Run("tap Brass Cutlass", "wait 1");
 		Assert.Equal(new[] { 2, 1, 4 }, BlueprintLogic.instance.GetResources());
 		Assert.Equal(1, Sheet.GetItemQuantity(cutlass));
 		Assert.DoesNotContain(Screen(), line => line.Contains("UIButton Brass Cutlass"));
-		Play("tap Leave", "wait 2");
+		Run("tap Leave", "wait 2");
 		BlueprintLogic.instance.gears = 0;
-		Play("press Engineering", "wait 1");
+		Run("press Engineering", "wait 1");
 		Assert.Contains("  UIButton Steam Pistol Blueprint: Steam Pistol Blueprint - Amber: 0 Brass: 2 Gears: 1 (disabled)", Screen());
 		BlueprintLogic.instance.gears = 1;
-		Play("tap Quests", "wait 1", "tap Engineering", "wait 1", "tap Steam Pistol Blueprint", "wait 1");
+		Run("tap Quests", "wait 1", "tap Engineering", "wait 1", "tap Steam Pistol Blueprint", "wait 1");
 		Assert.Equal(new[] { 0, 0, 4 }, BlueprintLogic.instance.GetResources());
 		Assert.Contains("  text Engineering Resources: Amber: 4 Brass: 0 Gears: 0 (y 250)", Screen());
 	}

@@ -7,11 +7,8 @@ using UnityEngine;
 using Xunit;
 
 // Saving and loading in the game, the in-game menu and the HUD, played from the main menu through the host's scenes.
-public class SavingTests : IDisposable
+public class SavingTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "saving-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
 	// From the spawn: the lever, the chest with the key, the first door; the player stops before the open door.
 	static readonly string[] lootAndOpen =
 	{
@@ -26,11 +23,6 @@ public class SavingTests : IDisposable
 		"press Down", "wait 1", "press Down", "wait 1", "press Right", "wait 1"
 	};
 
-	public void Dispose()
-	{
-		Directory.Delete(data, true);
-	}
-
 	void Start()
 	{
 		log.Clear();
@@ -38,41 +30,28 @@ public class SavingTests : IDisposable
 		Host.Run("wait 1");
 	}
 
-	void Play(params string[] script)
-	{
-		foreach (string line in script)
-			Host.Run(line);
-	}
-
-	List<string> Shown(string step)
-	{
-		int from = log.Count;
-		Host.Run(step);
-		return log.Skip(from + 1).ToList();
-	}
-
 	void NewGame(int slot, string name, bool tutorials = true)
 	{
-		Play("tap New Game", "wait 1", "tap Slot " + slot, "wait 1", "type Rose " + name);
+		Run("tap New Game", "wait 1", "tap Slot " + slot, "wait 1", "type Rose " + name);
 		if (!tutorials)
-			Play("tap CreateChar.checkbox");
-		Play("tap Play", "wait 2", "key Escape", "wait 4");
+			Run("tap CreateChar.checkbox");
+		Run("tap Play", "wait 2", "key Escape", "wait 4");
 	}
 
 	void ToMainMenu()
 	{
-		Play("key Escape", "wait 2", "tap Main Menu", "wait 3");
+		Run("key Escape", "wait 2", "tap Main Menu", "wait 3");
 	}
 
 	void Continue(int slot)
 	{
-		Play("tap Continue", "wait 1", "tap Slot " + slot, "wait 6");
+		Run("tap Continue", "wait 1", "tap Slot " + slot, "wait 6");
 	}
 
 	void Die()
 	{
 		PlayerLogic.Instance.entity.Die(); // as the KillPlayer map action does
-		Play("wait 6");
+		Run("wait 6");
 	}
 
 	static List<string> LogLines()
@@ -86,21 +65,21 @@ public class SavingTests : IDisposable
 	{
 		Start();
 		NewGame(1, "Aria");
-		Play("click 1248 690", "wait 2");
+		Run("click 1248 690", "wait 2");
 		Assert.Contains("panel Main", Shown("screen"));
-		Play("key Escape", "wait 2");
+		Run("key Escape", "wait 2");
 		List<string> screen = Shown("screen");
 		Assert.DoesNotContain("panel Main", screen);
 		Assert.Contains(screen, l => l.StartsWith("  hud ") && l.Contains("healthbar"));
-		Play("key Escape", "wait 2", "tap Options", "wait 1", "tap Game Options", "wait 1", "tap FastRolls", "tap Gore");
+		Run("key Escape", "wait 2", "tap Options", "wait 1", "tap Game Options", "wait 1", "tap FastRolls", "tap Gore");
 		Assert.Equal(1, PlayerPrefs.GetInt("fastDice", 0));
 		Assert.Equal(0, PlayerPrefs.GetInt("gore", 1));
-		Play("tap Back", "wait 1", "tap Audio Options", "wait 1", "slide Volume 0.5", "slide MusicVolume 0.25");
+		Run("tap Back", "wait 1", "tap Audio Options", "wait 1", "slide Volume 0.5", "slide MusicVolume 0.25");
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("volume", 1));
 		Assert.Equal(0.25f, Camera.main.audio.volume);
-		Play("tap Back", "wait 1", "tap Back", "wait 1", "tap Resume", "wait 2");
+		Run("tap Back", "wait 1", "tap Back", "wait 1", "tap Resume", "wait 2");
 		Assert.DoesNotContain("panel Options", Shown("screen"));
-		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		Run("key Escape", "wait 2", "tap Save", "wait 2");
 		Assert.Contains("Progress saved", log);
 		Assert.DoesNotContain("panel Main", Shown("screen"));
 		ToMainMenu();
@@ -115,7 +94,7 @@ public class SavingTests : IDisposable
 		Start();
 		NewGame(1, "Aria");
 		List<string> fresh = Shown("map");
-		Play(lootAndOpen);
+		Run(lootAndOpen);
 		PlayerLogic.Instance.sheet.OnAttack(null, AttackType.Melee, 0, 10, 0, null);
 		PlayerLogic.Instance.AwardXP(25);
 		QuestLogic.instance.AddQuest(Quest.LoadQuest("The Lost Ring"));
@@ -146,20 +125,20 @@ public class SavingTests : IDisposable
 		Start();
 		NewGame(1, "Aria");
 		List<string> start = Shown("map");
-		Play(lootAndOpen);
+		Run(lootAndOpen);
 		Die();
 		Assert.Contains("panel GameOver", Shown("screen"));
 		Assert.Equal(1, Meta.GetSavedInt("dead", 0));
-		Play("tap Restart", "wait 6");
+		Run("tap Restart", "wait 6");
 		Assert.True(Meta.restarted);
 		Assert.Equal(0, Meta.GetSavedInt("dead", 1));
 		Assert.Equal(start, Shown("map"));
 		Assert.Equal(0, PlayerLogic.Instance.gold);
-		Play(lootAndOpen);
-		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		Run(lootAndOpen);
+		Run("key Escape", "wait 2", "tap Save", "wait 2");
 		List<string> saved = Shown("map");
 		Die();
-		Play("tap Load", "wait 6");
+		Run("tap Load", "wait 6");
 		Assert.Equal(saved, Shown("map"));
 		Assert.Equal(5, PlayerLogic.Instance.gold);
 	}
@@ -169,14 +148,14 @@ public class SavingTests : IDisposable
 	{
 		Start();
 		NewGame(1, "Aria");
-		Play(lootAndOpen);
-		Play(toExit);
+		Run(lootAndOpen);
+		Run(toExit);
 		List<string> left = Shown("map");
-		Play("press Right", "wait 8");
+		Run("press Right", "wait 8");
 		Assert.Equal("dungeon-2", Application.loadedLevelName);
 		RandomDungeon dungeon = TilemapLogic.Instance.GetComponent<RandomDungeon>();
 		PlayerLogic.Instance.entity.MoveTo(Toolbox.ParseCoords(dungeon.GetLevelStart())); // onto the start tile, back to dungeon-1
-		Play("wait 8");
+		Run("wait 8");
 		Assert.Equal("dungeon-1", Application.loadedLevelName);
 		Assert.Equal(left.Select(l => l.Replace('@', '.')), Shown("map").Select(l => l.Replace('@', '.')));
 		Assert.Equal(5, PlayerLogic.Instance.gold);
@@ -195,17 +174,17 @@ public class SavingTests : IDisposable
 		{
 			if (notice.IsVisible() && !shown.Contains(notice.Text))
 				shown.Add(notice.Text);
-			Play("wait 1");
+			Run("wait 1");
 		}
 		Assert.Equal(new[] { "The Cellar", "First", "Second" }, shown);
 		string tutorial = "Move with the arrow keys, or click a tile to walk there.";
 		Assert.Equal(new[] { tutorial }, LogLines());
-		Play("press Right", "wait 1", "press Left", "wait 2");
+		Run("press Right", "wait 1", "press Left", "wait 2");
 		Assert.Equal(new[] { tutorial }, LogLines());
 		for (int i = 1; i <= 3; i++)
 		{
 			IngameUI.instance.Log("Line " + i);
-			Play("frames 2");
+			Run("frames 2");
 		}
 		Assert.Equal(new[] { "Line 1", "Line 2", "Line 3" }, LogLines().OrderBy(l => l));
 	}
@@ -215,7 +194,7 @@ public class SavingTests : IDisposable
 	{
 		Start();
 		NewGame(1, "Aria");
-		Play("wait 6");
+		Run("wait 6");
 		GUISprite health = GUISpriteUI.instance.sprites.First(s => s.name == "healthbar");
 		GUISprite xp = GUISpriteUI.instance.sprites.First(s => s.name == "experiencebar");
 		float fullHealth = health.height;
@@ -225,13 +204,13 @@ public class SavingTests : IDisposable
 		Assert.Equal(fullHealth * 5 / 30, health.height, 3);
 		Assert.Equal(100f, xp.width); // half the 200-pixel bar: 25 of the 50 XP to level 2
 		Assert.Contains("panel Fullscreen Panel", Shown("screen"));
-		Play("frames 15");
+		Run("frames 15");
 		SpriteText floater = Engine.AllObjects().Select(o => o.GetComponent<SpriteText>()).First(t => t != null && t.Text == "25");
 		float y = floater.screenPos.y, alpha = floater.renderer.material.GetColor("_TintColor").a;
-		Play("frames 20");
+		Run("frames 20");
 		Assert.True(floater.screenPos.y < y);
 		Assert.True(floater.renderer.material.GetColor("_TintColor").a < alpha);
-		Play("wait 2");
+		Run("wait 2");
 		Assert.False(floater.gameObject.active);
 		PlayerLogic.Instance.sheet.RecoverHP(25);
 		Assert.DoesNotContain("panel Fullscreen Panel", Shown("screen"));
@@ -246,13 +225,13 @@ public class SavingTests : IDisposable
 		NewGame(1, "Aria");
 		ToMainMenu();
 		NewGame(2, "Brom");
-		Play(lootAndOpen);
+		Run(lootAndOpen);
 		GameObject events = new GameObject("Test Events");
 		RemoveEntity remove = Levels.Action<RemoveEntity>(events, "Remove Barrel");
 		remove.target = "Barrel";
 		remove.removePermanently = true;
 		Levels.Event(events, "Remove Event", remove).Check(PlayerLogic.Instance.entity, null);
-		Play("frames 2", "quit");
+		Run("frames 2", "quit");
 		Hashtable saved = SaveGame.LoadFromFile("default.sav");
 		Assert.Equal("Barrel", saved["levelSave_removables_dungeon-1_1"]);
 		Assert.Contains("dungeon-1", Toolbox.ParseList((string)saved["savedLevels_1"]));
@@ -272,15 +251,15 @@ public class SavingTests : IDisposable
 		NewGame(1, "Aria");
 		Assert.Contains("storyPhase=0??", SaveGame.GetString("savedVariables_0"));
 		Meta.storyPhase = 2;
-		Play(lootAndOpen);
-		Play("key Escape", "wait 2", "tap Save", "wait 2");
+		Run(lootAndOpen);
+		Run("key Escape", "wait 2", "tap Save", "wait 2");
 		Assert.Contains("storyPhase=2??", SaveGame.GetString("savedVariables_0"));
 		Assert.Contains("Position=" + PlayerLogic.Instance.entity.Position.x, SaveGame.GetString("playerLevelSave_0"));
 		Assert.NotEqual("", SaveGame.GetString("levelTemp_doors_0"));
 		Assert.Equal("", SaveGame.GetString("levelSave_levelDoors_dungeon-1_0"));
 		Meta.storyPhase = 3;
 		Die();
-		Play("tap Restart", "wait 6");
+		Run("tap Restart", "wait 6");
 		Assert.Equal(2, Meta.storyPhase);
 	}
 
@@ -297,10 +276,10 @@ public class SavingTests : IDisposable
 		ToMainMenu();
 		Start();
 		Continue(1);
-		Play("press Right", "wait 1", "press Left", "wait 2");
+		Run("press Right", "wait 1", "press Left", "wait 2");
 		Assert.Empty(LogLines());
 		ToMainMenu();
-		Play("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
 		Assert.Single(LogLines());
 	}
 }

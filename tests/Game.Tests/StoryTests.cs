@@ -6,11 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // The story of dungeon-1 (the hermit's quests, the ghost, the once-only tiles) played from the main menu, then the rules of the event engine and of quests.
-public class StoryTests : IDisposable
+public class StoryTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "story-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
 	static readonly string[] takeQuests = { "press Right", "wait 1", "press Right", "wait 2", "press Accept", "wait 1", "press Accept", "wait 1", "press Accept", "wait 2" };
 	static readonly string[] toRumble = { "press Down", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1", "press Up", "wait 3" };
 	static readonly string[] rumbleDone = { "press Accept", "wait 1", "press Accept", "wait 2" };
@@ -18,36 +15,18 @@ public class StoryTests : IDisposable
 	static readonly string[] backToHermit = { "press Up", "wait 1", "press Up", "wait 1", "press Up", "wait 1", "press Left", "wait 2", "press Left", "wait 1", "press Left", "wait 1" };
 	static readonly string[] turnInAndThanks = { "press Up", "wait 2", "press Accept", "wait 2", "press Up", "wait 2", "press Accept", "wait 1", "press Accept", "wait 3" };
 
-	public void Dispose()
-	{
-		Directory.Delete(data, true);
-	}
-
 	// New game in slot 1, the intro skipped: the player stands at the start of dungeon-1.
 	void StartInDungeon()
 	{
 		log.Clear();
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run("wait 1", "tap New Game", "wait 1", "tap Slot 1", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
 	}
 
-	void Play(params string[] script)
-	{
-		foreach (string line in script)
-			Host.Run(line);
-	}
-
-	void Play(params string[][] scripts)
+	void Run(params string[][] scripts)
 	{
 		foreach (string[] script in scripts)
-			Play(script);
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
+			base.Run(script);
 	}
 
 	int Count(string line)
@@ -64,22 +43,22 @@ public class StoryTests : IDisposable
 	public void AnEventRunsItsActionsInTurnWhileTheControlsWait()
 	{
 		StartInDungeon();
-		Play(takeQuests, toRumble);
+		Run(takeQuests, toRumble);
 		Assert.True(Meta.eventRunning);
 		Assert.True(GameObject.Find("Borders(Clone)").active);
 		Assert.Contains("  text DialogueText: The floor trembles under your feet. (y -220)", Screen());
 		Vector2 at = PlayerAt();
-		Play("press Left", "wait 1");
+		Run("press Left", "wait 1");
 		Assert.Equal(at, PlayerAt());
-		Play("press Accept", "wait 1");
+		Run("press Accept", "wait 1");
 		Assert.Contains("  text DialogueText: Dust trickles from the vaults. Something big moves below. (y -220)", Screen());
 		Assert.Equal(0, Count("End event: Cellar Rumble"));
-		Play("press Accept", "wait 2");
+		Run("press Accept", "wait 2");
 		Assert.Equal(1, Count("End event: Cellar Rumble"));
 		Assert.False(Meta.eventRunning);
 		Assert.Null(GameObject.Find("Borders(Clone)"));
 		Assert.True(GameObject.Find("Door 1").GetComponent<Door>().isActive);
-		Play("press Down", "wait 1");
+		Run("press Down", "wait 1");
 		Assert.NotEqual(at, PlayerAt());
 	}
 
@@ -88,16 +67,16 @@ public class StoryTests : IDisposable
 	{
 		StartInDungeon();
 		Assert.Contains("  sprite Quest Marker(Clone): main quest", Screen());
-		Play("press Right", "wait 1", "press Right", "wait 2");
+		Run("press Right", "wait 1", "press Right", "wait 2");
 		List<string> screen = Screen();
 		Assert.Contains("panel Dialogue", screen);
 		Assert.Contains("  text DialogueTopic: Hermit (y -180)", screen);
 		Assert.Contains("  text DialogueText: A visitor! A ghoul has taken the cellar, behind the door by the barrel. (y -220)", screen);
-		Play("press Accept", "wait 1");
+		Run("press Accept", "wait 1");
 		Assert.Contains("  text DialogueTopic: Aria Cristo (y -180)", Screen());
-		Play("click 400 300", "wait 1");
+		Run("click 400 300", "wait 1");
 		Assert.Contains("  text DialogueText: And my silver ring... the ghost behind the iron door took it. Bring it back to me. (y -220)", Screen());
-		Play("press Accept", "wait 2");
+		Run("press Accept", "wait 2");
 		screen = Screen();
 		Assert.DoesNotContain("panel Dialogue", screen);
 		Assert.DoesNotContain("  sprite Quest Marker(Clone): main quest", screen);
@@ -108,16 +87,16 @@ public class StoryTests : IDisposable
 	public void TheHermitsQuestsAreCompletedByTheRingAndByTalkingAgain()
 	{
 		StartInDungeon();
-		Play(takeQuests);
+		Run(takeQuests);
 		Assert.Contains("Show notice: New Quest: The Cellar Ghoul", log);
 		Assert.Contains("Show notice: New Quest: The Lost Ring", log);
 		Assert.Equal(new[] { "The Cellar Ghoul", "The Lost Ring" }, QuestLogic.instance.quests.Select(q => q.name));
-		Play(toRumble, rumbleDone, toGhost);
+		Run(toRumble, rumbleDone, toGhost);
 		Assert.Contains("Show notice: Quest Completed: The Lost Ring", log);
 		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Contains("  text Cellar Key: Silver Ring (y -85.39281)", Screen());
-		Play(backToHermit);
-		Play("press Up", "wait 2", "press Accept", "wait 2");
+		Run(backToHermit);
+		Run("press Up", "wait 2", "press Accept", "wait 2");
 		Assert.Contains("Show notice: Quest Completed: The Cellar Ghoul", log);
 		Assert.Contains("  text Cellar Key: +25 XP (y -85.39281)", Screen());
 		Assert.Equal(50, PlayerLogic.Instance.experience);
@@ -131,22 +110,22 @@ public class StoryTests : IDisposable
 		MapEntity ghoul = EntitiesLogic.Instance.GetAll().First(e => e.name == "Ghoul");
 		EntitiesLogic.Instance.RemoveEntity(ghoul); // slain in the monster room, as the combat tests fight it
 		ghoul.gameObject.SetActiveRecursively(false);
-		Play(takeQuests, toRumble, rumbleDone, toGhost, backToHermit, turnInAndThanks);
+		Run(takeQuests, toRumble, rumbleDone, toGhost, backToHermit, turnInAndThanks);
 		Assert.Equal(1, Meta.storyPhase);
 		Assert.Equal(1, Count("End event: Hermit Thanks"));
-		Play("press Left", "wait 2", "press Accept", "wait 3", "tap Barbarian", "wait 2", "tap Battle Charge", "tap Accept", "tap Done", "wait 2");
+		Run("press Left", "wait 2", "press Accept", "wait 3", "tap Barbarian", "wait 2", "tap Battle Charge", "tap Accept", "tap Done", "wait 2");
 		Assert.Contains("End event: First Level", log);
-		Play("key Escape", "wait 2", "tap Main Menu", "wait 2");
+		Run("key Escape", "wait 2", "tap Main Menu", "wait 2");
 		Meta.SetVariable("hermit", "");
 		Meta.storyPhase = 0;
 		Host.Start(data, log.Add);
-		Play("wait 1", "tap Continue", "wait 1", "tap Slot 1", "wait 5");
+		Run("wait 1", "tap Continue", "wait 1", "tap Slot 1", "wait 5");
 		Assert.Equal(1, Meta.storyPhase);
 		Assert.Equal("thanked", Meta.GetVariable("hermit"));
 		Assert.Equal(new Vector2(5, 11), GameObject.Find("Hermit").GetComponent<MapEntity>().Position);
-		Play("press Up", "wait 2");
+		Run("press Up", "wait 2");
 		Assert.Contains("  text DialogueText: The cellar is quiet again. The way down is yours, friend. (y -220)", Screen());
-		Play("press Accept", "wait 2", "press Left", "wait 1", "press Up", "wait 2");
+		Run("press Accept", "wait 2", "press Left", "wait 1", "press Up", "wait 2");
 		Assert.Equal(new Vector2(5, 12), PlayerAt());
 		Assert.Equal(1, Count("End event: Cellar Start"));
 	}
@@ -156,14 +135,14 @@ public class StoryTests : IDisposable
 	{
 		StartInDungeon();
 		// the valve opens the locked door, the exit tile leaves the level
-		Play("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1");
-		Play("press Up", "wait 3");
-		Play(rumbleDone);
+		Run("press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1");
+		Run("press Up", "wait 3");
+		Run(rumbleDone);
 		Assert.Contains("End event: Cellar Rumble", log);
-		Play("press Right", "wait 1", "press Right", "wait 2");
+		Run("press Right", "wait 1", "press Right", "wait 2");
 		Assert.Contains("End event: Valve Event", log);
 		Assert.False(GameObject.Find("Locked Door").GetComponent<Door>().isActive);
-		Play("press Left", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 3");
+		Run("press Left", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 1", "press Right", "wait 1", "press Right", "wait 3");
 		Assert.Contains("onrun exitlevel", log);
 		Assert.Equal("dungeon-2", Meta.nextLevel);
 	}
@@ -262,12 +241,12 @@ public class StoryTests : IDisposable
 		Assert.Equal(3, done);
 
 		// The hermit calls out when he comes back into range; his line turns him towards the player first.
-		Play(takeQuests);
+		Run(takeQuests);
 		GameObject.Find("Hermit").GetComponent<MapEntity>().enabled = false;
-		Play("press Down", "wait 1");
+		Run("press Down", "wait 1");
 		Assert.Contains("  text DialogueText: You're back! Come here, tell me what you found! (y -220)", Screen());
 		Assert.Equal(0, Count("End event: Hermit Notice"));
-		Play("press Accept", "wait 1");
+		Run("press Accept", "wait 1");
 		Assert.Equal(1, Count("End event: Hermit Notice"));
 		Assert.Equal("yes", Meta.GetVariable("hermit_noticed"));
 	}
@@ -280,12 +259,12 @@ public class StoryTests : IDisposable
 		once.disposable = true;
 		Test(once, "ready", "yes", false);
 		TilemapLogic.Instance.GetTileAt(new Vector2(4, 12)).mapEvent = once;
-		Play("press Down", "wait 1", "press Up", "wait 1");
+		Run("press Down", "wait 1", "press Up", "wait 1");
 		Assert.Equal("", Meta.GetVariable("count"));
 		Meta.SetVariable("ready", "yes");
-		Play("press Down", "wait 1", "press Up", "wait 1");
+		Run("press Down", "wait 1", "press Up", "wait 1");
 		Assert.Equal(1, Count("End event: Once"));
-		Play("press Down", "wait 1", "press Up", "wait 1");
+		Run("press Down", "wait 1", "press Up", "wait 1");
 		Assert.Equal(1, Count("End event: Once"));
 		Assert.Equal(new Vector2(5, 12), PlayerAt());
 	}

@@ -7,66 +7,8 @@ using Xunit;
 
 // Level-up, the talent tree, the skill bar and the talents in dungeon-1's fight, played from the main menu with the
 // example scripts (their dice follow the seeds they set); then the rules that the talents rest on.
-public class TalentsTests : IDisposable
+public class TalentsTests : GameTest
 {
-	readonly string data = Path.Combine(Path.GetTempPath(), "talents-test-" + Guid.NewGuid().ToString("N"));
-	readonly List<string> log = new List<string>();
-
-	public void Dispose()
-	{
-		if (Directory.Exists(data))
-		{
-			Directory.Delete(data, true);
-		}
-	}
-
-	static string Example(string name)
-	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "example", name)))
-		{
-			dir = Path.GetDirectoryName(dir);
-		}
-		return Path.Combine(dir, "example", name);
-	}
-
-	// Plays an example script from the main menu up to its comment that starts with `until` (all of it without), with the
-	// saves of the scripts played before.
-	void Play(string script, string until = null)
-	{
-		log.Clear();
-		Host.Start(data, log.Add);
-		foreach (string line in File.ReadLines(Example(script)))
-		{
-			if (until != null && line.StartsWith("# " + until))
-			{
-				return;
-			}
-			Host.Run(line);
-		}
-	}
-
-	void Run(params string[] steps)
-	{
-		foreach (string step in steps)
-		{
-			Host.Run(step);
-		}
-	}
-
-	List<string> Screen()
-	{
-		int from = log.Count;
-		Host.Run("screen");
-		return log.Skip(from + 1).ToList();
-	}
-
-	// The lines logged from the last step that starts with `step` on
-	List<string> Since(string step)
-	{
-		return log.Skip(log.FindLastIndex(l => l.StartsWith("> " + step))).ToList();
-	}
-
 	// New game in slot 1, the intro skipped: the player stands at the start of dungeon-1.
 	void StartInDungeon()
 	{
