@@ -93,35 +93,17 @@ public static partial class Levels
 		Animate(go, "idle", "idle-neutral", "run", "death", "hit", "melee1", "melee2", "ranged1", "ranged2");
 		go.AddComponent<AudioSource>();
 		go.AddComponent<Collider>();
-		GameObject model = Child(go, "Model");
-		model.AddComponent<SkinnedMeshRenderer>();
-		Child(model, "Spine");
-		Child(model, "R Hand");
-		Child(model, "L Hand");
-		MapEntity entity = go.AddComponent<MapEntity>();
-		entity.type = EntityType.Hostile;
-		entity.entityClass = "";
-		entity.sounds = new[] { "hit", "miss", "block", "death", "melee", "enemy" }.Select(s => new AudioClip { name = s }).ToArray();
-		CharacterSheet sheet = go.AddComponent<CharacterSheet>();
-		sheet.displayName = "Hermann";
+		CharacterSheet sheet = Fighter(go, EntityType.Hostile, "", "Hermann", "hit", "miss", "block", "death", "melee", "enemy");
 		sheet.hitpoints = 16;
 		sheet.melee = 2;
 		sheet.ranged = 1;
 		sheet.meleePower = 3;
 		sheet.baseToughness = 1;
-		sheet.inventory = new Item[0];
-		sheet.equipped = new Item[] { Item.LoadItem(ItemSlot.Melee, "Warden Blade"), null, null, null };
-		sheet.immunities = new Talent[0];
-		sheet.gunEmitter = new ParticleEmitter[0];
+		sheet.equipped[0] = Item.LoadItem(ItemSlot.Melee, "Warden Blade");
 		sheet.powerField = true;
 		BoltStrike bolt = Action<BoltStrike>(events, "Bolt Strike");
 		bolt.bossName = "Hermann";
 		sheet.specialEvent = Event(events, "Power Field", bolt);
-		DiceHolder dice = go.AddComponent<DiceHolder>();
-		dice.diceObjects = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-			dice.diceObjects[i] = (GameObject)Resources.Load("Prefabs/Die " + i);
-		dice.rollClip = new AudioClip();
 
 		BossAI boss = go.AddComponent<BossAI>();
 		boss.startingMode = EnemyAI.AIMode.Wait;

@@ -44,37 +44,15 @@ public static partial class Levels
 		Animate(go, "idle", "idle-neutral", "run", "death", "hit", "melee1", "melee2", "ranged1", "ranged2");
 		go.AddComponent<AudioSource>();
 		go.AddComponent<Collider>();
-		GameObject model = Child(go, "Model");
-		model.AddComponent<SkinnedMeshRenderer>();
-		Child(model, "Spine");
-		Child(model, "R Hand");
-		Child(model, "L Hand");
-		MapEntity entity = go.AddComponent<MapEntity>();
-		entity.type = EntityType.Hostile;
-		entity.entityClass = name;
-		entity.sounds = new AudioClip[8];
-		string[] sounds = { "hit", "miss", "block", "death", "shoot", "melee", "magic", "enemy" };
-		for (int i = 0; i < sounds.Length; i++)
-			entity.sounds[i] = new AudioClip { name = sounds[i] };
-		CharacterSheet sheet = go.AddComponent<CharacterSheet>();
-		sheet.displayName = archer ? "Skeleton Archer" : "Ghoul";
+		CharacterSheet sheet = Fighter(go, EntityType.Hostile, name, archer ? "Skeleton Archer" : "Ghoul", "hit", "miss", "block", "death", "shoot", "melee", "magic", "enemy");
 		sheet.hitpoints = archer ? 8 : 12;
 		sheet.melee = archer ? 1 : 2;
 		sheet.ranged = archer ? 2 : 0;
 		sheet.meleePower = archer ? 2 : 4;
 		sheet.rangedPower = 2;
 		sheet.baseToughness = 1;
-		sheet.inventory = new Item[0];
-		sheet.equipped = new Item[4];
 		if (archer)
 			sheet.equipped[1] = Item.LoadItem(ItemSlot.Ranged, "Short Bow");
-		sheet.immunities = new Talent[0];
-		sheet.gunEmitter = new ParticleEmitter[0];
-		DiceHolder dice = go.AddComponent<DiceHolder>();
-		dice.diceObjects = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-			dice.diceObjects[i] = (GameObject)Resources.Load("Prefabs/Die " + i);
-		dice.rollClip = new AudioClip();
 		EnemyAI ai = go.AddComponent<EnemyAI>();
 		ai.startingMode = EnemyAI.AIMode.Wait;
 		ai.lookAt = EnemyAI.Direction.Left;

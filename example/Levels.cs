@@ -2,6 +2,7 @@
 // hold them, with the prefabs that they load (art is a blank placeholder).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Levels
@@ -349,6 +350,33 @@ public static partial class Levels
 		TalentPrefabs();
 	}
 
+	// What a fighter is made of, the player or a monster: the model with its bones, the entity with its sounds, its sheet
+	// (nothing carried or held yet) and its dice.
+	public static CharacterSheet Fighter(GameObject go, EntityType type, string entityClass, string displayName, params string[] sounds)
+	{
+		GameObject model = Child(go, "Model");
+		model.AddComponent<SkinnedMeshRenderer>();
+		Child(model, "Spine");
+		Child(model, "R Hand");
+		Child(model, "L Hand");
+		MapEntity entity = go.AddComponent<MapEntity>();
+		entity.type = type;
+		entity.entityClass = entityClass;
+		entity.sounds = sounds.Select(s => new AudioClip { name = s }).ToArray();
+		CharacterSheet sheet = go.AddComponent<CharacterSheet>();
+		sheet.displayName = displayName;
+		sheet.inventory = new Item[0];
+		sheet.equipped = new Item[4];
+		sheet.immunities = new Talent[0];
+		sheet.gunEmitter = new ParticleEmitter[0];
+		DiceHolder dice = go.AddComponent<DiceHolder>();
+		dice.diceObjects = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+			dice.diceObjects[i] = (GameObject)Resources.Load("Prefabs/Die " + i);
+		dice.rollClip = new AudioClip();
+		return sheet;
+	}
+
 	// The player prefab "NewPlayer": the entity with its sheet, dice, talents, sounds, model bones and torch.
 	static GameObject Player()
 	{
@@ -356,30 +384,10 @@ public static partial class Levels
 		player.tag = "Player";
 		Animate(player, "idle", "idle-neutral", "run", "death", "hit", "melee1", "melee2", "ranged1", "ranged2", "magic1", "magic2");
 		player.AddComponent<AudioSource>();
-		GameObject model = Child(player, "Model");
-		model.AddComponent<SkinnedMeshRenderer>();
-		Child(model, "Spine");
-		Child(model, "R Hand");
-		Child(model, "L Hand");
-		Child(player, "Torch").AddComponent<Light>();
-		MapEntity entity = player.AddComponent<MapEntity>();
-		entity.type = EntityType.Player;
-		entity.sounds = new AudioClip[0];
-		entity.entityClass = "";
-		CharacterSheet sheet = player.AddComponent<CharacterSheet>();
-		sheet.displayName = "You";
-		sheet.inventory = new Item[0];
-		sheet.equipped = new Item[4];
-		sheet.immunities = new Talent[0];
-		sheet.gunEmitter = new ParticleEmitter[0];
-		DiceHolder dice = player.AddComponent<DiceHolder>();
-		dice.diceObjects = new GameObject[3];
 		for (int i = 0; i < 3; i++)
-		{
-			dice.diceObjects[i] = Prefab("Die " + i);
-			dice.diceObjects[i].AddComponent<MeshRenderer>();
-		}
-		dice.rollClip = new AudioClip();
+			Prefab("Die " + i).AddComponent<MeshRenderer>();
+		Fighter(player, EntityType.Player, "", "You");
+		Child(player, "Torch").AddComponent<Light>();
 		player.AddComponent<TalentLogic>().talentPrefabs = new Talent[0];
 		player.AddComponent<BlueprintLogic>();
 		player.AddComponent<QuestLogic>().quests = new Quest[0];
