@@ -9,12 +9,7 @@ public class DismantleUI : WindowBaseUI
 	public override void OnOpen()
 	{
 		UIPanel panel = UIParser.instance.GetPanel("Dismantle");
-		foreach (GameObject button in buttons)
-		{
-			panel.RemoveChild(button);
-			Destroy(button);
-		}
-		buttons.Clear();
+		UIParser.instance.RemoveElements(panel, buttons);
 		UIParser.instance.GetText("Dismantle Resources").Text = BlueprintLogic.instance.GetResourcesString().Replace("\n", " ");
 		foreach (Item item in PlayerLogic.Instance.sheet.GetDismantlableItems())
 		{

@@ -9,12 +9,7 @@ public class EngineeringUI : WindowBaseUI
 	public override void OnOpen()
 	{
 		UIPanel panel = UIParser.instance.GetPanel("Engineering");
-		foreach (GameObject button in buttons)
-		{
-			panel.RemoveChild(button);
-			Destroy(button);
-		}
-		buttons.Clear();
+		UIParser.instance.RemoveElements(panel, buttons);
 		BlueprintLogic blueprintLogic = BlueprintLogic.instance;
 		UIParser.instance.GetText("Engineering Resources").Text = blueprintLogic.GetResourcesString().Replace("\n", " ");
 		foreach (Blueprint blueprint in blueprintLogic.blueprints)

@@ -9,12 +9,7 @@ public class InventoryUI : WindowBaseUI
 	public override void OnOpen()
 	{
 		UIPanel panel = UIParser.instance.GetPanel("Inventory");
-		foreach (GameObject button in buttons)
-		{
-			panel.RemoveChild(button);
-			Destroy(button);
-		}
-		buttons.Clear();
+		UIParser.instance.RemoveElements(panel, buttons);
 		CharacterSheet sheet = PlayerLogic.Instance.sheet;
 		for (int i = 0; i < sheet.inventory.Length; i++)
 		{

@@ -9,12 +9,7 @@ public class QuestsUI : WindowBaseUI
 	public override void OnOpen()
 	{
 		UIPanel panel = UIParser.instance.GetPanel("Quests");
-		foreach (GameObject line in lines)
-		{
-			panel.RemoveChild(line);
-			Destroy(line);
-		}
-		lines.Clear();
+		UIParser.instance.RemoveElements(panel, lines);
 		foreach (Quest quest in QuestLogic.instance.quests)
 		{
 			string text = quest.name + ": " + quest.objective + " " + quest.progress + "/" + quest.quantity;

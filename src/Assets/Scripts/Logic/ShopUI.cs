@@ -14,12 +14,7 @@ public class ShopUI : WindowBaseUI
 	public override void OnOpen()
 	{
 		UIPanel panel = UIParser.instance.GetPanel("ShopItems");
-		foreach (GameObject button in buttons)
-		{
-			panel.RemoveChild(button);
-			Destroy(button);
-		}
-		buttons.Clear();
+		UIParser.instance.RemoveElements(panel, buttons);
 		listedSellMode = sellMode;
 		Item[] items = sellMode ? PlayerLogic.Instance.sheet.GetAllItems(false) : shop.GetItems();
 		for (int i = 0; i < items.Length; i++)

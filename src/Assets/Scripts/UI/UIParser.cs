@@ -120,6 +120,16 @@ public class UIParser : MonoBehaviour
 		sprite.screenPos = go.transform.localPosition;
 		return go;
 	}
+	// Takes the elements that a window made with CreateCustomElement off their panel again.
+	public void RemoveElements(UIPanel panel, List<GameObject> made)
+	{
+		foreach(GameObject element in made)
+		{
+			panel.RemoveChild(element);
+			Destroy(element);
+		}
+		made.Clear();
+	}
 	public UIPanel GetPanel(string panelName)
 	{
 		UIPanel panel;
