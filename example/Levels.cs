@@ -71,6 +71,9 @@ public static partial class Levels
 		story.backgroundFadeParams = new AnimParams { duration = 1f, color = Color.clear, color2 = Color.white };
 	}
 
+	// ControlLogic's arrows, in the order of their directions.
+	static readonly string[] arrows = { "Up Arrow", "Left Arrow", "Right Arrow", "Down Arrow" };
+
 	// What every level holds beside its map: the cameras, the logic, the HUD and the in-game UI.
 	public static GameObject Level(string levelName)
 	{
@@ -95,13 +98,7 @@ public static partial class Levels
 		ControlLogic control = logic.AddComponent<ControlLogic>();
 		control.panelLayout = (TextAsset)Resources.Load("UI/hud");
 		control.skillPanel = skillPanel;
-		control.arrowObjects = new GameObject[4];
-		string[] arrows = { "Up Arrow", "Left Arrow", "Right Arrow", "Down Arrow" };
-		for (int i = 0; i < 4; i++)
-		{
-			control.arrowObjects[i] = Prefab(arrows[i]);
-			control.arrowObjects[i].AddComponent<DirectionalControl>().direction = i;
-		}
+		control.arrowObjects = arrows.Select(arrow => (GameObject)Resources.Load("Prefabs/" + arrow)).ToArray();
 		control.hilightPrefab = (GUIHilight)Resources.Load("Hilight", typeof(GUIHilight));
 		control.movementMarkerPrefab = (GameObject)Resources.Load("Marker");
 		control.targetCirclePrefab = (GameObject)Resources.Load("Marker");
@@ -313,6 +310,8 @@ public static partial class Levels
 		guiLogic.colours.terms = new Color[0];
 		Engine.RegisterResource("GUI", gui);
 		Prefab("Floater").AddComponent<SpriteText>();
+		for (int i = 0; i < arrows.Length; i++)
+			Prefab(arrows[i]).AddComponent<DirectionalControl>().direction = i;
 
 		GameObject log = new GameObject("Game Log");
 		log.AddComponent<GameLog>();
