@@ -192,7 +192,7 @@ public static class Host
 		char storm = Levels.Storm(pos);
 		if (storm != ' ')
 			return storm;
-		if (!tile.gameObject.active && Environment.GetEnvironmentVariable("NOFOG") == null)
+		if (!tile.gameObject.active)
 			return '?';
 		InteractiveEntity thing = map.EntityAt(pos);
 		if (thing is Door)
