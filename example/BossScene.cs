@@ -51,7 +51,8 @@ public static partial class Levels
 				{
 					ChangeMusic music = Action<ChangeMusic>(events, "Boss Music");
 					tile.mapEvent = Event(events, "Hall Entry", Say(events, "Hermann Greets", "Hermann : So the cellar rat found my hall.",
-						"Hermann : The storm answers to me. Come closer and burn."), SetVariable(events, "Boss Battle On", "BossBattle", "Yes"), music);
+						"Hermann : The storm answers to me. Come closer and burn."), SetVariable(events, "Boss Battle On", "BossBattle", "Yes"),
+						SetVariable(events, "Star Still Held", "HermannWeak", ""), music);
 					tile.mapEvent.disposable = true;
 					tile.mapEvent.showBorder = true;
 				}

@@ -48,8 +48,8 @@ public static partial class Levels
 		Item ring = new GameObject("Silver Ring").AddComponent<Item>();
 		ring.itemType = ItemSlot.Other;
 		Engine.RegisterResource("Items/Other/Silver Ring", ring.gameObject);
-		Quest("The Cellar Ghoul", QuestType.KillEnemy, "Ghoul", 25);
-		Quest("The Lost Ring", QuestType.FindObject, "Silver Ring", 25);
+		Quest("The Cellar Ghoul", "QUEST_CELLAR_GHOUL", QuestType.KillEnemy, "Ghoul", 25);
+		Quest("The Lost Ring", "QUEST_LOST_RING", QuestType.FindObject, "Silver Ring", 25);
 
 		GameObject borders = new GameObject("Borders");
 		Child(borders, "Top").AddComponent<GUITexture>();
@@ -70,10 +70,10 @@ public static partial class Levels
 		Engine.RegisterResource("NewPlayer", player);
 	}
 
-	static void Quest(string name, QuestType type, string target, int xp)
+	static void Quest(string name, string description, QuestType type, string target, int xp)
 	{
 		Quest quest = new GameObject(name).AddComponent<Quest>();
-		quest.description = "";
+		quest.description = description;
 		quest.plotline = "";
 		quest.type = type;
 		quest.targetType = target;
@@ -103,7 +103,7 @@ public static partial class Levels
 		Quest rats = (Quest)Resources.Load("Quests/The Cellar Ghoul", typeof(Quest));
 		Quest ring = (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest));
 		hermit.hasQuest = true;
-		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Variable(events, "Nothing Asked", "hermit", "", false) };
+		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Local(events, "Nothing Asked", "hermit", "", false) };
 
 		// Notice: once, when the hermit comes back into view after the quests were given.
 		ShortMessage calls = Short(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
@@ -112,13 +112,13 @@ public static partial class Levels
 		look.target = "Hermit";
 		look.whom = "Player";
 		calls.preAction = look;
-		hermit.noticeEvent = Event(events, "Hermit Notice", calls, SetVariable(events, "Hermit Noticed", "hermit_noticed", "yes"));
-		hermit.noticeEvent.conditions = new MapCondition[] { Variable(events, "Quests Out", "hermit", "asked", false),
-			Variable(events, "Not Noticed Yet", "hermit_noticed", "", false) };
+		hermit.noticeEvent = Event(events, "Hermit Notice", calls, SetLocal(events, "Hermit Noticed", "hermit_noticed", "yes"));
+		hermit.noticeEvent.conditions = new MapCondition[] { Local(events, "Quests Out", "hermit", "asked", false),
+			Local(events, "Not Noticed Yet", "hermit_noticed", "", false) };
 
 		// Talk: a gate on the story phase, then the offer, the turn-in of the kill quest, the thanks, and the waiting line.
 		MapEvent farewell = Event(events, "Hermit Farewell", Say(events, "Farewell Dialogue", "Hermit : The cellar is quiet again. The way down is yours, friend."));
-		farewell.conditions = new MapCondition[] { Variable(events, "Hermit Thanked", "hermit", "thanked", false) };
+		farewell.conditions = new MapCondition[] { Local(events, "Hermit Thanked", "hermit", "thanked", false) };
 
 		GiveQuest giveRats = Action<GiveQuest>(events, "Give Rats Quest");
 		giveRats.quest = rats;
@@ -129,8 +129,8 @@ public static partial class Levels
 		MapEvent offer = Event(events, "Hermit Offer",
 			Say(events, "Offer Dialogue", "Hermit : A visitor! A ghoul has taken the cellar, behind the door by the barrel.",
 				"Player : I could deal with it.", "Hermit : And my silver ring... the ghost behind the iron door took it. Bring it back to me."),
-			giveRats, giveRing, SetVariable(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
-		offer.conditions = new MapCondition[] { Variable(events, "Not Asked Yet", "hermit", "", false) };
+			giveRats, giveRing, SetLocal(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
+		offer.conditions = new MapCondition[] { Local(events, "Not Asked Yet", "hermit", "", false) };
 
 		CompleteQuest completeRats = Action<CompleteQuest>(events, "Complete Rats Quest");
 		completeRats.quest = rats;
@@ -156,7 +156,7 @@ public static partial class Levels
 		step.postMove = turn;
 		MapEvent thanks = Event(events, "Hermit Thanks",
 			Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help."),
-			phase, SetVariable(events, "Hermit Thanks You", "hermit", "thanked"), step);
+			phase, SetLocal(events, "Hermit Thanks You", "hermit", "thanked"), step);
 		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
 
 		MapEvent waiting = Event(events, "Hermit Waiting", Say(events, "Waiting Dialogue", "Hermit : The ghoul, and my ring. Don't forget."));
@@ -184,10 +184,10 @@ public static partial class Levels
 		drift.y = -1;
 		ghost.myEvent = Event(events, "Ghost Turn",
 			Say(events, "Ghost Dialogue", "Ghost : The old man wants his ring? Then take it. I have no use for silver any more."),
-			give, SetVariable(events, "Ghost Is Gone", "ghost", "gone"), drift);
+			give, drift);
 		CanSee sees = Condition<CanSee>(events, "Ghost Sees The Player", false);
 		sees.lookAt = CanSee.Direction.Left;
-		ghost.myEvent.conditions = new MapCondition[] { Variable(events, "Ghost Still Here", "ghost", "", false), sees };
+		ghost.myEvent.conditions = new MapCondition[] { Has(events, "Ring Still Sought", (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest)), true), sees };
 		ghost.gameObject.SetActiveRecursively(false);
 		EntitiesLogic logic = GameObject.Find("Logic").GetComponent<EntitiesLogic>();
 		logic.inactiveEntities = new List<GameObject>(logic.inactiveEntities) { ghost.gameObject }.ToArray();
@@ -218,6 +218,24 @@ public static partial class Levels
 	static SetVariable SetVariable(GameObject parent, string name, string variable, string value)
 	{
 		SetVariable set = Action<SetVariable>(parent, name);
+		set.variable = variable;
+		set.value = value;
+		return set;
+	}
+
+	// What an NPC remembers is its local variable, saved with it in the level.
+	static TestLocalVariable Local(GameObject parent, string name, string variable, string value, bool not)
+	{
+		TestLocalVariable test = Condition<TestLocalVariable>(parent, name, not);
+		test.variable = variable;
+		test.value = value;
+		test.targetName = "";
+		return test;
+	}
+
+	static SetLocalVariable SetLocal(GameObject parent, string name, string variable, string value)
+	{
+		SetLocalVariable set = Action<SetLocalVariable>(parent, name);
 		set.variable = variable;
 		set.value = value;
 		return set;

@@ -190,6 +190,26 @@ public class BossTests : GameTest
 		Assert.Equal(!piercer, altar.RunEvent(PlayerLogic.Instance.entity));
 	}
 
+	// Hermann weakened, then the player dies: Restart brings a fresh fight, whose altar is sealed again
+	[Fact]
+	public void AfterRestartTheAltarIsSealedAgain()
+	{
+		EnterHall();
+		Hermann.UpdatePhase(1);
+		for (int i = 0; i < 3; i++)
+			Hermann.Thunderstruck(() => { });
+		Run("press Accept", "wait 1");
+		Assert.Equal("Yes", Meta.GetVariable("HermannWeak"));
+		PlayerLogic.Instance.entity.Die();
+		Run("wait 6", "tap Restart", "wait 4", "press Up", "wait 1", "press Up", "wait 2", "press Accept", "wait 1", "press Accept", "wait 3");
+		Tile altar = TilemapLogic.Instance.GetComponentsInChildren<Tile>().First(t => t.mapEvent != null && t.mapEvent.name == "Star Altar");
+		Assert.True(altar.RunEvent(PlayerLogic.Instance.entity));
+		Run("wait 2");
+		Assert.Contains(Screen(), l => l.StartsWith("  text DialogueText: " + Screenplay.instance.GetString("STAR_SEALED")));
+		Run("press Accept", "wait 1");
+		Assert.False(Player.powerFieldPiercer);
+	}
+
 	// The level plays the boss music while the boss battle is on, as when it starts again
 	[Theory]
 	[InlineData("Yes", true)]

@@ -48,6 +48,9 @@ public class SavingTests : GameTest
 		Run("tap Continue", "wait 1", "tap Slot " + slot, "wait 6");
 	}
 
+	// To the hermit, and through his offer: his two quests.
+	static readonly string[] takeQuests = { "press Right", "wait 1", "press Right", "wait 2", "press Accept", "wait 1", "press Accept", "wait 1", "press Accept", "wait 2" };
+
 	void Die()
 	{
 		PlayerLogic.Instance.entity.Die(); // as the KillPlayer map action does
@@ -141,6 +144,29 @@ public class SavingTests : GameTest
 		Run("tap Load", "wait 6");
 		Assert.Equal(saved, Shown("map"));
 		Assert.Equal(5, PlayerLogic.Instance.gold);
+	}
+
+	// The story's state belongs to the game: after Restart and in a new game over the slot the hermit offers his quests
+	// again, and the quests window shows each one's objective and no progress of the game before.
+	[Fact]
+	public void RestartAndANewGameOverTheSlotStartTheHermitsQuestsAfresh()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Run(takeQuests);
+		PlayerLogic.Instance.sheet.AddToInventory(Item.LoadItem(ItemSlot.Other, "Silver Ring"));
+		Assert.Contains("Show notice: Quest Completed: The Lost Ring", log);
+		Die();
+		Run("tap Restart", "wait 6");
+		Run(takeQuests);
+		ToMainMenu();
+		Run("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run(takeQuests);
+		Assert.Equal(3, log.Count(l => l == "End event: Hermit Offer"));
+		Run("press Quests", "wait 1");
+		List<string> screen = Shown("screen");
+		Assert.Contains("  text The Cellar Ghoul: The Cellar Ghoul: Kill the ghoul behind the door by the barrel. 0/1 (y 200)", screen);
+		Assert.Contains("  text The Lost Ring: The Lost Ring: Bring back the silver ring from the ghost. 0/1 (y 160)", screen);
 	}
 
 	[Fact]

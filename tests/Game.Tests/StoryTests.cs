@@ -116,12 +116,11 @@ public class StoryTests : GameTest
 		Run("press Left", "wait 2", "press Accept", "wait 3", "tap Barbarian", "wait 2", "tap Battle Charge", "tap Accept", "tap Done", "wait 2");
 		Assert.Contains("End event: First Level", log);
 		Run("key Escape", "wait 2", "tap Main Menu", "wait 2");
-		Meta.SetVariable("hermit", "");
 		Meta.storyPhase = 0;
 		Host.Start(data, log.Add);
 		Run("wait 1", "tap Continue", "wait 1", "tap Slot 1", "wait 5");
 		Assert.Equal(1, Meta.storyPhase);
-		Assert.Equal("thanked", Meta.GetVariable("hermit"));
+		Assert.Equal("thanked", GameObject.Find("Hermit").GetComponent<FriendlyNPC>().GetLocalVariable("hermit"));
 		Assert.Equal(new Vector2(5, 11), GameObject.Find("Hermit").GetComponent<MapEntity>().Position);
 		Run("press Up", "wait 2");
 		Assert.Contains("  text DialogueText: The cellar is quiet again. The way down is yours, friend. (y -220)", Screen());
@@ -248,7 +247,7 @@ public class StoryTests : GameTest
 		Assert.Equal(0, Count("End event: Hermit Notice"));
 		Run("press Accept", "wait 1");
 		Assert.Equal(1, Count("End event: Hermit Notice"));
-		Assert.Equal("yes", Meta.GetVariable("hermit_noticed"));
+		Assert.Equal("yes", GameObject.Find("Hermit").GetComponent<FriendlyNPC>().GetLocalVariable("hermit_noticed"));
 	}
 
 	[Fact]

@@ -158,6 +158,7 @@ public class QuestLogic : MonoBehaviour, Savable	{
 		if(quests != null)
 			questList.AddRange(quests);
 		
+		quest.progress = 0;
 		questList.Add(quest);
 		IngameUI.instance.ShowNotice("New Quest: " + quest.name, GUILogic.GetColour(2));
 		
