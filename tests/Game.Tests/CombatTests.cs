@@ -159,7 +159,7 @@ public class CombatTests : GameTest
 
 	[Theory]
 	[InlineData("Restart", 0)]
-	[InlineData("Load", 1)]
+	[InlineData("Load", 0)]
 	public void PlayerDeathShowsGameOverThenTheLevelStartsAgain(string button, int dead)
 	{
 		Play("combat-lost.txt", "The player is dead");

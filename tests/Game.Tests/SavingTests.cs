@@ -169,6 +169,23 @@ public class SavingTests : GameTest
 		Assert.Contains("  text The Lost Ring: The Lost Ring: Bring back the silver ring from the ghost. 0/1 (y 160)", screen);
 	}
 
+	// The hooded figure (a bone shaman that shows no health bar until it turns on the player) has none after Continue either.
+	[Fact]
+	public void TheHoodedFigureHasNoHealthBarAfterContinue()
+	{
+		Start();
+		NewGame(1, "Aria");
+		Run("press Down", "wait 1", "press Right", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2");
+		Run("press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1");
+		Run("press Right", "wait 1", "press Right", "wait 2");
+		Assert.Contains("  bar Ghoul: 12/12", Shown("screen"));
+		ToMainMenu();
+		Continue(1);
+		List<string> screen = Shown("screen");
+		Assert.Contains("  bar Ghoul: 12/12", screen);
+		Assert.DoesNotContain(screen, l => l.StartsWith("  bar Bone Shaman"));
+	}
+
 	[Fact]
 	public void LeavingByTheExitAndComingBackFindsTheLevelAsLeft()
 	{
@@ -304,6 +321,13 @@ public class SavingTests : GameTest
 		Continue(1);
 		Run("press Right", "wait 1", "press Left", "wait 2");
 		Assert.Empty(LogLines());
+		ToMainMenu();
+		NewGame(3, "Cole");
+		Run(takeQuests);
+		ToMainMenu();
+		Continue(1);
+		Run(takeQuests);
+		Assert.Contains("Quests are given by the people you meet. Finish them for experience.", LogLines());
 		ToMainMenu();
 		Run("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
 		Assert.Single(LogLines());

@@ -845,6 +845,7 @@ public class IngameUI : UIBase
     {
 
         Debug.Log("RESTART!");
+        Meta.SetSavedInt("dead", 0);
         PlayerLogic.Instance.sheet.Refresh();
         PlayerLogic.Instance.entity.GoIdle();
         PlayerLogic.Instance.UpdateStatusBar();

@@ -404,6 +404,7 @@ public class Meta : MonoBehaviour
 	public static void LoadGame(int slot)
 	{		
 		currentSlot = slot;
+		shownTutorials=null;
 		continueGame = true;
 		if (GetSavedInt("dead",0) == 0)
 		{

@@ -141,7 +141,7 @@ public class EnemyAI : EntityController, Savable
 	}
 
 	public override void UpdateHP(float amount) {
-		if (!myEntity.isAlive) {
+		if (!myEntity.isAlive || (hpBar == null && noHealthBars && myEntity.type != EntityType.Enemy)) {
 			return;
 		}
 		if (hpBar == null) {
