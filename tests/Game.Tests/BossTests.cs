@@ -151,6 +151,24 @@ public class BossTests : GameTest
 		Assert.Equal(playerHp, Player.GetHP());
 	}
 
+	// The third bolt, by a blow next to Hermann, strikes the player and its light goes though his words are closed at once
+	[Fact]
+	public void TheThirdBoltStrikesThoughHermannsWordsCloseAtOnce()
+	{
+		EnterHall();
+		BossAI boss = Hermann;
+		boss.UpdatePhase(1);
+		boss.Thunderstruck(null);
+		boss.Thunderstruck(null);
+		MapEntity player = PlayerLogic.Instance.entity;
+		player.SetPosition(boss.GetComponent<MapEntity>().Position + new Vector2(-1, 0));
+		boss.GetComponent<CharacterSheet>().OnAttack(player, AttackType.Melee, 1, 6, 0, null);
+		Run("wait 2.5", "press Accept", "wait 4");
+		Assert.Equal("Yes", Meta.GetVariable("HermannWeak"));
+		Assert.Equal(0, Player.GetHP());
+		Assert.Empty(Active("Lightning(Clone)"));
+	}
+
 	// A storm strikes four of Hermann's turns after it gathers: the player on or next to its tile takes 100, not beside it
 	[Theory]
 	[InlineData(0, 0, 0)]

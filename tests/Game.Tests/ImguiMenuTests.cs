@@ -50,6 +50,8 @@ public class ImguiMenuTests : GameTest
 		Run("type Rose Brom", "tap Play", "wait 2");
 		Assert.Equal("game-intro", Application.loadedLevelName);
 		Assert.Equal("Brom", SaveGame.LoadFromFile("default.sav")["slotName_0"]);
+		Run("level imgui-menu", "wait 1", "tap New Game", "tap Brom", "tap Yes", "type Rose", "tap Play", "wait 2");
+		Assert.Equal("Rose", SaveGame.LoadFromFile("default.sav")["slotName_0"]);
 	}
 
 	[Fact]

@@ -103,7 +103,7 @@ public class ItemsTests : GameTest
 	{
 		Dungeon();
 		Run(toTheShop);
-		Run("press Left", "wait 2");
+		Run("key Escape", "wait 2", "tap Save", "wait 2", "press Left", "wait 2");
 		List<string> screen = Screen();
 		Assert.Contains("  text Shop Gold: 5 gold (y 250)", screen);
 		Assert.Contains("  UIButton Riveted Vest: Riveted Vest - 30 gold", screen);
@@ -111,7 +111,11 @@ public class ItemsTests : GameTest
 		Assert.Contains("  UIButton Dismantle: Dismantle (disabled)", screen);
 		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(3, PlayerLogic.Instance.gold);
-		Assert.Contains("  UIButton Dismantle: Dismantle", Screen());
+		Run("key Escape", "wait 2");
+		screen = Screen();
+		Assert.Contains("  UIButton Dismantle: Dismantle", screen);
+		Assert.Contains("panel ShopItems", screen);
+		Assert.DoesNotContain("panel Sidebar", screen);
 		Run("tap Sell", "wait 1");
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass - 1 gold", Screen());
 		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
@@ -179,7 +183,7 @@ public class ItemsTests : GameTest
 		Run("tap Brass Cutlass", "wait 1", "tap Accept", "wait 1");
 		Assert.Equal(1, PlayerLogic.Instance.gold);
 		Run("tap Cellar Brew", "wait 1", "tap Accept", "wait 1");
-		Assert.Contains("Show notice: Not enough gold", log);
+		Assert.Contains("  text Shop Gold: Not enough gold (y 250)", Screen());
 		Assert.Equal(1, PlayerLogic.Instance.gold);
 		Assert.False(Sheet.HasItem(Load(ItemSlot.Potion, "Cellar Brew")));
 		PlayerLogic.Instance.gold = 2;
@@ -227,6 +231,7 @@ public class ItemsTests : GameTest
 		Run("tap Cellar Brew", "wait 1");
 		Assert.Equal(80, Sheet.GetHP());
 		Assert.Equal(1, Sheet.GetPotionCount(PotionType.Healing));
+		Assert.False(Sheet.HasItem(Load(ItemSlot.Potion, "Cellar Brew")));
 	}
 
 	[Fact]

@@ -84,6 +84,32 @@ public class TalentsTests : GameTest
 		Assert.Contains("Acquired: Sprint (2, 0)", Since("tap Acquire"));
 		Assert.Equal(new[] { "Wind Strike", "Aim", "Sprint" }, Talents.GetActiveTalents().Take(3).Select(t => t.name));
 		Assert.Equal(4, Player.rangerLevel);
+		Assert.Equal(70, Player.sheet.hitpoints);
+	}
+
+	// A talent acquired in the window opened with the sidebar: after the confirm the sidebar is back with its Close
+	[Fact]
+	public void TheSidebarComesBackAfterTheConfirm()
+	{
+		StartInDungeon();
+		Player.talentPoints[0] = 1;
+		Run("press Talents", "wait 2", "tap Battle Charge", "wait 1", "tap Battle Charge", "wait 1", "tap Accept", "wait 1");
+		List<string> screen = Screen();
+		Assert.Contains("panel Sidebar", screen);
+		Assert.Contains("  UIButton Close: Close", screen);
+	}
+
+	// A circle drawn since the last save is kept through the in-game menu's Main Menu and Continue
+	[Fact]
+	public void ACircleOfRunesIsKeptThroughMainMenuAndContinue()
+	{
+		StartInDungeon();
+		Acquire("Circle of Runes");
+		Run("press Talents", "wait 2", "tap Close", "wait 2", "press Talent 1", "wait 2");
+		Vector2 at = Player.entity.Position;
+		Assert.NotNull(MagicCircleLogic.instance.GetCircleAt(at));
+		Run("key Escape", "wait 2", "tap Main Menu", "wait 3", "tap Continue", "wait 1.5", "tap Slot 1", "wait 6");
+		Assert.NotNull(MagicCircleLogic.instance.GetCircleAt(at));
 	}
 
 	[Fact]

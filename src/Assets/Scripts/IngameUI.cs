@@ -37,6 +37,7 @@ public class IngameUI : UIBase
 
     GameLog log;
     UIPanel lowHP;
+    bool sidebarDismissed = false;
 
     public void TransitionDone(UIPanelBase panel, EZTransition transition)
     {
@@ -105,13 +106,21 @@ public class IngameUI : UIBase
 
     protected override void DisableControls()
     {
+        sidebarDismissed |= UIParser.instance.GetPanel("Sidebar").gameObject.active;
         UIParser.instance.GetPanel("Sidebar").StartTransition(UIPanelManager.SHOW_MODE.DismissBack);
         UIParser.instance.GetPanel("Sidebar").controlIsEnabled = false;        
     }
 
     protected override void EnableControls()
     {
-        panelManager.CurrentPanel.StartTransition(UIPanelManager.SHOW_MODE.BringInBack);
+        if (sidebarDismissed)
+        {
+            sidebarDismissed = false;
+            UIParser.instance.GetPanel("Sidebar").StartTransition(UIPanelManager.SHOW_MODE.BringInBack);
+            UIParser.instance.GetPanel("Sidebar").controlIsEnabled = true;
+            UpdateSidebarButtons();
+            UpdateSidebar(true);
+        }
     }
 
     public void Accept()
@@ -520,6 +529,7 @@ public class IngameUI : UIBase
     {
         isShop = true;
         _isOpen = true;
+        mode = DIALOGUE;
         if (isInTransition) return false;
         ((ShopUI)GetAlternateReceiver("ShopItems")).shop = shop;
         OpenMenu("Shop", "ShopItems");
@@ -811,7 +821,7 @@ public class IngameUI : UIBase
     public void ExitToMainMenu()
     {
         PlayerLogic.Instance.Save(false);
-        EntitiesLogic.Instance.SaveEntities();
+        EntitiesLogic.Instance.SaveOnQuit();
         TilemapLogic.Instance.SaveLevel();
         SaveGame.Save();
         Meta.LoadMainMenu();

@@ -456,9 +456,9 @@ public class PlayerLogic : EntityController, Savable {
 		for (int i = 0; i < talentPoints.Length; i++) {
 			if (talentPoints[i] > 0) {
 				switch (i) {
-					case 0: warriorLevel--; break;
-					case 1: rangerLevel--; break;
-					case 2: mageLevel--;   break;
+					case 0: warriorLevel--; sheet.hitpoints -= 15; break;
+					case 1: rangerLevel--; sheet.hitpoints -= 10; break;
+					case 2: mageLevel--;   sheet.hitpoints -= 10; break;
 				}
 			}
 			talentPoints[i] = 0;

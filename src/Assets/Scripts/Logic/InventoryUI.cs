@@ -36,7 +36,12 @@ public class InventoryUI : WindowBaseUI
 			CharacterSheet sheet = PlayerLogic.Instance.sheet;
 			if (item.itemType == ItemSlot.Potion)
 			{
-				Debug.Log("Drink " + item.name + ": " + sheet.ConsumePotion(((Potion)item).type));
+				bool drunk = sheet.CanConsumePotion(((Potion)item).type) && sheet.RemoveFromInventory(item);
+				if (drunk)
+				{
+					((Potion)item).Consume(sheet);
+				}
+				Debug.Log("Drink " + item.name + ": " + drunk);
 			}
 			else if (sheet.equipped[(int)item.itemType] == item)
 			{

@@ -71,7 +71,8 @@ public class ShopUI : WindowBaseUI
 		}
 		else
 		{
-			IngameUI.instance.ShowNotice("Not enough gold");
+			UIParser.instance.GetText("Shop Gold").Text = "Not enough gold";
+			return;
 		}
 		IngameUI.instance.UpdateShopButtons();
 		OnOpen();

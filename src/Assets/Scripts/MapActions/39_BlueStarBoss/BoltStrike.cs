@@ -32,6 +32,7 @@ public class BoltStrike : MapAction {
       Vector2 strikePosition = myEvent.entity.Position;
 
       bool mapEventUndone = false;
+      bool wordsClosed = false;
 
       if(boss.IsAdjacentTo(myEvent.entity)) {
 
@@ -40,7 +41,7 @@ public class BoltStrike : MapAction {
 
          yield return new WaitForSeconds(1);
 
-         mapEventUndone = bossAI.Thunderstruck(EndAction);
+         mapEventUndone = bossAI.Thunderstruck(delegate { wordsClosed = true; });
       }
 
       if(PlayerLogic.Instance.entity.IsAdjacentTo(strikePosition)) {
@@ -57,9 +58,10 @@ public class BoltStrike : MapAction {
 
       lightning.SetActiveRecursively(false);
 
-      if (mapEventUndone == false)
+      while (mapEventUndone && !wordsClosed)
       {
-          EndAction();
+          yield return null;
       }
+      EndAction();
    }
 }

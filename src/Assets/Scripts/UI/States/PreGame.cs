@@ -12,6 +12,9 @@ public class PreGame : MenuState
 		characterName = GUI.TextField(new Rect(Screen.width / 2 - 100, Screen.height / 2 - 40, 200, 30), characterName);
 		if(GUI.Button(new Rect(Screen.width / 2 - 100, Screen.height / 2, 200, 30), "Play"))
 		{
+			if(characterName.Trim() == string.Empty){
+				characterName = "Rose";
+			}
 			Meta.StartNewGame(Meta.currentSlot, characterName, true);
 		}
 	}
