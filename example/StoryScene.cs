@@ -5,7 +5,8 @@ using UnityEngine;
 public static partial class Levels
 {
 	// dungeon-1: the hermit N gives a kill quest and an item quest; the ghost e, called up by the hermit, gives the ring back;
-	// the spawn tile greets the player once, the first tile of the second room shakes the cellar once, the key turns in the locked door.
+	// the spawn tile greets the player once, the first tile of the second room shakes the cellar once, the key turns in the locked door;
+	// the hermit sees into the second room through a grating.
 	static void PlaceStory(char c, GameObject map, GameObject events, Tile tile, int x, int z)
 	{
 		if (c == 'N')
@@ -41,6 +42,8 @@ public static partial class Levels
 			tile.mapEvent.disposable = true;
 			tile.mapEvent.showBorder = true;
 		}
+		else if (x == 5 && z == 9)
+			tile.seeThrough = true; // a grating in the hermit's wall: with his door open he sees the way back from the monsters' room
 	}
 
 	static void StoryPrefabs()
@@ -50,6 +53,7 @@ public static partial class Levels
 		Engine.RegisterResource("Items/Other/Silver Ring", ring.gameObject);
 		Quest("The Cellar Ghoul", QuestType.KillEnemy, "Ghoul", 25);
 		Quest("The Lost Ring", QuestType.FindObject, "Silver Ring", 25);
+		GhostPrefab();
 
 		GameObject borders = new GameObject("Borders");
 		Child(borders, "Top").AddComponent<GUITexture>();
@@ -124,8 +128,9 @@ public static partial class Levels
 		giveRats.quest = rats;
 		GiveQuest giveRing = Action<GiveQuest>(events, "Give Ring Quest");
 		giveRing.quest = ring;
-		ActivateEntity ghost = Action<ActivateEntity>(events, "Call The Ghost");
-		ghost.entityName = "Ghost";
+		CreateEntity ghost = Action<CreateEntity>(events, "Call The Ghost");
+		ghost.entity = (GameObject)Resources.Load("Prefabs/Ghost");
+		ghost.rotationTarget = "";
 		MapEvent offer = Event(events, "Hermit Offer",
 			Say(events, "Offer Dialogue", "Hermit : A visitor! A ghoul has taken the cellar, behind the door by the barrel.",
 				"Player : I could deal with it.", "Hermit : And my silver ring... the ghost behind the iron door took it. Bring it back to me."),
@@ -134,7 +139,7 @@ public static partial class Levels
 
 		CompleteQuest completeRats = Action<CompleteQuest>(events, "Complete Rats Quest");
 		completeRats.quest = rats;
-		IsDead ratDead = Condition<IsDead>(events, "Rat Is Dead", false);
+		AreDead ratDead = Condition<AreDead>(events, "Rat Is Dead", false);
 		ratDead.target = "Ghoul";
 		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more groaning down there. Well done!"), completeRats);
 		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, true), ratDead };
@@ -158,6 +163,21 @@ public static partial class Levels
 			Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help."),
 			phase, SetVariable(events, "Hermit Thanks You", "hermit", "thanked"), step);
 		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
+		// Thanked from his left, where he would step, he steps down instead.
+		MoveNPC stepDown = Action<MoveNPC>(events, "Hermit Steps Down");
+		stepDown.entityName = "Hermit";
+		stepDown.flag = "";
+		stepDown.x = x - 1;
+		stepDown.y = z;
+		stepDown.postMove = turn;
+		TestEntityLocation onHisLeft = Condition<TestEntityLocation>(events, "Player On His Left", false);
+		onHisLeft.entityName = "Player";
+		onHisLeft.flag = "";
+		onHisLeft.x = x;
+		onHisLeft.y = z + 1;
+		MapEvent thanksFromLeft = Event(events, "Hermit Thanks", thanks.actions[0], phase, thanks.actions[2], stepDown);
+		thanksFromLeft.conditions = new List<MapCondition>(thanks.conditions) { onHisLeft }.ToArray();
+		thanksFromLeft.alternativeEvent = thanks;
 
 		MapEvent waiting = Event(events, "Hermit Waiting", Say(events, "Waiting Dialogue", "Hermit : The ghoul, and my ring. Don't forget."));
 
@@ -168,15 +188,24 @@ public static partial class Levels
 		talk.nextEvent = farewell;
 		talk.alternativeEvent = offer;
 		offer.alternativeEvent = turnIn;
-		turnIn.alternativeEvent = thanks;
+		turnIn.alternativeEvent = thanksFromLeft;
 		thanks.alternativeEvent = waiting;
 		hermit.myEvent = talk;
 	}
 
-	// The ghost takes a turn each round once the hermit has called it up: it gives the ring back once, and drifts towards the exit.
+	// The ghost is called up by the hermit where the level marks it; the level lists its prefab, so that a save makes it again.
 	static void Ghost(GameObject events, int x, int z)
 	{
-		EventNPC ghost = NPC<EventNPC>("Ghost", EntityType.Interactive, x, z);
+		events.transform.FindChild("Call The Ghost").GetComponent<CreateEntity>().position = new Vector3(x, 0, z);
+		EntitiesLogic logic = GameObject.Find("Logic").GetComponent<EntitiesLogic>();
+		logic.inactiveEntities = new List<GameObject>(logic.inactiveEntities) { (GameObject)Resources.Load("Prefabs/Ghost") }.ToArray();
+	}
+
+	// The ghost's prefab, with its event: it takes a turn each round, gives the ring back once, and drifts towards the exit.
+	static void GhostPrefab()
+	{
+		EventNPC ghost = NPC<EventNPC>("Ghost", EntityType.Interactive, 0, 0);
+		GameObject events = ghost.gameObject;
 		ghost.targetName = "";
 		GiveItem give = Action<GiveItem>(events, "Ghost Gives The Ring");
 		give.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));
@@ -188,9 +217,7 @@ public static partial class Levels
 		CanSee sees = Condition<CanSee>(events, "Ghost Sees The Player", false);
 		sees.lookAt = CanSee.Direction.Left;
 		ghost.myEvent.conditions = new MapCondition[] { Variable(events, "Ghost Still Here", "ghost", "", false), sees };
-		ghost.gameObject.SetActiveRecursively(false);
-		EntitiesLogic logic = GameObject.Find("Logic").GetComponent<EntitiesLogic>();
-		logic.inactiveEntities = new List<GameObject>(logic.inactiveEntities) { ghost.gameObject }.ToArray();
+		Engine.RegisterResource("Prefabs/Ghost", ghost.gameObject);
 	}
 
 	static T Condition<T>(GameObject parent, string name, bool not) where T : MapCondition

@@ -92,10 +92,14 @@ public static partial class Levels
 		NewTalent<CuttingWinds>("Cutting Winds", true, true, 2).attackType = AttackType.Magic;
 		NewTalent<Incinerate>("Incinerate", true, true, 3);
 
-		// The monsters' own: the healer of the weakest monster, and the summoning of ghouls.
+		// The monsters' own: the healer of the weakest monster, and the summoning of ghouls (a prefab named apart from the
+		// level's own ghoul, so that the level can list it to make a summoned one again from a save).
 		NewTalent<HealingWave>("Healer", true, true, 0);
 		Summon summon = NewTalent<Summon>("Summon", true, false, 0);
-		summon.summonables = new MapEntity[] { (MapEntity)Resources.Load("Monsters/Ghoul", typeof(MapEntity)) };
+		GameObject risen = Monster("Ghoul");
+		risen.name = "Risen Ghoul";
+		Engine.RegisterResource("Monsters/Risen Ghoul", risen);
+		summon.summonables = new MapEntity[] { risen.GetComponent<MapEntity>() };
 		summon.maxSummonsActive = 1;
 		Talent.Load("Circle of Runes").dontEndTurn = true;
 
@@ -146,6 +150,8 @@ public static partial class Levels
 		tile.mapEvent.conditions = new[] { "Ghoul", "Archer" }.Select(name => Condition<IsDead>(events, name + " Is Dead", false)).ToArray();
 		((IsDead)tile.mapEvent.conditions[0]).target = "Ghoul";
 		((IsDead)tile.mapEvent.conditions[1]).target = "Archer";
+		EntitiesLogic logic = GameObject.Find("Logic").GetComponent<EntitiesLogic>();
+		logic.inactiveEntities = logic.inactiveEntities.Concat(new[] { (GameObject)Resources.Load("Monsters/Risen Ghoul") }).ToArray();
 	}
 
 	// The talent window's icons.

@@ -13,6 +13,12 @@ public class StoryTests : GameTest
 	static readonly string[] rumbleDone = { "press Accept", "wait 1", "press Accept", "wait 2" };
 	static readonly string[] toGhost = { "press Down", "wait 1", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2", "press Down", "wait 1", "press Down", "wait 2", "press Accept", "wait 2" };
 	static readonly string[] backToHermit = { "press Up", "wait 1", "press Up", "wait 1", "press Up", "wait 1", "press Left", "wait 2", "press Left", "wait 1", "press Left", "wait 1" };
+	// From the ghost up to the monsters' door, opening the hermit's door on the way; the fight of story.txt.
+	static readonly string[] toFight = { "press Up", "wait 1", "press Up", "wait 1", "press Up", "wait 1", "press Left", "wait 2", "press Right", "wait 1", "press Right", "wait 1", "press Down", "wait 1", "press Right", "wait 1",
+		"seed 4", "press Right", "wait 2", "press Shoot", "wait 1.5", "press Reroll", "wait 1.5", "wait 3", "press Shoot", "wait 1.5", "press Accept", "wait 3", "press Accept", "wait 1.5", "press Shoot", "wait 1.5", "press Accept", "wait 2",
+		"press Right", "wait 1.5", "press Accept", "wait 3", "tap Barbarian", "wait 2", "tap Battle Charge", "wait 1", "tap Accept", "wait 1", "tap Done", "wait 2",
+		"press Right", "wait 1.5", "press Accept", "wait 3", "press Accept", "wait 2", "press Right", "wait 1.5", "press Accept", "wait 3", "press Accept", "wait 2", "press Right", "wait 1.5", "press Accept", "wait 3",
+		"tap Assassin", "wait 2", "tap Aim", "wait 1", "tap Accept", "wait 1", "tap Done", "wait 2" };
 	static readonly string[] turnInAndThanks = { "press Up", "wait 2", "press Accept", "wait 2", "press Up", "wait 2", "press Accept", "wait 1", "press Accept", "wait 3" };
 
 	// New game in slot 1, the intro skipped: the player stands at the start of dungeon-1.
@@ -83,24 +89,38 @@ public class StoryTests : GameTest
 		Assert.Contains("End event: Hermit Offer", log);
 	}
 
+	// Talking to the hermit while the ghoul lives only reminds; the ring and the fight complete the quests. Back from the
+	// fight through his open door he calls out once (his line turns him towards the player first); thanked from his left,
+	// he steps down, off the player's tile.
 	[Fact]
-	public void TheHermitsQuestsAreCompletedByTheRingAndByTalkingAgain()
+	public void TheHermitsQuestsAreCompletedByTheRingAndByFightingTheGhoul()
 	{
 		StartInDungeon();
 		Run(takeQuests);
 		Assert.Contains("Show notice: New Quest: The Cellar Ghoul", log);
 		Assert.Contains("Show notice: New Quest: The Lost Ring", log);
 		Assert.Equal(new[] { "The Cellar Ghoul", "The Lost Ring" }, QuestLogic.instance.quests.Select(q => q.name));
-		Run(toRumble, rumbleDone, toGhost);
+		Run("press Right", "wait 2");
+		Assert.Contains("  text DialogueText: The ghoul, and my ring. Don't forget. (y -220)", Screen());
+		Run(new[] { "press Accept", "wait 1" }, toRumble, rumbleDone, toGhost);
 		Assert.Contains("Show notice: Quest Completed: The Lost Ring", log);
 		Assert.Equal(25, PlayerLogic.Instance.experience);
 		Assert.Contains("  text Cellar Key: Silver Ring (y -85.39281)", Screen());
-		Run(backToHermit);
-		Run("press Up", "wait 2", "press Accept", "wait 2");
+		Assert.DoesNotContain("Show notice: Quest Completed: The Cellar Ghoul", log);
+		Run(toFight);
 		Assert.Contains("Show notice: Quest Completed: The Cellar Ghoul", log);
-		Assert.Contains("  text Cellar Key: +25 XP (y -85.39281)", Screen());
-		Assert.Equal(50, PlayerLogic.Instance.experience);
 		Assert.Empty(QuestLogic.instance.quests);
+		Run("press Right", "wait 1", "press Left", "wait 1");
+		Assert.Contains("  text DialogueText: You're back! Come here, tell me what you found! (y -220)", Screen());
+		Assert.Equal(0, Count("End event: Hermit Notice"));
+		Run("press Accept", "wait 1");
+		Assert.Equal(1, Count("End event: Hermit Notice"));
+		Assert.Equal("yes", Meta.GetVariable("hermit_noticed"));
+		Run("press Left", "wait 1", "press Up", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Left", "wait 1", "press Up", "wait 1");
+		Run("press Right", "wait 2", "press Accept", "wait 1", "press Accept", "wait 3");
+		Assert.Equal(1, Count("End event: Hermit Thanks"));
+		Assert.Equal(new Vector2(4, 10), GameObject.Find("Hermit").GetComponent<MapEntity>().Position);
+		Assert.Equal(new Vector2(5, 11), PlayerAt());
 	}
 
 	[Fact]
@@ -128,6 +148,21 @@ public class StoryTests : GameTest
 		Run("press Accept", "wait 2", "press Left", "wait 1", "press Up", "wait 2");
 		Assert.Equal(new Vector2(5, 12), PlayerAt());
 		Assert.Equal(1, Count("End event: Cellar Start"));
+	}
+
+	// What the level made in play, a ghoul that the bone shaman summoned and the ghost that the hermit called up, is made
+	// again from the save after Main Menu and Continue.
+	[Fact]
+	public void ASummonedGhoulAndTheGhostAreMadeAgainAfterContinue()
+	{
+		string[] menuAndContinue = { "key Escape", "wait 2", "tap Main Menu", "wait 4", "tap Continue", "wait 1" };
+		Play("talents-barbarian.txt", "Rend on the shaman");
+		Run(menuAndContinue);
+		Run("tap Slot 1", "wait 6");
+		Assert.True(EntitiesLogic.Instance.GetAll().Single(e => e.name == "Risen Ghoul #S0").summoned);
+		Run("key Escape", "wait 2", "tap Main Menu", "wait 4", "tap New Game", "wait 1", "tap Slot 2", "wait 1", "type Rose Aria", "tap Play", "wait 2", "key Escape", "wait 4");
+		Run(takeQuests, menuAndContinue, new[] { "tap Slot 2", "wait 6" }, toRumble, rumbleDone, toGhost);
+		Assert.Contains("Show notice: Quest Completed: The Lost Ring", log);
 	}
 
 	[Fact]
@@ -239,16 +274,6 @@ public class StoryTests : GameTest
 		Host.Run("wait 1");
 		Assert.Equal("tried", Meta.GetVariable("moved"));
 		Assert.Equal(3, done);
-
-		// The hermit calls out when he comes back into range; his line turns him towards the player first.
-		Run(takeQuests);
-		GameObject.Find("Hermit").GetComponent<MapEntity>().enabled = false;
-		Run("press Down", "wait 1");
-		Assert.Contains("  text DialogueText: You're back! Come here, tell me what you found! (y -220)", Screen());
-		Assert.Equal(0, Count("End event: Hermit Notice"));
-		Run("press Accept", "wait 1");
-		Assert.Equal(1, Count("End event: Hermit Notice"));
-		Assert.Equal("yes", Meta.GetVariable("hermit_noticed"));
 	}
 
 	[Fact]

@@ -182,7 +182,7 @@ public class TalentsTests : GameTest
 		Assert.Contains("End event: Shaman Rises", shaman);
 		Assert.Contains("  circle Circle of Runes at 5, 1", shaman);
 		Assert.Contains("  bar Ghoul: 12/12", shaman);
-		Assert.True(Entity("Ghoul #S0").summoned);
+		Assert.True(Entity("Risen Ghoul #S0").summoned);
 		List<string> attack = log.Skip(log.IndexOf("Battle: Bone Shaman attacks Player (Melee)")).ToList();
 		Assert.Contains("  circle Circle of Runes at 5, 2", attack);
 		Assert.DoesNotContain(" shoot,", attack.First(l => l.StartsWith("  hud")));
