@@ -202,10 +202,12 @@ public static partial class Levels
 	}
 
 	// The ghost's prefab, with its event: it takes a turn each round, gives the ring back once, and drifts towards the exit.
+	// Called up in play, it is not in the save of the level's start that a Restart loads, so it is a cutscene figure.
 	static void GhostPrefab()
 	{
 		EventNPC ghost = NPC<EventNPC>("Ghost", EntityType.Interactive, 0, 0);
 		GameObject events = ghost.gameObject;
+		ghost.GetComponent<MapEntity>().cutsceneNPC = true;
 		ghost.targetName = "";
 		GiveItem give = Action<GiveItem>(events, "Ghost Gives The Ring");
 		give.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));

@@ -147,7 +147,7 @@ public class SavingTests : GameTest
 	}
 
 	// The story's state belongs to the game: after Restart and in a new game over the slot the hermit offers his quests
-	// again, and the quests window shows each one's objective and no progress of the game before.
+	// again and calls up the ghost, and the quests window shows each one's objective and no progress of the game before.
 	[Fact]
 	public void RestartAndANewGameOverTheSlotStartTheHermitsQuestsAfresh()
 	{
@@ -159,6 +159,7 @@ public class SavingTests : GameTest
 		Die();
 		Run("tap Restart", "wait 6");
 		Run(takeQuests);
+		Assert.Contains(EntitiesLogic.Instance.GetAll(), e => e.name == "Ghost");
 		ToMainMenu();
 		Run("tap New Game", "wait 1", "tap Slot 1", "wait 1", "tap Accept", "wait 1", "type Rose Cara", "tap Play", "wait 2", "key Escape", "wait 4");
 		Run(takeQuests);
