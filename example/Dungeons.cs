@@ -24,7 +24,7 @@ public static partial class Levels
 		Engine.RegisterScene("dungeon-3", () =>
 		{
 			GridDungeon grid = Generated<GridDungeon>("dungeon-3", "The Cisterns", "dungeon-2", "dungeon-4");
-			grid.maxRoomWidth = grid.maxRoomHeight = grid.cellSize; // a room keeps inside its cell
+			grid.maxRoomWidth = grid.maxRoomHeight = grid.cellSize - 1; // a room and its walls keep inside its cell, void between
 		});
 		Engine.RegisterScene("dungeon-4", () => Generated<PathDungeon>("dungeon-4", "The Pipeworks", "dungeon-3", "dungeon-5"));
 		Engine.RegisterScene("dungeon-5", () => Generated<SetDungeon>("dungeon-5", "The Deep Halls", "dungeon-4", "dungeon-6")
@@ -145,14 +145,14 @@ public static partial class Levels
 			exitTile.mapEvent.conditions = new MapCondition[0];
 			exitTile.mapEvent.param = "";
 		}
-		if (start)
+		if (start || end)
 		{
 			SpawnPoint spawn = Child(set, "Spawn", 1, 1).AddComponent<SpawnPoint>();
 			spawn.gameObject.tag = "Respawn";
-			spawn.defaultSpawn = true;
+			spawn.defaultSpawn = start;
 			spawn.fromLevel = "";
 		}
-		else if (!end)
+		else
 			Child(set, "Enemy", 2, 3);
 		if (exits == 15)
 			Chest(Child(set, "Chest A", 3, 1));

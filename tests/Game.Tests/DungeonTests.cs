@@ -57,32 +57,77 @@ public class DungeonTests : GameTest
 		Assert.StartsWith("#@.N#", Map()[1]);
 	}
 
-	[Fact]
-	public void EachGeneratorBuildsALevelWhoseStartReachesItsExit()
+	// The tiles of the level whose event leads out of it.
+	static List<Vector2> Exits(TilemapLogic map)
+	{
+		List<Vector2> exits = new List<Vector2>();
+		for (int x = 0; x < map.Width; x++)
+			for (int y = 0; y < map.Height; y++)
+			{
+				Tile tile = map.GetTileAt(new Vector2(x, y));
+				if (tile != null && tile.mapEvent != null && tile.mapEvent.actions.Any(a => a is ExitLevel))
+					exits.Add(new Vector2(x, y));
+			}
+		return exits;
+	}
+
+	// A few seeds of each generator, among them those that once broke its level (grid: an exception, no start exit;
+	// BSP: corridors that stopped short, an exit left at (0,0)). A generated level is saved on entry, so each seed's
+	// save is dropped first and the level is built anew.
+	[Theory]
+	[InlineData("dungeon-2", new[] { 1, 9, 41, 66, 78, 113, 170 })]
+	[InlineData("dungeon-3", new[] { 1, 9, 13, 25, 56, 80, 83, 116, 143, 344, 347, 391, 392 })]
+	[InlineData("dungeon-4", new[] { 1, 2, 3 })]
+	[InlineData("dungeon-5", new[] { 1, 2, 3 })]
+	public void EachGeneratorBuildsALevelWhoseStartReachesItsExit(string level, int[] seeds)
 	{
 		EnterDungeon();
-		foreach (string level in new[] { "dungeon-2", "dungeon-3", "dungeon-4", "dungeon-5" })
+		HashSet<string> built = new HashSet<string>();
+		foreach (int seed in seeds)
 		{
-			for (int seed = 1; seed <= 12; seed++)
-			{
-				Levels.seed = seed;
-				Run("level " + level, "wait 3");
-				TilemapLogic map = TilemapLogic.Instance;
-				Assert.Equal(level, Application.loadedLevelName);
-				List<Vector2> exits = new List<Vector2>();
-				for (int x = 0; x < map.Width; x++)
-					for (int y = 0; y < map.Height; y++)
-					{
-						Tile tile = map.GetTileAt(new Vector2(x, y));
-						if (tile != null && tile.mapEvent != null && tile.mapEvent.actions.Any(a => a is ExitLevel))
-							exits.Add(new Vector2(x, y));
-					}
-				Assert.True(exits.Count == 2, level + " seed " + seed + ": " + exits.Count + " exits");
-				foreach (InteractiveEntity opened in map.GetComponentsInChildren(typeof(InteractiveEntity), true))
-					opened.Deactivate();
-				Assert.True(map.FindPath(exits[0], exits[1]) != null, level + " seed " + seed + ": no path from start to exit");
-			}
+			Meta.RemoveFromSaved(level);
+			Levels.seed = seed;
+			int from = log.Count;
+			Run("level " + level);
+			for (int frame = 0; frame < 300 && Application.loadedLevelName != level; frame++)
+				Host.Frames(1);
+			Assert.Equal(level, Application.loadedLevelName);
+			string thrown = log.Skip(from).FirstOrDefault(l => l.Contains("Exception"));
+			Assert.True(thrown == null, level + " seed " + seed + ": " + thrown); // before the turns go on in a broken level
+			Run("wait 3");
+			thrown = log.Skip(from).FirstOrDefault(l => l.Contains("Exception"));
+			Assert.True(thrown == null, level + " seed " + seed + ": " + thrown);
+			TilemapLogic map = TilemapLogic.Instance;
+			built.Add(map.randomLevelString);
+			List<Vector2> exits = Exits(map);
+			Assert.True(exits.Count == 2, level + " seed " + seed + ": " + exits.Count + " exits");
+			foreach (InteractiveEntity opened in map.GetComponentsInChildren(typeof(InteractiveEntity), true))
+				opened.Deactivate();
+			Assert.True(map.FindPath(exits[0], exits[1]) != null, level + " seed " + seed + ": no path from start to exit");
 		}
+		Assert.Equal(seeds.Length, built.Count); // each seed its own level, none the save of another
+	}
+
+	// Through dungeon-5's end into dungeon-6, where the player is saved (back to the main menu, then Continue), and back
+	// into dungeon-5: he stands by the exit that he took (at the end set's spawn point), not at the start. Without the save
+	// in dungeon-6, the one made at the exit would put him back on the exit tile itself.
+	[Fact]
+	public void ComingBackFromDungeon6PutsThePlayerByDungeon5sExit()
+	{
+		EnterDungeon();
+		Levels.seed = 1;
+		Run("level dungeon-5", "wait 3");
+		Tile end = TilemapLogic.Instance.GetComponentsInChildren<Tile>().First(t => t.mapEvent != null && t.mapEvent.param == "dungeon-6");
+		Vector2 exit = new Vector2(end.x, end.y);
+		Assert.True(Vector2.Distance(PlayerLogic.Instance.entity.Position, exit) > 3);
+		PlayerLogic.Instance.entity.MoveToPosition(exit);
+		end.RunEvent(PlayerLogic.Instance.entity);
+		Run("wait 6", "key Escape", "wait 2", "tap Main Menu", "wait 3", "tap Continue", "wait 1", "tap Slot 1", "wait 6");
+		Assert.Equal("dungeon-6", Application.loadedLevelName);
+		Run("level dungeon-5", "wait 3");
+		Assert.Equal("dungeon-5", Application.loadedLevelName);
+		float distance = Vector2.Distance(PlayerLogic.Instance.entity.Position, exit);
+		Assert.True(distance > 0 && distance < 3, "player at " + PlayerLogic.Instance.entity.Position + ", exit at " + exit);
 	}
 
 	[Fact]

@@ -387,6 +387,9 @@ public class SetDungeon : RandomDungeon {
 	
 	public override void GenerateDungeon(TilemapLogic map, out int[,] tiles, out int[,] doors) { tiles = doors = new int[0, 0]; } // sets, not tiles: see GenerateMap
 	public override void GenerateMap(TilemapLogic map) {
+		if (randomSeed == 0)
+			randomSeed = (int)System.DateTime.Now.Ticks;
+		Random.seed = randomSeed;
 		ArrayList used = new ArrayList();
 		ArrayList descs = new ArrayList();
 		ArrayList ids = new ArrayList();

@@ -204,7 +204,8 @@ public class GridDungeon : RandomDungeon
 			int rx = Random.Range(0, width);
 			int ry = Random.Range(0, height);
 			
-			ConnectRandom(grid[rx, ry]);
+			if(grid[rx, ry].connected)
+				ConnectRandom(grid[rx, ry]);
 		}
 		
 		lastLen = count;

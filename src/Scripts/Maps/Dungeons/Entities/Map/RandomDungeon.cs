@@ -881,12 +881,12 @@ public abstract class RandomDungeon : MonoBehaviour {
 
 				for(int i = minX; i <= maxX; i++)
 				{
-					map[i, minY] = 1;
+					map[i, (int)corridor.start.y] = 1;
 				}
 				
 				for(int i = minY; i <= maxY; i++)
 				{
-					map[minX, i] = 1;
+					map[(int)corridor.end.x, i] = 1;
 				}
 			}
 		}
