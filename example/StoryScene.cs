@@ -159,9 +159,9 @@ public static partial class Levels
 		step.x = x;
 		step.y = z + 1;
 		step.postMove = turn;
-		MapEvent thanks = Event(events, "Hermit Thanks",
-			Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help."),
-			phase, SetLocal(events, "Hermit Thanks You", "hermit", "thanked"), step);
+		Dialogue thanksWords = Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help.");
+		SetLocalVariable thanked = SetLocal(events, "Hermit Thanks You", "hermit", "thanked");
+		MapEvent thanks = Event(events, "Hermit Thanks", thanksWords, phase, thanked, step);
 		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
 		// Thanked from his left, where he would step, he steps down instead.
 		MoveNPC stepDown = Action<MoveNPC>(events, "Hermit Steps Down");
@@ -175,7 +175,7 @@ public static partial class Levels
 		onHisLeft.flag = "";
 		onHisLeft.x = x;
 		onHisLeft.y = z + 1;
-		MapEvent thanksFromLeft = Event(events, "Hermit Thanks", thanks.actions[0], phase, thanks.actions[2], stepDown);
+		MapEvent thanksFromLeft = Event(events, "Hermit Thanks", thanksWords, phase, thanked, stepDown);
 		thanksFromLeft.conditions = new List<MapCondition>(thanks.conditions) { onHisLeft }.ToArray();
 		thanksFromLeft.alternativeEvent = thanks;
 
