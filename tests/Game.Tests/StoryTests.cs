@@ -142,6 +142,7 @@ public class StoryTests : GameTest
 		Assert.Equal(1, Meta.storyPhase);
 		Assert.Equal("thanked", GameObject.Find("Hermit").GetComponent<FriendlyNPC>().GetLocalVariable("hermit"));
 		Assert.Equal(new Vector2(5, 11), GameObject.Find("Hermit").GetComponent<MapEntity>().Position);
+		Assert.DoesNotContain("  sprite Quest Marker(Clone): main quest", Screen());
 		Run("press Up", "wait 2");
 		Assert.Contains("  text DialogueText: The cellar is quiet again. The way down is yours, friend. (y -220)", Screen());
 		Run("press Accept", "wait 2", "press Left", "wait 1", "press Up", "wait 2");

@@ -140,7 +140,7 @@ public class FriendlyNPC : EntityController, Savable
 			if(entityValues["hasQuest"] != null && entityValues["hasQuest"].ToString() == "True")
 				hasQuest = true;
 			else
-				hasQuest = false;
+				QuestGiven();
 			
 			if(entityValues["lastVisit"] != null)
 				lastVisit = Toolbox.ParseInt(entityValues["lastVisit"].ToString());
