@@ -110,7 +110,7 @@ public class Floaters : MonoBehaviour {
 		Vector3 offsetVector = new Vector3(Screen.width / 2, Screen.height / 2, -500);
 
 		float t = 0;
-		while(t < 1) {
+		while(t < 1 && floater.gameObject.active) {
 			if(!IngameUI.instance.isOpen) {
 				if(definition.isWorldPosition) {
 					if(definition.mapEntity != null)
@@ -132,6 +132,7 @@ public class Floaters : MonoBehaviour {
 			t += Time.deltaTime / duration;
 		}
 		floater.gameObject.active = false;
+		currentDefinitions.Remove(currentDefinitions.Find(d => d.text == definition.text));
 	}
 
 	private FloaterDefinition GetDefinitionFor(SpriteText text) {

@@ -260,6 +260,37 @@ public class SavingTests : GameTest
 		Assert.DoesNotContain("panel Fullscreen Panel", Shown("screen"));
 	}
 
+	[Fact]
+	public void AFloaterFadesOutOnceItsTimeIsUp()
+	{
+		Start();
+		GameObject go = new GameObject("Floater");
+		go.AddComponent<GUIText>();
+		go.AddComponent<GUITexture>();
+		FloaterLogic floater = go.AddComponent<FloaterLogic>();
+		floater.floatTime = 0.5f;
+		floater.Create("Hit", Color.white);
+		Run("frames 50"); // its half second, then half of its one-second fade
+		Assert.InRange(go.GetComponent<GUIText>().material.color.a, 0.45f, 0.55f);
+		Run("frames 30");
+		Assert.True(go == null);
+	}
+
+	[Fact]
+	public void AManaBarOfFewerDotsThanTheStartingManaShowsItsMaximum()
+	{
+		Start();
+		ManaBar bar = null;
+		Engine.Build(() =>
+		{
+			bar = new GameObject("Mana Bar").AddComponent<ManaBar>();
+			bar.gameObject.AddComponent<GUITexture>();
+			bar.manaDot = new Texture2D(4, 4);
+			bar.maxMana = 3;
+		});
+		Assert.Equal(3, bar.mana);
+	}
+
 	// The save rules: every key carries the slot, a level's keys its name; Save snapshots the level and the variables
 	// that game over goes back to; the shown tutorials belong to the slot's game.
 	[Fact]

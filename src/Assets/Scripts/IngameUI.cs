@@ -527,10 +527,10 @@ public class IngameUI : UIBase
 
     public bool ShowShop(Shop shop)
     {
+        if (isInTransition) return false;
         isShop = true;
         _isOpen = true;
         mode = DIALOGUE;
-        if (isInTransition) return false;
         ((ShopUI)GetAlternateReceiver("ShopItems")).shop = shop;
         OpenMenu("Shop", "ShopItems");
         return true;

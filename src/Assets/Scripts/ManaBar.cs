@@ -50,7 +50,7 @@ public class ManaBar : MonoBehaviour
         Texture2D tex = new Texture2D(manaDot.width * maxMana, manaDot.height);
         guiTexture.texture = tex;
         guiTexture.pixelInset = new Rect(guiTexture.pixelInset.x, guiTexture.pixelInset.y, tex.width, tex.height);
-        CreateTexture();
+        mana = _mana; // kept within maxMana, then drawn
 	}
 
 	// Use this for initialization

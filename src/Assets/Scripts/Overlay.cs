@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 public class Overlay : MonoBehaviour {
+	private static GameObject overlayObject;
 	private Texture2D fadeOverlay;
 	private Rect fullscreenRect;
 	private Color overlayColor;
@@ -17,9 +18,9 @@ public class Overlay : MonoBehaviour {
 	}
 	public static Overlay Create(Color dest, bool dontFadeIn) {
 		Overlay instance;
-		GameObject overlay = GameObject.Find("Overlay");
+		GameObject overlay = overlayObject;
 		if(overlay == null) {
-			GameObject go = new GameObject("Overlay");
+			GameObject go = overlayObject = new GameObject("Overlay");
 			instance = (Overlay)go.AddComponent(typeof(Overlay));	
 		} else {
 			instance = (Overlay)overlay.GetComponent(typeof(Overlay));	
@@ -33,6 +34,7 @@ public class Overlay : MonoBehaviour {
 		if(dontFadeIn) {
 			instance.overlayColor = Color.white;
 		}
+		instance.StopAllCoroutines();
 		instance.StartCoroutine(instance.FadeIn());
 		return instance;
 	}
@@ -79,7 +81,8 @@ public class Overlay : MonoBehaviour {
 	}
 	
 	void Setup() {
-		fadeOverlay = new Texture2D(1,1);
+		if(fadeOverlay == null)
+			fadeOverlay = new Texture2D(1,1);
 		fadeOverlay.SetPixel(0, 0, destColor);
 		fadeOverlay.Apply();
 	}

@@ -399,7 +399,8 @@ public class GUILogic
         expHeight = (int)experienceBarSprite.height;
 
         yield return null;
-        PlayerLogic.Instance.UpdateStatusBar();
+        if (PlayerLogic.Instance != null) // could be in menu
+            PlayerLogic.Instance.UpdateStatusBar();
     }
 
 	public static void CleanUp()

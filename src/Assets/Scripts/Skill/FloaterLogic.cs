@@ -11,6 +11,7 @@ public class FloaterLogic : MonoBehaviour {
 	
 	public bool dontFloat = false;
 	public float floatTime = 2.0f;
+	bool fading = false;
 	
 	// Use this for initialization
 	void Start () {
@@ -48,8 +49,8 @@ public class FloaterLogic : MonoBehaviour {
 		}
 	
 		floatTime -= Time.deltaTime;
-		if ( floatTime <= 0.0f ) {
-			
+		if ( floatTime <= 0.0f && !fading ) {
+			fading = true;
 			StartCoroutine(FadeOut());
 		}
 	}
