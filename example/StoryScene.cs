@@ -107,7 +107,7 @@ public static partial class Levels
 		Quest rats = (Quest)Resources.Load("Quests/The Cellar Ghoul", typeof(Quest));
 		Quest ring = (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest));
 		hermit.hasQuest = true;
-		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, false), Local(events, "Nothing Asked", "hermit", "", false) };
+		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, true), Local(events, "Nothing Asked", "hermit", "", false) };
 
 		// Notice: once, when the hermit comes back into view after the quests were given.
 		ShortMessage calls = Short(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
@@ -142,7 +142,7 @@ public static partial class Levels
 		AreDead ratDead = Condition<AreDead>(events, "Rat Is Dead", false);
 		ratDead.target = "Ghoul";
 		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more groaning down there. Well done!"), completeRats);
-		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, true), ratDead };
+		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, false), ratDead };
 
 		AreDead ratsDead = Condition<AreDead>(events, "Rats Are Dead", false);
 		ratsDead.target = "Ghoul";
@@ -162,7 +162,7 @@ public static partial class Levels
 		Dialogue thanksWords = Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help.");
 		SetLocalVariable thanked = SetLocal(events, "Hermit Thanks You", "hermit", "thanked");
 		MapEvent thanks = Event(events, "Hermit Thanks", thanksWords, phase, thanked, step);
-		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, false), Has(events, "Ring Done", ring, false), ratsDead, hasRing };
+		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, true), Has(events, "Ring Done", ring, true), ratsDead, hasRing };
 		// Thanked from his left, where he would step, he steps down instead.
 		MoveNPC stepDown = Action<MoveNPC>(events, "Hermit Steps Down");
 		stepDown.entityName = "Hermit";
@@ -218,7 +218,7 @@ public static partial class Levels
 			give, drift);
 		CanSee sees = Condition<CanSee>(events, "Ghost Sees The Player", false);
 		sees.lookAt = CanSee.Direction.Left;
-		ghost.myEvent.conditions = new MapCondition[] { Has(events, "Ring Still Sought", (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest)), true), sees };
+		ghost.myEvent.conditions = new MapCondition[] { Has(events, "Ring Still Sought", (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest)), false), sees };
 		Engine.RegisterResource("Prefabs/Ghost", ghost.gameObject);
 	}
 

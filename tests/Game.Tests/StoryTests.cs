@@ -92,6 +92,45 @@ public class StoryTests : GameTest
 	// Talking to the hermit while the ghoul lives only reminds; the ring and the fight complete the quests. Back from the
 	// fight through his open door he calls out once (his line turns him towards the player first); thanked from his left,
 	// he steps down, off the player's tile.
+	// An Accept held down from before the hermit speaks and let go in his window does not pass his first line.
+	[Fact]
+	public void AnAcceptHeldFromBeforeTheDialogueDoesNotPassItsFirstLine()
+	{
+		StartInDungeon();
+		Run("press Right", "wait 1");
+		Input.SetButton("Accept", true);
+		Run("press Right", "wait 2");
+		Input.SetButton("Accept", false);
+		Run("frames 2");
+		Assert.Contains("  text DialogueText: A visitor! A ghoul has taken the cellar, behind the door by the barrel. (y -220)", Screen());
+	}
+
+	// An NPC with a quest outside his story phases is gone at his start, and the marker that he showed on waking with him.
+	[Fact]
+	public void AnNPCOutsideTheStoryPhasesLeavesNoQuestMarker()
+	{
+		StartInDungeon();
+		GameObject go = new GameObject("Pilgrim");
+		go.SetActiveRecursively(false);
+		go.transform.position = new Vector3(3, 0, 12);
+		Levels.Animate(go, "idle", "idle-neutral", "run");
+		go.AddComponent<AudioSource>();
+		Levels.Child(go, "Model").AddComponent<MeshRenderer>();
+		MapEntity entity = go.AddComponent<MapEntity>();
+		entity.type = EntityType.Friendly;
+		entity.sounds = new AudioClip[0];
+		entity.entityClass = "";
+		FriendlyNPC pilgrim = go.AddComponent<FriendlyNPC>();
+		pilgrim.hasQuest = true;
+		pilgrim.questConditions = new MapCondition[0];
+		pilgrim.minStoryLevel = 1;
+		pilgrim.maxStoryLevel = 2;
+		go.SetActiveRecursively(true);
+		Run("frames 2");
+		Assert.Null(GameObject.Find("Pilgrim"));
+		Assert.Single(Engine.AllObjects(), o => o.name == "Quest Marker(Clone)");
+	}
+
 	[Fact]
 	public void TheHermitsQuestsAreCompletedByTheRingAndByFightingTheGhoul()
 	{
@@ -245,6 +284,18 @@ public class StoryTests : GameTest
 		Assert.Equal(2, done);
 		Assert.False(Meta.eventRunning);
 		Assert.Equal(0, Count("End event: Gate"));
+	}
+
+	[Fact]
+	public void HasQuestHoldsWhileThePlayerHoldsTheQuest()
+	{
+		StartInDungeon();
+		MapEvent held = Event("Held", Set("held", "yes"));
+		Condition<HasQuest>(held, "Holds The Ghoul Quest", false).quest = Quest.LoadQuest("The Cellar Ghoul");
+		Assert.False(Check(held));
+		QuestLogic.instance.AddQuest(Quest.LoadQuest("The Cellar Ghoul"));
+		Assert.True(Check(held));
+		Assert.Equal("yes", Meta.GetVariable("held"));
 	}
 
 	[Fact]

@@ -69,7 +69,7 @@ public class MessageWindow : MonoBehaviour
         {
             isDown = true;
         }
-        if ((isDown && Input.GetMouseButtonUp(0)) || Input.GetButtonUp("Accept"))
+        if (isDown && (Input.GetMouseButtonUp(0) || Input.GetButtonUp("Accept")))
         {
             if (currentMessage == messages.Length - 1)
             {

@@ -585,7 +585,7 @@ public class Meta : MonoBehaviour
 		string[] vals = SaveGame.GetString(ConvertId("unlockedCities"),string.Empty).Split(","[0]);
 		foreach(string r in vals)
 		{
-			if (r.Trim()!=cityName)
+			if (r.Trim()!=cityName && r.Trim()!=string.Empty)
 				lvl.Add(r);
 		}
 		
@@ -599,7 +599,7 @@ public class Meta : MonoBehaviour
 	public static void DisposeEvent(string eventName)
 	{
 		string events = SaveGame.GetString(ConvertId("disposedEvents"),string.Empty);
-		events+=eventName;
+		events+=eventName+" ";
 		SaveGame.SetString(ConvertId("disposedEvents"),events);
 	}
 	

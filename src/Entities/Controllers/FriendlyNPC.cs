@@ -45,7 +45,7 @@ public class FriendlyNPC : EntityController, Savable
 		//Check quest conditions
 		foreach(MapCondition condition in questConditions)
 		{
-			if(condition.Check(myEntity) == false)
+			if(condition.Check(myEntity) == condition.not)
 				return false;
 		}
 		
@@ -61,6 +61,7 @@ public class FriendlyNPC : EntityController, Savable
 	        if(storyLevel < minStoryLevel || storyLevel > maxStoryLevel)
 	        {
 	        	EntitiesLogic.Instance.RemoveEntity(myEntity);
+	        	Destroy(questMarker);
 	        	Destroy(gameObject);
 	        	return;
 	        }

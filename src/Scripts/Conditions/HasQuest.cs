@@ -11,6 +11,6 @@ public class HasQuest : MapCondition
 
 	public override bool Check (MapEntity entity)
 	{
-		return !QuestLogic.instance.HasQuest(quest.name);
+		return QuestLogic.instance.HasQuest(quest.name);
 	}
 }

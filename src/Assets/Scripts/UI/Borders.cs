@@ -40,6 +40,7 @@ public class Borders : MonoBehaviour
 
         _instance.SetInsets();
 
+        _instance.StopAllCoroutines();
         _instance.StartCoroutine(_instance.Fade(true));
     }
 
@@ -59,6 +60,7 @@ public class Borders : MonoBehaviour
 
         _instance.SetInsets();
 
+        _instance.StopAllCoroutines();
         if (callback != null)
             callback();
     }
@@ -74,6 +76,7 @@ public class Borders : MonoBehaviour
         if(_instance != null && _instance.gameObject.active)
         {
             _instance.bordersDone = callback;
+            _instance.StopAllCoroutines();
             _instance.StartCoroutine(_instance.Fade(false));
         }
     }

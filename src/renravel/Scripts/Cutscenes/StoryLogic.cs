@@ -244,7 +244,7 @@ public class StoryLogic : UIBase {
       backgroundSprite.renderer.material.shader = Shader.Find("Transparent/Vertex Colored");
       backgroundSprite.renderer.material.color = Color.gray;
 
-      backgroundPanel.AddChild(backgroundPanel.gameObject);
+      backgroundPanel.AddChild(backgroundSprite.gameObject);
 
       backgroundSprite.transform.parent = backgroundPanel.transform;
 

@@ -27,7 +27,7 @@ public class DefenseStrike : MapAction {
    public IEnumerator LightningStrike() {
       yield return new WaitForSeconds(1);
 
-      lightning.SetActiveRecursively(false);
+      Destroy(lightning);
       EndAction();
    }
 }
