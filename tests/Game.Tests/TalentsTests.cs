@@ -87,6 +87,19 @@ public class TalentsTests : GameTest
 		Assert.Equal(70, Player.sheet.hitpoints);
 	}
 
+	// The talent choice cancelled gives back the path's level and hit points and keeps the player's level
+	[Fact]
+	public void ATalentChoiceCancelledKeepsTheLevelAndTakesBackThePathsHitPoints()
+	{
+		Play("talents.txt", "The shaman's talent point");
+		Run("tap Shaman", "wait 2");
+		Player.TalentSelected();
+		Run("wait 2");
+		Assert.Equal(new[] { 2, 1, 30 }, new[] { Player.level, Player.mageLevel, Player.sheet.hitpoints });
+		Run("tap Shaman", "wait 2");
+		Assert.Equal(new[] { 2, 2, 40 }, new[] { Player.level, Player.mageLevel, Player.sheet.hitpoints });
+	}
+
 	// A talent acquired in the window opened with the sidebar: after the confirm the sidebar is back with its Close
 	[Fact]
 	public void TheSidebarComesBackAfterTheConfirm()
@@ -128,6 +141,17 @@ public class TalentsTests : GameTest
 		Assert.Contains("  sprite Skill Slot 4: Circle of Runes acquired", Screen());
 	}
 
+	// A skill without a skill icon gets no button on the bar, and the next skill takes its key
+	[Fact]
+	public void ASkillWithoutAnIconLeavesItsKeyToTheNext()
+	{
+		StartInDungeon();
+		Acquire("Whirlwind").skillIcon = null;
+		Acquire("Circle of Runes");
+		Run("press Talents", "wait 2", "tap Close", "wait 2", "press Talent 1", "wait 2");
+		Assert.NotNull(MagicCircleLogic.instance.GetCircleAt(Player.entity.Position));
+	}
+
 	[Fact]
 	public void ASkillKeyUsesTheSkillOnTheTargetSpendsItsManaAndEndsTheTurn()
 	{
@@ -164,6 +188,24 @@ public class TalentsTests : GameTest
 		// the next Barbarian level's hit points, as its advantage reads
 		Assert.Contains("  text Barbarian Advantage: + 10 Hit Points (y 40)", Since("xp 600"));
 		Assert.Equal(145, Player.sheet.hitpoints);
+	}
+
+	// Whirlwind on two monsters, the first behind a power field whose event ends the player's turn: the whirl does not
+	// end it again, so the player keeps his extra turn
+	[Fact]
+	public void AWhirlwindThatAPowerFieldEndsDoesNotEndTheTurnAgain()
+	{
+		Play("talents-barbarian.txt", "A mana potion, then Whirlwind");
+		Run("press Mana Potion", "wait 2", "press Talent 2", "wait 5");
+		MapEntity[] around = Player.entity.GetSurroundingEntities().Where(e => e.type == EntityType.Enemy).ToArray();
+		around[0].characterSheet.powerField = true;
+		around[0].characterSheet.specialEvent = Levels.Event(new GameObject("Events"), "Power Field");
+		around[1].characterSheet.hitpoints = 100;
+		around[1].characterSheet.RecoverHP(100);
+		Player.entity.AddTurns(1);
+		Run("press Accept", "wait 5");
+		Assert.Contains("End event: Power Field", Since("press Accept"));
+		Assert.DoesNotContain(Since("press Accept"), l => l.EndsWith(" attacks Player (Melee)"));
 	}
 
 	[Fact]

@@ -352,13 +352,12 @@ public class PlayerLogic : EntityController, Savable {
 	public void TalentSelected() {
 		for (int i = 0; i < talentPoints.Length; i++) {
 			if (talentPoints[i] > 0) {
-				level--;
 				talentPoints[i] = 0;
 				
 				switch (i) {
-					case 0: warriorLevel--; break;
-					case 1: rangerLevel--; break;
-					case 2: mageLevel--;   break;
+					case 0: warriorLevel--; sheet.hitpoints -= 15; break;
+					case 1: rangerLevel--; sheet.hitpoints -= 10; break;
+					case 2: mageLevel--;   sheet.hitpoints -= 10; break;
 				}
 				
 				OpenLevelUpMenu();

@@ -83,8 +83,9 @@ public class SkillPanel : MonoBehaviour {
 		Talent[] t2 = new Talent[talents.GetSkillCount()];
 		int ii=0;
 		foreach(Talent tt2 in t) {
-			if(tt2 != null) t2[ii++] = tt2;
+			if(tt2 != null && tt2.skillIcon != null) t2[ii++] = tt2;
 		}
+		System.Array.Resize(ref t2, ii);
 		
 		if(t2 == null || t2.Length == 0) return;
 			

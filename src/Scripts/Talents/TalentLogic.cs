@@ -302,7 +302,8 @@ public class TalentLogic : MonoBehaviour, Savable {
 					if (talents[i].Trim() == string.Empty) 
 						continue;
 
-					Talent talent = CreateTalent(Talent.Load(talents[i]));
+					Talent prefab = Talent.Load(talents[i]);
+					Talent talent = prefab != null ? CreateTalent(prefab) : null;
 					if (talent == null)
 					{
 						Debug.LogError("Error!!!!");

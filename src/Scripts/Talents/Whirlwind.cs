@@ -94,6 +94,7 @@ public class Whirlwind : Talent
 		}
 		
 		int ret = 0;
+		bool dead = false;
 		
 		if (value > 0)
 		{
@@ -105,6 +106,8 @@ public class Whirlwind : Talent
 					int damage = talents.entity.characterSheet.GetDamage(AttackType.Melee, 1, this, out dummy);
 
 					ret = entity.characterSheet.OnAttack(talents.entity, AttackType.Melee, value, damage, 0, this); 
+					if (ret == -1)
+						dead = true;
 					if (ret > 0)
 					{	
 						if (entity.IsAlive())
@@ -124,7 +127,7 @@ public class Whirlwind : Talent
 		
 		myEffect.SetActiveRecursively(false);
 		EntitiesLogic.Instance.NotifyActiveEnemies();
-		if (ret != -1) 
+		if (!dead)
 			talents.entity.EndTurn();
 
 	}	

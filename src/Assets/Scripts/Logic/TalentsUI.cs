@@ -89,7 +89,9 @@ public class TalentsUI : WindowBaseUI {
 		OpenPath(currentTree);
 		UpdateSkillBar();
 		
-		draggedIcon = IngameUI.instance.CreateSprite(null);
+		if ( draggedIcon == null ) {
+			draggedIcon = IngameUI.instance.CreateSprite(null);
+		}
 		draggedIcon.Hide(true);
 		
 		if ( levelUp ) {
