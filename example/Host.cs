@@ -94,6 +94,11 @@ public static class Host
 	// A control dragged with the mouse button held and let go at a screen point.
 	static void Drag(string name, float x, float y)
 	{
+		if (Control(name) == null)
+		{
+			print("Nothing to drag: " + name);
+			return;
+		}
 		ControlBase control = Control(name).GetComponent<ControlBase>();
 		Input.SetMouseButton(0, true);
 		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);

@@ -37,7 +37,7 @@ public class AudioController : MonoBehaviour
 
 	IEnumerator SwitchTo(AudioClip clip)
 	{
-		float volume = audio.volume;
+		float volume = Settings.musicVolume;
 		yield return StartCoroutine(Fade(audio, 0.5f, 0, null));
 		Debug.Log("Music: " + clip.name);
 		audio.clip = clip;

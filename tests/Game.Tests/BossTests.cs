@@ -240,4 +240,19 @@ public class BossTests : GameTest
 		Run("level dungeon-6", "wait 3");
 		Assert.Equal(music, log.Contains("Music: boss-battle"));
 	}
+
+	// Music changed again while it fades over to a track comes back at the music's volume
+	[Fact]
+	public void MusicChangedDuringAFadeComesBackAtTheMusicVolume()
+	{
+		log.Clear();
+		Host.Start(data, log.Add);
+		Run("level dungeon-6", "wait 3");
+		AudioController.instance.FadeTo(new AudioClip { name = "calm", length = 60f });
+		Run("wait 0.25");
+		Engine.AllObjects().First(o => o.name == "Boss Music").GetComponent<ChangeMusic>().OnRun();
+		Run("wait 2");
+		Assert.Contains("Music: boss-battle", log);
+		Assert.Equal(Settings.musicVolume, AudioController.instance.audio.volume);
+	}
 }

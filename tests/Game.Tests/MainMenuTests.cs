@@ -114,6 +114,20 @@ public class MainMenuTests : GameTest
 		Assert.Contains("  UIStateToggleBtn Vignetting: Vignetting [On]", Screen());
 	}
 
+	// A window size that no listed resolution matches: the graphics options show without fault and Apply saves them
+	[Fact]
+	public void GraphicsOptionsAtAnUnlistedWindowSizeApplyAndSave()
+	{
+		Start();
+		UnityEngine.Screen.SetResolution(1600, 900, false);
+		Run("tap Options", "wait 1", "tap Graphics Options", "wait 1", "tap Vignetting", "tap Apply", "wait 1");
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
+		Assert.Equal(1600, UnityEngine.Screen.width);
+		Start();
+		Run("tap Options", "wait 1", "tap Graphics Options", "wait 1");
+		Assert.Contains("  UIStateToggleBtn Vignetting: Vignetting [On]", Screen());
+	}
+
 	[Fact]
 	public void HelpCreditsAndExit()
 	{

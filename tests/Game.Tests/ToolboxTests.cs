@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -105,5 +106,43 @@ public class ToolboxTests
 		Assert.Equal(0, Toolbox.GetAsInt("page", table));
 		Assert.False(table.ContainsKey("char"));
 		Assert.Equal("32", Toolbox.GetValueFor("lineHeight", "common lineHeight=32 base=26\r"));
+	}
+
+	// A glyph's soft edge blends the same each time the text is printed
+	[Fact]
+	public void TextureFontsPrintTheSameTwice()
+	{
+		Texture2D glyphs = new Texture2D(1, 1);
+		glyphs.SetPixel(0, 0, new Color(1, 1, 1, 0.5f));
+		TextureGFX.CreateFont("soft", new TextAsset("common lineHeight=8\nchars count=1\nchar id=65 x=0 y=0 width=1 height=1 xadvance=2\n"), glyphs);
+		Texture2D first = new Texture2D(4, 4), second = new Texture2D(4, 4);
+		TextureGFX.PrintToTexture(0, 4, "A", first);
+		TextureGFX.PrintToTexture(0, 4, "A", second);
+		Assert.Equal(0.5f, first.GetPixel(0, 3).r, 3);
+		Assert.Equal(first.GetPixel(0, 3), second.GetPixel(0, 3));
+	}
+
+	// The HUD layout reads its fractions alike where a comma is the decimal separator, and a sprite placed by its uv stays put
+	[Fact]
+	public void HudLayoutsReadFractionsInAnyCultureAndKeepSpritesPlacedByUv()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture, comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
+		try
+		{
+			new GameObject("GUI").AddComponent<GUISpriteUI>();
+			GUIPanels panels = new GUIPanels(new TextAsset("uv: 64, 64\npip: 0, 0, 8, 8\ndot: 8, 0, 4, 4\nend\npanel: relative, 0.5, 0.25\nname: middle\nsprite: pip, 0, 0\nend\nelements:\nshade: 0;0;0;0.5, 10, 10\nend\n"));
+			Assert.Equal(new Vector2(Screen.width * 0.5f, Screen.height * 0.25f), panels.GetElementPosition("pip"));
+			Assert.Equal(0.5f, panels.GetColor("shade").a);
+			GUISprite dot = panels.CreateElement("dot", new Vector2(3, 4), -16);
+			panels.RepositionAllSprites();
+			Assert.Equal(new Vector3(3, 4, -16), dot.clientTransform.position);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }

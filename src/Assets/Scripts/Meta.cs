@@ -214,8 +214,8 @@ public class Meta : MonoBehaviour
 		if (!rectInit)
 		{		
 			rectInit = true;
-			int height = (int)(100f * ControlLogic.xMulti);
-			int width = (int)(250f * ControlLogic.yMulti);
+			int height = (int)(100f * ControlLogic.yMulti);
+			int width = (int)(250f * ControlLogic.xMulti);
 			int posStartx = Screen.width / 2 - width / 2;
 			int posStarty = Screen.height / 2 - height / 2;
 			dialogRect = new Rect(posStartx,posStarty,width,height);

@@ -126,7 +126,7 @@ public class Settings : MonoBehaviour
 		PlayerPrefs.SetInt("SSAO",SSAO?1:0);
 		PlayerPrefs.SetInt("vignetting",vignetting?1:0);
 		PlayerPrefs.SetInt("vSync",vSync?1:0);
-		PlayerPrefs.SetInt("hardwareCursor",hardwareCursor?1:0);
+		PlayerPrefs.SetInt("hardwareCursor",_hardwareCursor?1:0);
 		PlayerPrefs.SetInt("defaultCursor",defaultCursor?1:0);
 	}
 }

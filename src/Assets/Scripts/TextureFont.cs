@@ -89,7 +89,7 @@ public class TextureFont {
 		int y = top;
 		
 		for(int i = 0; i < chars.Length; ++i) {
-			FontCharacter ch = characters[chars[i]];
+			FontCharacter ch = chars[i] < characters.Length ? characters[chars[i]] : new FontCharacter();
 			TextureGFX.SetPixelsTransparent(x + ch.xOffset, y - ch.height - ch.yOffset, ch.width, ch.height, 
 			                                       dest, ch.colours);
 			
@@ -99,7 +99,7 @@ public class TextureFont {
 					if(kern.first == ch.id && kern.second == chars[i+1]) {
 						kerningModifier = kern.amount;
 						break;
-					} else if(ch.id > kern.first) {
+					} else if(kern.first > ch.id) {
 						break;	
 					}
 				}

@@ -90,11 +90,11 @@ public class TextureGFX : MonoBehaviour {
 				float alpha = colours[j].a;
 				
 				if(alpha > 0f) {
-					colours[j].a = 1f;
+					Color opaque = new Color(colours[j].r, colours[j].g, colours[j].b, 1f);
 					
 					Color colour;
 					if(alpha < 1f) 	colour = 							
-						Color.Lerp(dest.GetPixel(x+left,y+top),colours[j],alpha);
+						Color.Lerp(dest.GetPixel(x+left,y+top),opaque,alpha);
 					else colour = colours[j];
 					dest.SetPixel(x+left, y+top, colour);
 				}

@@ -315,7 +315,7 @@ public class MainMenuUI : UIBase
 	
 	public void ApplyOptions()
 	{
-		Resolution r = resolutions[currentResolutionIndex];
+		Resolution r = currentResolutionIndex != -1 ? resolutions[currentResolutionIndex] : new Resolution { width = Screen.width, height = Screen.height };
 		bool fullscreen = GetCheckboxState("FullScreen");
 		bool wasOptionChanged = false;
 		if(Settings.highendEffects != GetCheckboxState("HighEnd")){
@@ -512,7 +512,7 @@ public class MainMenuUI : UIBase
 	}
 	void Update()
 	{
-		if(resolutions != null){
+		if(resolutions != null && currentResolutionIndex != -1){
 			
 		
 		bool changed = false;

@@ -3,12 +3,12 @@ using UnityEngine;
 public abstract class MenuState : MonoBehaviour 
 {
 	public Texture2D background;
-	Rect backgroundRect = new Rect(0,0,Screen.width,Screen.height);
-	Rect titleRect = new Rect(Screen.width/2-100,5,200,30);
+	Rect backgroundRect;
+	Rect titleRect;
 	
 	public string buttonName;
 	public string title;
-	Rect BackButtonRect = PositionBackButton();
+	Rect BackButtonRect;
 
 	public bool ingame = false;
 	public bool isExit = false;

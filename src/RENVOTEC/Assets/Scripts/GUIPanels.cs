@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class GUIPanels
@@ -155,6 +156,7 @@ public class GUIPanels
         if (element.isButton)
         {
             makeMe = new GUISpriteButton(name, GetElementRect(element, width, height), element.depth, uvRect);
+            buttons.Add((GUITouchableSprite)makeMe);
         }
         else
         {
@@ -173,6 +175,8 @@ public class GUIPanels
 
     public void RepositionSprite(GUISprite sprite)
     {
+        if (!elements.ContainsKey(sprite.name))
+            return;
         Element el = (Element)elements[sprite.name];
 
         if (!el.isList && el.overlayTarget == string.Empty)
@@ -364,6 +368,8 @@ public class GUIPanels
             if (cleanLine.StartsWith("#"))
             {
                 string[] singleCommand = cleanLine.Substring(1).Split(' ');
+                if (singleCommand[0] == "if")
+                    ifNDef = !constants.ContainsKey(singleCommand[1]);
                 if (singleCommand[0] == "endif")
                     ifNDef = false;
                 if (singleCommand[0] == "else")
@@ -453,7 +459,7 @@ public class GUIPanels
                     panel.margin = int.Parse(arguments[0]);
                 else
                 if (command == "resize")
-                    sizes[arguments[0]] = new Vector2(float.Parse(arguments[1]), float.Parse(arguments[2]));
+                    sizes[arguments[0]] = new Vector2(float.Parse(arguments[1], CultureInfo.InvariantCulture), float.Parse(arguments[2], CultureInfo.InvariantCulture));
                 else
                 {
                     ParseElement(panel, depth, command, arguments);
@@ -471,13 +477,13 @@ public class GUIPanels
 
                 float[] validComponents = new float[components.Length];
                 for (int i = 0; i < components.Length; i++)
-                    validComponents[i] = float.Parse(components[i].Trim());
+                    validComponents[i] = float.Parse(components[i].Trim(), CultureInfo.InvariantCulture);
 
                 Color newColor = new Color(validComponents[0], validComponents[1], validComponents[2], validComponents.Length > 3 ? validComponents[3] : 1);
 
 
                 elementColors.Add(command, newColor);
-                sizes.Add(command, new Vector2(float.Parse(arguments[1]), float.Parse(arguments[2])));
+                sizes.Add(command, new Vector2(float.Parse(arguments[1], CultureInfo.InvariantCulture), float.Parse(arguments[2], CultureInfo.InvariantCulture)));
                 break;
             case ParseMode.None:
                 if (command == "limits")
@@ -496,7 +502,7 @@ public class GUIPanels
                     if (arguments[0] == "absolute")
                         panel = new GUIPanel(int.Parse(arguments[1]), int.Parse(arguments[2]));
                     if (arguments[0] == "relative")
-                        panel = new GUIPanel(float.Parse(arguments[1]), float.Parse(arguments[2]));
+                        panel = new GUIPanel(float.Parse(arguments[1], CultureInfo.InvariantCulture), float.Parse(arguments[2], CultureInfo.InvariantCulture));
                     if (arguments[0] == "auto")
                         panel = new GUIPanel(ParseVertical(arguments[1]), ParseHorizontal(arguments[2]), int.Parse(arguments[3]), int.Parse(arguments[4]));
                     mode = ParseMode.Panel;
@@ -544,7 +550,7 @@ public class GUIPanels
     Element ParseElement(GUIPanel panel, int depth, string command, string[] arguments)
     {
         string uvString = arguments[0].ToLower();
-        Vector2 pos = new Vector2(float.Parse(arguments[1]), float.Parse(arguments[2]));
+        Vector2 pos = new Vector2(float.Parse(arguments[1], CultureInfo.InvariantCulture), float.Parse(arguments[2], CultureInfo.InvariantCulture));
 
         bool isButton = false;
         if (command == "button" || command == "buttonlist")
