@@ -56,7 +56,10 @@ public static class Host
 			Frames(1);
 			break;
 		case "slide":
-			Control(words[1]).GetComponent<UISlider>().Slide(float.Parse(words[2]));
+			if (Control(words[1]) != null)
+				Control(words[1]).GetComponent<UISlider>().Slide(float.Parse(words[2]));
+			else
+				print("Nothing to slide: " + words[1]);
 			Frames(1);
 			break;
 		case "screen": Screen(); break;

@@ -60,7 +60,7 @@ public class TextureFont {
 				                                        fontCharacter.height
 				                                        );
 				
-				characters[id] = fontCharacter;
+				if(id < characters.Length) characters[id] = fontCharacter;
 			} 
 			
 			if(line.StartsWith("kernings")) {
