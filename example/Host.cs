@@ -56,7 +56,10 @@ public static class Host
 			Frames(1);
 			break;
 		case "slide":
-			Control(words[1]).GetComponent<UISlider>().Slide(float.Parse(words[2]));
+			if (Control(words[1]) != null)
+				Control(words[1]).GetComponent<UISlider>().Slide(float.Parse(words[2]));
+			else
+				print("Nothing to slide: " + words[1]);
 			Frames(1);
 			break;
 		case "screen": Screen(); break;
@@ -94,6 +97,11 @@ public static class Host
 	// A control dragged with the mouse button held and let go at a screen point.
 	static void Drag(string name, float x, float y)
 	{
+		if (Control(name) == null)
+		{
+			print("Nothing to drag: " + name);
+			return;
+		}
 		ControlBase control = Control(name).GetComponent<ControlBase>();
 		Input.SetMouseButton(0, true);
 		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);
