@@ -144,7 +144,10 @@ public class BossAI: EnemyAI {
 				}
 
 				Tile thunderTile = TilemapLogic.Instance.GetRandomWalkableTile(PlayerLogic.Instance.transform.position);
-				thunderstormPlaces[i].transform.position = thunderTile.transform.position;
+				if (thunderTile != null)
+					thunderstormPlaces[i].transform.position = thunderTile.transform.position;
+				else
+					thunderstormPlaces[i].SetActiveRecursively(false);
 
 				thunderCounters[i] = 0;
 

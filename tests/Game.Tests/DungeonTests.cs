@@ -101,6 +101,7 @@ public class DungeonTests : GameTest
 			built.Add(map.randomLevelString);
 			List<Vector2> exits = Exits(map);
 			Assert.True(exits.Count == 2, level + " seed " + seed + ": " + exits.Count + " exits");
+			Assert.True(map.GetComponent<RandomDungeon>().isLevelOk, level + " seed " + seed + ": not ok");
 			foreach (InteractiveEntity opened in map.GetComponentsInChildren(typeof(InteractiveEntity), true))
 				opened.Deactivate();
 			Assert.True(map.FindPath(exits[0], exits[1]) != null, level + " seed " + seed + ": no path from start to exit");
@@ -149,5 +150,37 @@ public class DungeonTests : GameTest
 		List<string> map = Map();
 		Assert.StartsWith("#####/####", map[4]);
 		Assert.Equal('E', map[5][7]);
+	}
+
+	// The door that slams behind the player in the cellar rumble opens forwards again.
+	[Fact]
+	public void TheDoorThatSlamsInTheRumbleOpensForwardsAgain()
+	{
+		EnterDungeon();
+		Run("press Right", "wait 1", "press Right", "wait 2", "press Accept", "wait 1", "press Accept", "wait 1", "press Accept", "wait 2",
+			"press Down", "wait 1", "press Down", "wait 2", "press Right", "wait 1", "press Right", "wait 2", "press Right", "wait 1", "press Right", "wait 1", "press Up", "wait 3",
+			"press Accept", "wait 1", "press Accept", "wait 2", "press Down", "wait 1", "press Left", "wait 0.1");
+		Door door = GameObject.Find("Door 1").GetComponent<Door>();
+		Assert.False(door.isActive);
+		Assert.Equal(1f, door.animation["Take 001"].speed);
+	}
+
+	// An entity that was cloned in play is saved under the engine's clone name, and Continue makes it again from the level's list.
+	[Fact]
+	public void ASavedCloneIsMadeAgainFromTheLevelsList()
+	{
+		EnterDungeon();
+		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Ghost"), new Vector3(4, 0, 1), Quaternion.identity);
+		Run("wait 1", "key Escape", "wait 2", "tap Main Menu", "wait 3", "tap Continue", "wait 1", "tap Slot 1", "wait 6");
+		Assert.Equal("dungeon-1", Application.loadedLevelName);
+		Assert.Contains(Engine.AllObjects(), o => o.name == "Ghost #0");
+	}
+
+	// A spot with no free floor around it has no random tile to give.
+	[Fact]
+	public void NoRandomWalkableTileFarFromTheMap()
+	{
+		EnterDungeon();
+		Assert.Null(TilemapLogic.Instance.GetRandomWalkableTile(new Vector3(100, 0, 100)));
 	}
 }

@@ -1181,7 +1181,7 @@ public class TilemapLogic : MonoBehaviour
             }
         }
         
-        return (Tile)list[Random.Range(0, list.Count)];
+        return list.Count > 0 ? (Tile)list[Random.Range(0, list.Count)] : null;
         
     }
     

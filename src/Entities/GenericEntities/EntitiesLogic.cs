@@ -537,7 +537,7 @@ public class EntitiesLogic : MonoBehaviour
 			{
 				if(enumerator.Key.ToString().IndexOf("(Clone)") != -1)
 				{
-					string baseName = enumerator.Key.ToString().Substring(0, enumerator.Key.ToString().IndexOf("(Clone)")-1);
+					string baseName = enumerator.Key.ToString().Substring(0, enumerator.Key.ToString().IndexOf("(Clone)")).Trim();
 					
 					foreach(GameObject ent in inactiveEntities)
 					{

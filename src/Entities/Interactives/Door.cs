@@ -55,6 +55,7 @@ public class Door : InteractiveEntity
 	
 	public bool Open(MapEntity actor)
 	{
+		animation["Take 001"].speed = 1f;
 		animation.Play();
 		
 		if(openClip != null)

@@ -368,6 +368,7 @@ public class SetDungeon : RandomDungeon {
 									((ExitLevel)action).addToSolved = finalLevel;
 									evt.param = nextLevel;
 									exitTiles.Add(tile);
+									hasExit = true;
 								}
 								break;
 								}

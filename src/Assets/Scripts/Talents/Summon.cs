@@ -50,7 +50,7 @@ public class Summon : Talent
         {
             Tile target = TilemapLogic.Instance.GetRandomWalkableTile(PlayerLogic.Instance.transform.position);
 
-            position = new Vector2(target.x, target.y);
+            position = target != null ? new Vector2(target.x, target.y) : talents.entity.Position;
         }
         else
         {
