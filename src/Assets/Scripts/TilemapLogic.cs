@@ -453,8 +453,8 @@ public class TilemapLogic : MonoBehaviour
             else
             {
                 InteractiveEntity entity = (InteractiveEntity)child.GetComponent(typeof(InteractiveEntity));
-                int x = (int)child.position.x;
-                int y = (int)child.position.z;
+                int x = (int)Mathf.Round(child.position.x);
+                int y = (int)Mathf.Round(child.position.z);
                 
                 int newX = x - minX;
                 int newY = y - minY;
@@ -1120,7 +1120,7 @@ public class TilemapLogic : MonoBehaviour
         {
         
         Meta.SetLevelTempSave("map", this.randomLevelString);
-        Meta.SetLevelSave("lights", this.lightsString);
+        Meta.SetLevelTempSave("lights", this.lightsString);
 
         
             RandomDungeon dungeon = (RandomDungeon)GetComponent(typeof(RandomDungeon));
@@ -1326,14 +1326,22 @@ public class TilemapLogic : MonoBehaviour
     public void Resize(int width, int height)
     {
         Tile[,] map = new Tile[width, height];
+        InteractiveEntity[,] objects = new InteractiveEntity[width, height];
+        GameObject[,] props = new GameObject[width, height];
         for(int x = 0; x < width && x < this.width; x++)
         {
             for(int y = 0; y < height && y < this.height; y++)
             {
                 map[x, y] = this.tiles[x, y];
+                objects[x, y] = objectMap[x, y];
+                props[x, y] = propMap[x, y];
             }
         }
         tiles = map;
+        objectMap = objects;
+        propMap = props;
+        this.width = width;
+        this.height = height;
     }
     
     public bool IsBlocked(Vector2 pos)

@@ -194,7 +194,7 @@ public class GridDungeon : RandomDungeon
 		
 		foreach(GridCell cell in allCells)
 		{
-			Connect(cell, 50);
+			Connect(cell, count + 1);
 		}
 
 		int extraConnect = Random.Range(0, width) + connectivity;

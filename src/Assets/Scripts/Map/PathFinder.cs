@@ -70,8 +70,11 @@ public class PathFinder {
 
 		if (newTile != null) {
 			// update node if its a better path
-			if (node.G + 10 < newTile.G) 
+			if (node.G + 10 < newTile.G) {
 				newTile.parent = node;
+				newTile.G = node.G + 10;
+				newTile.F = newTile.G + newTile.H;
+			}
 		} else {
 			if (map[(int)newTilePos.x, (int)newTilePos.y] != null) {
 				if  ((TilemapLogic.Instance==null? map[(int)newTilePos.x, (int)newTilePos.y].walkable : TilemapLogic.Instance.IsFree((int)newTilePos.x, (int)newTilePos.y, checkEntities) || (newTilePos.x==end.x && newTilePos.y==end.y)) && IsAlreadyClosed(newTilePos)==false) {

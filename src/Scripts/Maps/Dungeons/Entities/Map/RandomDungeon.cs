@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 [RequireComponent(typeof(TilemapLogic))]
 public abstract class RandomDungeon : MonoBehaviour {
@@ -98,7 +99,7 @@ public abstract class RandomDungeon : MonoBehaviour {
 			Vector3 pos = new Vector3(room.x + room.width / 2f, 1f, room.y + room.height / 2f);
 			
 			int index = UnityEngine.Random.Range(0, lights.Length);
-			lightsString += index + " = " + pos.x + ", " + pos.z + ";";
+			lightsString += index + " = " + pos.x.ToString(CultureInfo.InvariantCulture) + ", " + pos.z.ToString(CultureInfo.InvariantCulture) + ";";
 			GameObject.Instantiate(lights[index], pos, Quaternion.identity);
 		}
 
@@ -116,8 +117,8 @@ public abstract class RandomDungeon : MonoBehaviour {
 			string[] eq = ls.Trim().Split('=');
 			int index = int.Parse(eq[0].Trim());
 			string[] coords = eq[1].Trim().Split (',');
-			float x = float.Parse(coords[0].Trim());
-			float y = float.Parse(coords[1].Trim());
+			float x = float.Parse(coords[0].Trim(), CultureInfo.InvariantCulture);
+			float y = float.Parse(coords[1].Trim(), CultureInfo.InvariantCulture);
 			Vector3 pos = new Vector3(x, 1f, y);
 			
 			GameObject.Instantiate(lights[index], pos, Quaternion.identity);
