@@ -100,7 +100,7 @@ public class DiceHolder: MonoBehaviour {
 		this.delay = delay;
 		this.freeReroll = freeReroll;
 		this.isDefensive = isDefensive;
-		if (opponent != null) this.opponent = (DiceHolder) opponent.GetComponent(typeof(DiceHolder));
+		this.opponent = opponent != null ? (DiceHolder) opponent.GetComponent(typeof(DiceHolder)) : null;
 
 		waitingForReroll = true;
 		rollTime = 0;
@@ -163,7 +163,7 @@ public class DiceHolder: MonoBehaviour {
 			rollTimeAdjustment[i] = -Random.Range(0.3f, 0.5f);
 		}
 
-		if (myEntity.talents != null) converted = myEntity.talents.ConvertRolls(results, attackType, isDefensive);
+		converted = myEntity.talents != null ? myEntity.talents.ConvertRolls(results, attackType, isDefensive) : null;
 		int[] sheetConverted = myEntity.characterSheet.ConvertRolls(converted == null ? results : converted,
 			attackType, isDefensive);
 		if (sheetConverted != null) converted = sheetConverted;
@@ -228,7 +228,7 @@ public class DiceHolder: MonoBehaviour {
 				if (ignore[i]) continue;
 
 				// Xposition separates one die's throw from others
-				Vector2 target1 = new Vector2(opponent.transform.position.x, opponent.transform.position.z);
+				Vector2 target1 = opponent != null ? new Vector2(opponent.transform.position.x, opponent.transform.position.z) : new Vector2(owner.transform.position.x, owner.transform.position.z);
 				Vector2 me = new Vector2(owner.transform.position.x, owner.transform.position.z);
 				Vector2 dir = (target1 - me);
 				int angle = Mathf.RoundToInt(Mathf.Atan2(dir.x, dir.y) * 180 / Mathf.PI);
@@ -352,7 +352,7 @@ public class DiceHolder: MonoBehaviour {
 		}
 
 
-		if (myEntity.talents != null) converted = myEntity.talents.ConvertRolls(results, attackType, isDefensive);
+		converted = myEntity.talents != null ? myEntity.talents.ConvertRolls(results, attackType, isDefensive) : null;
 		int[] sheetConverted = myEntity.characterSheet.ConvertRolls(converted == null ? results : converted,
 			attackType, isDefensive);
 		if (sheetConverted != null) converted = sheetConverted;

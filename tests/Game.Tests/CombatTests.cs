@@ -130,6 +130,33 @@ public class CombatTests : GameTest
 		Assert.Contains("panel LevelUp", screen);
 	}
 
+	// Below its evade threshold the ghoul next to the player steps away, to a tile within its range of its start, instead of striking
+	[Fact]
+	public void EvadingEnemyStepsAwayWithinItsRange()
+	{
+		Play("combat-won.txt", "The archer is dead");
+		MapEntity ghoul = Monster("Ghoul");
+		ghoul.GetComponent<EnemyAI>().evadeThreshold = 2;
+		Run("press Accept", "wait 3");
+		Assert.DoesNotContain("Battle: Ghoul attacks Player (Melee)", Since("press Accept"));
+		Assert.Equal(2, Vector2.Distance(ghoul.Position, PlayerLogic.Instance.entity.Position), 2);
+	}
+
+	// A monster on its rounds that cannot reach its waypoint (in a wall) waits its turn out
+	[Fact]
+	public void WaypointOutOfReachIsWaitedFor()
+	{
+		Log("level dungeon-1", "wait 3");
+		EnemyAI ghoul = Monster("Ghoul").GetComponent<EnemyAI>();
+		ghoul.waypoints = new[] { new GameObject("Waypoint").transform };
+		typeof(EnemyAI).GetField("currentMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ghoul, EnemyAI.AIMode.Waypoints);
+		Vector2 at = ghoul.GetComponent<MapEntity>().Position;
+		ghoul.RunTurn();
+		Run("wait 1");
+		Assert.Contains("Path was blocked", log);
+		Assert.Equal(at, ghoul.GetComponent<MapEntity>().Position);
+	}
+
 	// Mana potion refused at full mana, healing potion drunk (+15) without ending the turn; Accept then skips the turn
 	[Fact]
 	public void PotionsAndSkip()
@@ -191,6 +218,39 @@ public class CombatTests : GameTest
 		Player.magicResistance = 3;
 		Assert.Equal(taken, Player.OnAttack(Monster("Ghoul"), type, hits, damage, 0, null));
 		Assert.Equal(30 - taken, Player.GetHP());
+	}
+
+	// A hit past toughness without an attacker (a trap's, a state's) pierces as any other
+	[Fact]
+	public void PiercingHitWithoutAnAttacker()
+	{
+		Log("level dungeon-1", "wait 3");
+		Player.baseToughness = 0;
+		Assert.Equal(8, Player.OnAttack(null, AttackType.Melee, 2, 8, 0, null));
+		Assert.Equal(22, Player.GetHP());
+	}
+
+	// A state given again extends the one of its name, also past the slot of a state taken off before it
+	[Fact]
+	public void StateGivenAgainExtendsItsNamesakeAfterAGap()
+	{
+		Log("level dungeon-1", "wait 3");
+		Assert.True(Player.AddState(Player, "Bleed", CharacterState.Bleeding, 3));
+		Assert.True(Player.AddState(Player, "Rage", CharacterState.Raged, 3));
+		Player.RemoveState("Bleed");
+		Assert.False(Player.AddState(Player, "Rage", CharacterState.Raged, 5));
+		Player.RemoveState("Rage");
+		Assert.False(Player.HasState("Rage"));
+	}
+
+	// A talented state whose talent is not found (its caster gone) adds nothing to the power
+	[Fact]
+	public void UnresolvedTalentedStateAddsNoPower()
+	{
+		Log("level dungeon-1", "wait 3");
+		int power = Player.GetPower(AttackType.Melee, null);
+		Player.AddState(Player, "Lost", CharacterState.Talented, 3);
+		Assert.Equal(power, Player.GetPower(AttackType.Melee, null));
 	}
 
 	void Log(params string[] steps)
@@ -260,6 +320,30 @@ public class CombatTests : GameTest
 		Run("press Reroll", "wait 1");
 		Assert.NotNull(rolled);
 		Assert.Equal(manaAfter, Player.mana);
+	}
+
+	// A monster's dice rolled without an opponent (as a talent rolls them) settle and hide, also after a roll against the
+	// player; a roll after one that a talented state converted keeps its own dice
+	[Fact]
+	public void DiceWithoutAnOpponentAndAfterAConvertedRoll()
+	{
+		int C = DiceHolder.Critical;
+		Play("combat-won.txt", "The player's turn");
+		MapEntity ghoul = Monster("Ghoul");
+		int[] rolled = null;
+		DiceHolder.Rolled done = (results, roller) => rolled = results;
+		ghoul.Roll(2, AttackType.Melee, done, DiceHolder.Hit, null, 0.1f, false, false);
+		Run("wait 1");
+		Assert.Equal(2, rolled.Length);
+		LoadDice(ghoul.characterSheet, new[] { C, C, C }, new int[0]);
+		ghoul.Roll(3, AttackType.Melee, done, DiceHolder.Hit, PlayerLogic.Instance.entity, 0.1f, false, false);
+		Run("wait 1");
+		Assert.Equal(new[] { C, C, C }, rolled);
+		ghoul.characterSheet.RemoveState("Loaded");
+		ghoul.Roll(2, AttackType.Melee, done, DiceHolder.Hit, null, 0.1f, false, false);
+		Run("wait 1");
+		Assert.Equal(2, rolled.Length);
+		Assert.DoesNotContain(Screen(), l => l.StartsWith("  dice Ghoul"));
 	}
 
 	// A potion is refused at full hit points or mana and when none is left; drinking one takes it from the count

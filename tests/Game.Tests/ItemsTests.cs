@@ -85,14 +85,21 @@ public class ItemsTests : GameTest
 		Dungeon();
 		Sheet.AddToInventory(Load(ItemSlot.Melee, "Brass Cutlass"));
 		Sheet.AddToInventory(Load(ItemSlot.Accessory, "Amber Charm"));
+		Item ward = new GameObject("Cripple Ward").AddComponent<Item>();
+		ward.itemType = ItemSlot.Accessory;
+		ward.myEffect = ward.gameObject.AddComponent<ItemEffect>();
+		ward.myEffect.crippleImmunity = true;
+		Sheet.AddToInventory(ward);
 		Run("press Inventory", "wait 1", "tap Brass Cutlass", "wait 1");
 		Assert.Contains("  UIButton Brass Cutlass: Brass Cutlass x1 (equipped)", Screen());
 		Assert.Equal(4, Sheet.GetCombatValue(AttackType.Melee, true, null));
 		Assert.Equal(9, Sheet.GetPower(AttackType.Melee, null));
 		Assert.NotNull(PlayerLogic.Instance.transform.FindChild("Model").FindChild("R Hand").FindChild("Brass Cutlass Model"));
 		Run("tap Amber Charm", "wait 1");
-		Assert.True(Sheet.stunImmunity && Sheet.crippleImmunity);
-		Run("tap Amber Charm", "wait 1");
+		Assert.True(Sheet.stunImmunity && !Sheet.crippleImmunity);
+		Run("tap Cripple Ward", "wait 1");
+		Assert.True(Sheet.crippleImmunity && !Sheet.stunImmunity);
+		Run("tap Cripple Ward", "wait 1");
 		Assert.False(Sheet.stunImmunity || Sheet.crippleImmunity);
 		Run("tap Character", "wait 1");
 		Assert.Contains("  text Character Power: Power: Melee 9 Ranged 3 Magic 4 (y 10)", Screen());
@@ -172,6 +179,17 @@ public class ItemsTests : GameTest
 		Assert.True(Sheet.itemStates[musket].broken);
 		Assert.Equal(new[] { "Steam Pistol Blueprint", "Tin Musket Blueprint" }, BlueprintLogic.instance.blueprints.Select(b => b.name));
 		Assert.Equal(new[] { 2, 3, 1 }, BlueprintLogic.instance.GetResources());
+	}
+
+	// A save whose blueprint list holds an empty entry loads the others, and a blueprint is added to them as to any
+	[Fact]
+	public void BlueprintsLoadPastAnEmptyEntry()
+	{
+		Dungeon();
+		BlueprintLogic logic = BlueprintLogic.instance;
+		logic.LoadFromString("@BlueprintLogic\nblueprints=, Tin Musket Blueprint\namber=0\nbrass=0\ngears=0\n/BlueprintLogic");
+		logic.AddBlueprint("Steam Pistol Blueprint");
+		Assert.Equal(new[] { "Tin Musket Blueprint", "Steam Pistol Blueprint" }, logic.blueprints.Select(b => b.name));
 	}
 
 	[Fact]

@@ -305,10 +305,9 @@ public class CharacterSheet : MonoBehaviour, Savable
             }
 
             //Otherwise, locate a slot
-            if (states[n] == null || states[n].name == null || states[n].name.Trim() == string.Empty)
+            if (sslot == -1 && (states[n] == null || states[n].name == null || states[n].name.Trim() == string.Empty))
             {
                 sslot = n;
-                break;
             }
         }
 
@@ -1744,7 +1743,7 @@ public class CharacterSheet : MonoBehaviour, Savable
         {
             foreach (CharacterState state in states)
             {
-                if (state != null && state.Is(CharacterState.Talented))
+                if (state != null && state.Is(CharacterState.Talented) && state.talent != null)
                 {
                     Debug.Log(state.talent.name);
                     //Amount added by talent receiving
@@ -1959,7 +1958,7 @@ public class CharacterSheet : MonoBehaviour, Savable
                 damage += talent.OnPiercingHit(this, damage);
             }
 			
-			if (attacker.talents != null)
+			if (attacker != null && attacker.talents != null)
 			{
 				damage += attacker.talents.PiercingHit(damage, attackType);
 			}

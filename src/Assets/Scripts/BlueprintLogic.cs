@@ -83,6 +83,7 @@ public class BlueprintLogic : MonoBehaviour, Savable {
 					}
 					blueprints[i] = ((GameObject) Resources.Load("Blueprints/" + bp[i])).GetComponent(typeof(Blueprint)) as Blueprint;
 				}
+				blueprints = System.Array.FindAll(blueprints, blueprint => blueprint != null);
 			}
 		}
 	}

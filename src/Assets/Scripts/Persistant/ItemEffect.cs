@@ -20,6 +20,9 @@ public class ItemEffect : MonoBehaviour
         if (stunImmunity)
         {
             sheet.stunImmunity = true;
+        }
+        if (crippleImmunity)
+        {
             sheet.crippleImmunity = true;
         }
     }
@@ -29,6 +32,9 @@ public class ItemEffect : MonoBehaviour
         if (stunImmunity)
         {
             sheet.stunImmunity = false;
+        }
+        if (crippleImmunity)
+        {
             sheet.crippleImmunity = false;
         }
     }

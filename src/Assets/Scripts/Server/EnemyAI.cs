@@ -373,7 +373,7 @@ public class EnemyAI : EntityController, Savable
 						path = TilemapLogic.Instance.FindPath(myEntity.Position, new Vector2(waypoint.x, waypoint.y));
 						pathIndex = 1;
 					}
-					if (pathIndex >= path.Length) {
+					if (path != null && pathIndex >= path.Length) {
 						currentWaypoint++;
 						if (currentWaypoint >= waypoints.Length) {
 							currentWaypoint = 0;
@@ -382,7 +382,7 @@ public class EnemyAI : EntityController, Savable
 						path = TilemapLogic.Instance.FindPath(myEntity.Position, new Vector2(waypoint.x, waypoint.y));
 						pathIndex = 1;
 					}
-					if (!myEntity.MoveTo(path[pathIndex++])) {
+					if (path == null || !myEntity.MoveTo(path[pathIndex++])) {
 						pathIndex--;
 						Debug.Log("Path was blocked");
 						EndTurn();
@@ -467,7 +467,7 @@ public class EnemyAI : EntityController, Savable
 					ArrayList possible = new ArrayList();
 					foreach (Vector2 V in positions) {
 						Vector2 potential = myEntity.Position + V;
-						if (myEntity.CanMoveTo(V) && IsWithinRange(V)) {
+						if (myEntity.CanMoveTo(V) && IsWithinRange(potential)) {
 							possible.Add(potential);
 						}
 					}
