@@ -1606,7 +1606,7 @@ public class ControlLogic : MonoBehaviour
 							else if (!EntitiesLogic.Instance.IsFree(mapPos))
 							{
 								this.targetNPC = EntitiesLogic.Instance.EntityAt(mapPos).GetComponent<FriendlyNPC>();
-								this.player.RunTo(TilemapLogic.Instance.FindPathNextTo(this.player.Position, mapPos), new MapEntity.MoveDone(this.TalkAfterMovement));
+								this.player.RunTo(TilemapLogic.Instance.FindPathNextTo(this.player.Position, mapPos), this.targetNPC != null ? new MapEntity.MoveDone(this.TalkAfterMovement) : null);
 							}
 							else
 							{

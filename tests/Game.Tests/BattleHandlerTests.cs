@@ -89,6 +89,20 @@ public class BattleHandlerTests : IDisposable
 		return target.characterSheet;
 	}
 
+	// An animated entity without a controller stands idle when it is enabled
+	[Fact]
+	public void AnimatedEntityWithoutAControllerGoesIdleWhenEnabled()
+	{
+		Engine.Reset(data);
+		MapEntity entity = null;
+		Engine.Build(() =>
+		{
+			entity = Entity("Figure", 0, 0);
+			entity.notAnimated = false;
+		});
+		Assert.True(entity.animation["idle"].enabled);
+	}
+
 	[Fact]
 	public void CountHitsCountsHitOneAndCriticalTwo()
 	{

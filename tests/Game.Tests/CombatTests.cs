@@ -130,13 +130,15 @@ public class CombatTests : GameTest
 		Assert.Contains("panel LevelUp", screen);
 	}
 
-	// Below its evade threshold the ghoul next to the player steps away, to a tile within its range of its start, instead of striking
+	// Below its evade threshold the ghoul next to the player steps away, to the tile farthest from him within its range (3) of
+	// its start, instead of striking
 	[Fact]
 	public void EvadingEnemyStepsAwayWithinItsRange()
 	{
 		Play("combat-won.txt", "The archer is dead");
 		MapEntity ghoul = Monster("Ghoul");
 		ghoul.GetComponent<EnemyAI>().evadeThreshold = 2;
+		ghoul.GetComponent<EnemyAI>().enemyRange = 3;
 		Run("press Accept", "wait 3");
 		Assert.DoesNotContain("Battle: Ghoul attacks Player (Melee)", Since("press Accept"));
 		Assert.Equal(2, Vector2.Distance(ghoul.Position, PlayerLogic.Instance.entity.Position), 2);
@@ -155,6 +157,22 @@ public class CombatTests : GameTest
 		Run("wait 1");
 		Assert.Contains("Path was blocked", log);
 		Assert.Equal(at, ghoul.GetComponent<MapEntity>().Position);
+	}
+
+	// After the fight a click on the bone shaman, who stands friendly but is no one to talk to, walks the player next to him, and his turn goes on
+	[Fact]
+	public void ClickOnAFriendlyMonsterWalksNextToIt()
+	{
+		Play("combat-won.txt");
+		Run("tap Barbarian", "wait 2", "tap Battle Charge", "wait 1", "tap Accept", "wait 1", "tap Done", "wait 2");
+		MapEntity shaman = Monster("Bone Shaman");
+		Vector3 at = Camera.main.WorldToScreenPoint(shaman.transform.position);
+		Run("click " + (int)at.x + " " + (int)at.y, "wait 3");
+		Assert.DoesNotContain(Since("click"), l => l.Contains("Exception"));
+		Vector2 next = PlayerLogic.Instance.entity.Position;
+		Assert.Equal(new Vector2(1, 0), shaman.Position - next);
+		Run("press Left", "wait 2");
+		Assert.NotEqual(next, PlayerLogic.Instance.entity.Position);
 	}
 
 	// Mana potion refused at full mana, healing potion drunk (+15) without ending the turn; Accept then skips the turn
@@ -243,14 +261,15 @@ public class CombatTests : GameTest
 		Assert.False(Player.HasState("Rage"));
 	}
 
-	// A talented state whose talent is not found (its caster gone) adds nothing to the power
+	// A talented state whose talent is not found (its caster gone) adds nothing to the damage
 	[Fact]
-	public void UnresolvedTalentedStateAddsNoPower()
+	public void UnresolvedTalentedStateAddsNoDamage()
 	{
 		Log("level dungeon-1", "wait 3");
-		int power = Player.GetPower(AttackType.Melee, null);
 		Player.AddState(Player, "Lost", CharacterState.Talented, 3);
-		Assert.Equal(power, Player.GetPower(AttackType.Melee, null));
+		int talentDamage;
+		Player.GetDamage(AttackType.Melee, 1, null, out talentDamage);
+		Assert.Equal(0, talentDamage);
 	}
 
 	void Log(params string[] steps)

@@ -262,6 +262,7 @@ public class MapEntity : MonoBehaviour {
 	}
 	
 	public void ShowNotification(GameObject notificationPrefab, float showTime) {
+		HideNotification();
 		notification = (GameObject)Instantiate(notificationPrefab);
 		notification.transform.position = transform.position;
 		temporaryNotification = false;
@@ -280,9 +281,10 @@ public class MapEntity : MonoBehaviour {
 	}
 	
 	IEnumerator AnimateNotification(float showTime) {
+		GameObject shown = notification;
 		yield return new WaitForSeconds(showTime);
-		if(notification != null) {
-			Destroy(notification);
+		if(shown != null) {
+			Destroy(shown);
 		}
 	}
 	
@@ -436,7 +438,7 @@ public class MapEntity : MonoBehaviour {
 	public void GoIdle() {
 		if(notAnimated) { return; }
 		if(!moveTargetSet) {
-			animation.CrossFade(!inStealth && myController.UseNeutralIdle() && animation["idle-neutral"] != null ? "idle-neutral" : "idle");
+			animation.CrossFade(!inStealth && myController != null && myController.UseNeutralIdle() && animation["idle-neutral"] != null ? "idle-neutral" : "idle");
 			animation.wrapMode = WrapMode.Loop;
 		}
 	}
@@ -448,7 +450,7 @@ public class MapEntity : MonoBehaviour {
 	IEnumerator GoIdleCo() {
 		yield return null;
 		if(!moveTargetSet) {
-			animation.CrossFade(!inStealth && myController.UseNeutralIdle() && animation["idle-neutral"] != null ? "idle-neutral" : "idle");
+			animation.CrossFade(!inStealth && myController != null && myController.UseNeutralIdle() && animation["idle-neutral"] != null ? "idle-neutral" : "idle");
 			animation.wrapMode = WrapMode.Loop;
 		}
 	}
@@ -464,6 +466,7 @@ public class MapEntity : MonoBehaviour {
 		path = null;
 		
 		moveTargetSet = false;
+		moveTime = 0;
 		moveDoneCallback = null;
 		transform.position = moveTarget;
 		
@@ -1237,9 +1240,8 @@ public class MapEntity : MonoBehaviour {
 			myRenderer.material.mainTexture = oldTexture;
 		}
 		Transform hand = FindHand(transform, "Spine");
-		if(hand == null) { return; }
 		ArrayList removingObjects = new ArrayList();
-		foreach(Transform child in hand) {
+		if(hand != null) foreach(Transform child in hand) {
 			if(child.name.StartsWith("EffectObject.")) {
 				removingObjects.Add(child.gameObject);
 			}

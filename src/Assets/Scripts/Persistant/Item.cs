@@ -218,6 +218,14 @@ public class Item : MonoBehaviour
 		{
 			message += "+" + magicDefense + " Magic Defense Dice\n";
 		}
+		if (magicAttack < 0)
+		{
+			message += magicAttack + " Magic Attack Dice\n";
+		}
+		if (magicDefense < 0)
+		{
+			message += magicDefense + " Magic Defense Dice\n";
+		}
 		if (meleePower > 0)
 		{
 			message += "+" + meleePower + " Melee Power\n";
