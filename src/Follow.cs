@@ -245,6 +245,7 @@ public class Follow : MonoBehaviour {
 	
 	public void StartCameraShake() {
 		shakePoint = transform.position;
+		shake = true;
 	}
 
 	public void Shake(float time) {

@@ -176,7 +176,8 @@ public class CombatTests : GameTest
 		Assert.Equal(new Vector2(5, 12), PlayerLogic.Instance.entity.Position);
 	}
 
-	// Damage less armor while the hits stay within toughness (deflection and magic resistance for magic), all of it past them
+	// Damage less armor while the hits stay within toughness (deflection and magic resistance for magic), all of it past them;
+	// a hit past them pierces and shakes the camera for half a second
 	[Theory]
 	[InlineData(AttackType.Melee, 1, 8, 6)]
 	[InlineData(AttackType.Melee, 2, 8, 8)]
@@ -191,6 +192,9 @@ public class CombatTests : GameTest
 		Player.magicResistance = 3;
 		Assert.Equal(taken, Player.OnAttack(Monster("Ghoul"), type, hits, damage, 0, null));
 		Assert.Equal(30 - taken, Player.GetHP());
+		Assert.Equal(hits > 1, Follow.instance.shake);
+		Run("wait 1");
+		Assert.False(Follow.instance.shake);
 	}
 
 	void Log(params string[] steps)
