@@ -97,12 +97,13 @@ public static class Host
 	// A control dragged with the mouse button held and let go at a screen point.
 	static void Drag(string name, float x, float y)
 	{
-		if (Control(name) == null)
+		GameObject dragged = Control(name);
+		if (dragged == null)
 		{
 			print("Nothing to drag: " + name);
 			return;
 		}
-		ControlBase control = Control(name).GetComponent<ControlBase>();
+		ControlBase control = dragged.GetComponent<ControlBase>();
 		Input.SetMouseButton(0, true);
 		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);
 		Frames(1);
