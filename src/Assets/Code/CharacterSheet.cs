@@ -130,7 +130,7 @@ public class CharacterSheet : MonoBehaviour, Savable
         }
 
         hp += amount;
-        myEntity.CreateFloaterAbove("+" + amount, GUILogic.GetColour(8));
+        myEntity.CreateFloaterAbove("+" + amount, GUILogic.GetColour(Colours.HEAL));
 
         if (hp > hitpoints)
         {
@@ -1901,7 +1901,7 @@ public class CharacterSheet : MonoBehaviour, Savable
                 PlayerLogic.Instance.UpdateStatusBar();
             }
 
-            myEntity.CreateFloaterAbove("+" + amount + " mana", GUILogic.GetColour(6));
+            myEntity.CreateFloaterAbove("+" + amount + " mana", GUILogic.GetColour(Colours.MANA));
 		}
 	}
 	
@@ -2031,7 +2031,7 @@ public class CharacterSheet : MonoBehaviour, Savable
                 normalDamage = 0;
             }
 
-            myEntity.CreateFloaterAbove((attackType == AttackType.Debuff ? ((Talent)talent).name + ": " : string.Empty) + damage, piercing ? GUILogic.GetColour(11) : Color.white);
+            myEntity.CreateFloaterAbove((attackType == AttackType.Debuff ? ((Talent)talent).name + ": " : string.Empty) + damage, piercing ? GUILogic.GetColour(Colours.CRITICAL) : Color.white);
 
             if (attacker != null)
             {

@@ -37,7 +37,7 @@ public class BlueprintLogic : MonoBehaviour, Savable {
 			}
 		}
 		
-		IngameUI.instance.ShowNotice("New blueprint: " + blueprint.name, GUILogic.GetColour(4));
+		IngameUI.instance.ShowNotice("New blueprint: " + blueprint.name, GUILogic.GetColour(Colours.BLUEPRINT));
 		
 		Blueprint[] newbp = new Blueprint[blueprints.Length + 1];
 		System.Array.Copy(blueprints, newbp, blueprints.Length);

@@ -169,7 +169,7 @@ public class EnemyAI : EntityController, Savable
 		}
 		if (!myEntity.summoned && xpReward > 0) {
 			PlayerLogic.Instance.AwardXP(xpReward);
-			Floaters.instance.Create("+" + xpReward + " XP", GUILogic.GetColour(0));
+			Floaters.instance.Create("+" + xpReward + " XP", GUILogic.GetColour(Colours.EXP));
 		}
 		dead = true;
 		if (deathEvent != null) {
