@@ -1498,9 +1498,7 @@ public class CharacterSheet : MonoBehaviour, Savable
 		h.Add("baseArmor", baseArmor);
         h.Add("piercer", powerFieldPiercer.ToString());
 		
-		string strSave = Toolbox.ConvertToString("Component", h);
-		
-		return strSave;
+		return Toolbox.ConvertToString("Component", h);
 	}
 
     private int Parse(object obj)
@@ -2031,7 +2029,7 @@ public class CharacterSheet : MonoBehaviour, Savable
                 normalDamage = 0;
             }
 
-            myEntity.CreateFloaterAbove((attackType == AttackType.Debuff ? ((Talent)talent).name + ": " : string.Empty) + damage, piercing ? GUILogic.GetColour(Colours.CRITICAL) : Color.white);
+            myEntity.CreateFloaterAbove((attackType == AttackType.Debuff ? talent.name + ": " : string.Empty) + damage, piercing ? GUILogic.GetColour(Colours.CRITICAL) : Color.white);
 
             if (attacker != null)
             {
