@@ -1706,7 +1706,7 @@ public class CharacterSheet : MonoBehaviour, Savable
 	public int GetDamage(AttackType attackType, int hits, Talent talent, out int talentDamage)
 	{
         int power = GetPower(attackType, talent);
-        int damage2 = power;
+        int basePower = power;
 		
 		int itemValue = 0;
 		
@@ -1734,7 +1734,7 @@ public class CharacterSheet : MonoBehaviour, Savable
             talentDamage = 0;
         }
 
-        BattleHandler.instance.CreateDamageString(attackType, weaponName, itemValue, damage2, talentName, talentDamage);
+        BattleHandler.instance.CreateDamageString(attackType, weaponName, itemValue, basePower, talentName, talentDamage);
 
         int damage = power;
         if (HasState(CharacterState.Talented))
@@ -1926,8 +1926,8 @@ public class CharacterSheet : MonoBehaviour, Savable
 		{
 			if (hits <= GetDeflection())
 			{
-				int deflection = GetMagicResistance();
-				damage -= deflection;
+				int resistance = GetMagicResistance();
+				damage -= resistance;
 			}
 			else
 			{
@@ -1938,8 +1938,8 @@ public class CharacterSheet : MonoBehaviour, Savable
 		{
 			if (hits <= GetToughness(attackType) && (talent == null || talent.piercing == false))
 			{
-				int toughness = GetArmorValue(attackType);
-				damage -= toughness;
+				int armor = GetArmorValue(attackType);
+				damage -= armor;
 			}
 			else
 			{
