@@ -71,7 +71,7 @@ public class EntitiesLogic : MonoBehaviour
 	
 	private MapEntity inTurn;
 	public bool enteredCombat = false;
-	private bool combabTut = false;
+	private bool combatTut = false;
 	public GameObject[] cutsceneCameras;
 	
 	//Templates for entities that are instantiated when a level is loaded
@@ -291,10 +291,10 @@ public class EntitiesLogic : MonoBehaviour
 			player.GoIdle();
 			
 			//Enable combat tutorial if it hasn't happened yet
-			if(!combabTut)
+			if(!combatTut)
 			{
 				IngameUI.instance.ShowTutorial("TUTORIAL_TURNS");
-				combabTut = true;
+				combatTut = true;
 			} 
 			
 			GUILogic.instance.UpdatePortrait(true);
@@ -706,9 +706,9 @@ public class EntitiesLogic : MonoBehaviour
 	protected void Start()
 	{
 		if(Application.loadedLevelName == "Intro-ingame")
-			combabTut = false;
+			combatTut = false;
 		else
-			combabTut = true;
+			combatTut = true;
 			
 		MagicCircleLogic.LoadCircles();
 		
@@ -747,19 +747,19 @@ public class EntitiesLogic : MonoBehaviour
 	{
 		if(waitingForStart)
 		{
-			bool playerityPresent = false;
+			bool playerPresent = false;
 			
 			foreach(MapEntity entity in entities)
 			{
 				if(entity.type == EntityType.Player)
 				{
 					Debug.Log("Player already in the list");
-					playerityPresent = true;
+					playerPresent = true;
 					break;
 				}
 			}
 				
-			if(!playerityPresent)
+			if(!playerPresent)
 			{
 				Add(PlayerLogic.Instance.entity, true); /*Udpate its visibility after the player is created*/
 				
