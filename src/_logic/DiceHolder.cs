@@ -212,25 +212,25 @@ public class DiceHolder: MonoBehaviour {
 	void Update() {
 		if (Tutorials.visible) return;
 
-		float target = 3f;
-		if (Settings.fastDice) target = 0.1f * 300;
+		float speed = 3f;
+		if (Settings.fastDice) speed = 0.1f * 300;
 
 		if (!rollDone && dice != null) {
 			diceExtends = new Rect(0, 0, 0, 0);
 
-			rollTime += Time.deltaTime * target;
+			rollTime += Time.deltaTime * speed;
 
 			rollDone = true;
 
 			for (int i = 0; i < dice.Length; i++) {
-				rollTimeAdjustment[i] += Time.deltaTime * target;
+				rollTimeAdjustment[i] += Time.deltaTime * speed;
 				if (rollTimeAdjustment[i] < 1) rollDone = false;
 				if (ignore[i]) continue;
 
 				// Xposition separates one die's throw from others
-				Vector2 target1 = opponent != null ? new Vector2(opponent.transform.position.x, opponent.transform.position.z) : new Vector2(owner.transform.position.x, owner.transform.position.z);
+				Vector2 target = opponent != null ? new Vector2(opponent.transform.position.x, opponent.transform.position.z) : new Vector2(owner.transform.position.x, owner.transform.position.z);
 				Vector2 me = new Vector2(owner.transform.position.x, owner.transform.position.z);
-				Vector2 dir = (target1 - me);
+				Vector2 dir = (target - me);
 				int angle = Mathf.RoundToInt(Mathf.Atan2(dir.x, dir.y) * 180 / Mathf.PI);
 
 				float xPosition = -0.35f + (i / 5) * 0.33f * sizeMultiplier;
