@@ -135,8 +135,7 @@ public class GUILogic
         xp = Mathf.Clamp(xp, 0, 1);
         healthBarSprite.setSize(healthWidth, healthHeight * hp);
         healthBarSprite.SetPosition((healthBarOffset + new Vector2(0, healthHeight * (1 - hp))));
-        float expWidth2 = expWidth * xp;
-        experienceBarSprite.setSize(expWidth2, expHeight);
+        experienceBarSprite.setSize(expWidth * xp, expHeight);
         
         manaBarSprite.setSize(manaWidth, mana * manaDotSpacing);
         manaBarSprite.SetPosition((manaBarOffset + new Vector2(0, (5 - mana) * manaDotSpacing - 1)));
