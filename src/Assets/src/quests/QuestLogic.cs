@@ -99,10 +99,10 @@ public class QuestLogic : MonoBehaviour, Savable	{
 		for(int i = 0; i < quests.Length; i++)	{
 			if(quests[i] == quest)	{
 				
-				IngameUI.instance.ShowNotice("Quest Completed: " + quest.name, GUILogic.GetColour(2));
+				IngameUI.instance.ShowNotice("Quest Completed: " + quest.name, GUILogic.GetColour(Colours.QUEST));
 				
 				PlayerLogic.Instance.AwardXP(quest.xpReward);
-				Floaters.instance.Create("+" + quest.xpReward + " XP", GUILogic.GetColour(0));
+				Floaters.instance.Create("+" + quest.xpReward + " XP", GUILogic.GetColour(Colours.EXP));
 				
 				quests[i] = null;
 				break;
@@ -160,7 +160,7 @@ public class QuestLogic : MonoBehaviour, Savable	{
 		
 		quest.progress = 0;
 		questList.Add(quest);
-		IngameUI.instance.ShowNotice("New Quest: " + quest.name, GUILogic.GetColour(2));
+		IngameUI.instance.ShowNotice("New Quest: " + quest.name, GUILogic.GetColour(Colours.QUEST));
 		
 		quests = (Quest[])questList.ToArray(typeof(Quest));
 	}
