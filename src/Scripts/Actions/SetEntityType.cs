@@ -16,7 +16,7 @@ public class SetEntityType : MapAction
 		{
 			if(arguments[1].ToLower() == type.ToString().ToLower())
 			{
-				newType = (EntityType)type;
+				newType = type;
 				break;
 			}
 		}
