@@ -605,18 +605,12 @@ public class Meta : MonoBehaviour
 	
 	public static string[] GetDisposedEvents()
 	{
-		string[] s;
-		string outs =SaveGame.GetString(ConvertId("disposedEvents"),string.Empty);
-		s = outs.Split(" "[0]);
-		return s;
+		return SaveGame.GetString(ConvertId("disposedEvents"),string.Empty).Split(" "[0]);
 	}
 	
 	public static string[] GetUnlockedCities()
 	{
-		string[] s;
-		string outs = SaveGame.GetString(ConvertId("unlockedCities"),string.Empty);
-		s = outs.Split(","[0]);
-		return s;
+		return SaveGame.GetString(ConvertId("unlockedCities"),string.Empty).Split(","[0]);
 	}
 	
 	public static void PauseGame()
