@@ -32,7 +32,7 @@ public class BoltStrike : MapAction {
       Vector2 strikePosition = myEvent.entity.Position;
 
       bool mapEventUndone = false;
-      bool wordsClosed = false;
+      bool phaseEventDone = false;
 
       if(boss.IsAdjacentTo(myEvent.entity)) {
 
@@ -41,7 +41,7 @@ public class BoltStrike : MapAction {
 
          yield return new WaitForSeconds(1);
 
-         mapEventUndone = bossAI.Thunderstruck(delegate { wordsClosed = true; });
+         mapEventUndone = bossAI.Thunderstruck(delegate { phaseEventDone = true; });
       }
 
       if(PlayerLogic.Instance.entity.IsAdjacentTo(strikePosition)) {
@@ -58,7 +58,7 @@ public class BoltStrike : MapAction {
 
       lightning.SetActiveRecursively(false);
 
-      while (mapEventUndone && !wordsClosed)
+      while (mapEventUndone && !phaseEventDone)
       {
           yield return null;
       }
