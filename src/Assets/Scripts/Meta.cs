@@ -297,7 +297,7 @@ public class Meta : MonoBehaviour
 		return SaveGame.GetString("slotName_"+currentSlot,string.Empty);
 	}
 	
-	public static void CopyToNextSlot()
+	public static void DeleteSlotKeys()
 	{
 		foreach(string key in keys)
 		{
