@@ -297,7 +297,7 @@ public class Meta : MonoBehaviour
 		return SaveGame.GetString("slotName_"+currentSlot,string.Empty);
 	}
 	
-	public static void CopyToNextSlot()
+	public static void DeleteSlotKeys()
 	{
 		foreach(string key in keys)
 		{
@@ -605,18 +605,12 @@ public class Meta : MonoBehaviour
 	
 	public static string[] GetDisposedEvents()
 	{
-		string[] s;
-		string outs =SaveGame.GetString(ConvertId("disposedEvents"),string.Empty);
-		s = outs.Split(" "[0]);
-		return s;
+		return SaveGame.GetString(ConvertId("disposedEvents"),string.Empty).Split(" "[0]);
 	}
 	
 	public static string[] GetUnlockedCities()
 	{
-		string[] s;
-		string outs = SaveGame.GetString(ConvertId("unlockedCities"),string.Empty);
-		s = outs.Split(","[0]);
-		return s;
+		return SaveGame.GetString(ConvertId("unlockedCities"),string.Empty).Split(","[0]);
 	}
 	
 	public static void PauseGame()
