@@ -205,24 +205,24 @@ public class TalentsUI : WindowBaseUI {
 	TalentNode [,] ParseTalents (Talent [,] talentList, string [,] diagram) {
 		TalentNode [,] nodes = new TalentNode[5,3];
 		
-		for (int y = 0; y < diagram.GetLength(0); y++) {
-			for (int x = 0; x < diagram.GetLength(1); x++) {
+		for (int x = 0; x < diagram.GetLength(0); x++) {
+			for (int y = 0; y < diagram.GetLength(1); y++) {
 				
-				if ( diagram[y, x] == "t" ) {
+				if ( diagram[x, y] == "t" ) {
 					
-					int talentX = y/2;
-					int talentY = x/2;
+					int talentX = x/2;
+					int talentY = y/2;
 					
 					TalentNode node = new TalentNode(talentList[talentX, talentY]);
-					node.left = IsConnection(diagram, y-1, x);
-					node.right = IsConnection(diagram, y+1, x);
-					node.up = IsConnection(diagram, y, x-1);
-					node.down = IsConnection(diagram, y, x+1);
+					node.left = IsConnection(diagram, x-1, y);
+					node.right = IsConnection(diagram, x+1, y);
+					node.up = IsConnection(diagram, x, y-1);
+					node.down = IsConnection(diagram, x, y+1);
 					node.x = talentX;
 					node.y = talentY;
 					node.state = TalentState.Locked;
 					
-					nodes[y/2, x/2] = node;
+					nodes[x/2, y/2] = node;
 				}
 				
 			}
