@@ -416,10 +416,10 @@ public class TalentsUI : WindowBaseUI {
 	Rect[] skillRects;
 	
 	void CreateSkillBar () {
-		skillbar = new SimpleSprite [5];
-		skillRects = new Rect [5];
+		skillbar = new SimpleSprite [TalentLogic.maxSkills];
+		skillRects = new Rect [TalentLogic.maxSkills];
 		
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < TalentLogic.maxSkills; i++) {
 			SimpleSprite sprite = UIParser.instance.GetElement("Skill Slot " + i).GetComponent<SimpleSprite>();
 			skillbar[i] = sprite;
 			
@@ -431,7 +431,7 @@ public class TalentsUI : WindowBaseUI {
 	void UpdateSkillBar () {
 		Talent [] activeTalents = talentLogic.GetActiveTalents();
 		
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < TalentLogic.maxSkills; i++) {
 			
 			if ( !levelUp ) {
 				skillbar[i].gameObject.SetActiveRecursively(true);
