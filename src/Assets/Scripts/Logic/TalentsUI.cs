@@ -140,7 +140,7 @@ public class TalentsUI : WindowBaseUI {
 		int diagH = 5;
 		string [,] diagram = new string [diagW, diagH];
 		Talent [,] talentList = new Talent [5,3];
-		talentNodes = new TalentNode[3][,];
+		talentNodes = new TalentNode[pathNames.Length][,];
 		
 		int talentLine = 0;
 		int currentTalent = 0;
