@@ -135,8 +135,7 @@ public abstract class Talent : MonoBehaviour {
 		
 		if (talents.entity.characterSheet.mana >= manaCost && isActive) 
 		{
-			bool use = CanBeUsedOn( target ); 	
-			return use; 
+			return CanBeUsedOn( target ); 
 		}
 		
 		return false;
