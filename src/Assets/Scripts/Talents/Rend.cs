@@ -41,15 +41,14 @@ public class Rend : Talent
 
     public override void OnHit (MapEntity target, int damage)
     {
-        int stateDuration = duration;
         attackValue = Mathf.RoundToInt((float)damage/(float)duration);
 
         if(HasBoost())
         {
-            myBoost.AddAsState(target, stateDuration);
+            myBoost.AddAsState(target, duration);
         }
 
-        CharacterState state = AddAsState(target, stateDuration);
+        CharacterState state = AddAsState(target, duration);
         if(state != null)
         {
             state.damage = attackValue; 
