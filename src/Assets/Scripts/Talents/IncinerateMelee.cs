@@ -15,7 +15,7 @@ public class IncinerateMelee : Talent
     {  
         if( isItemEffect || talents != null && talents.entity != null && talents.entity.isAlive)
         {
-            entity.characterSheet.OnAttack(null, AttackType.Debuff, 0, Mathf.CeilToInt((float)state.damage), 0, this);
+            entity.characterSheet.OnAttack(null, AttackType.Debuff, 0, Mathf.CeilToInt(state.damage), 0, this);
         }
         else
         {
@@ -55,7 +55,7 @@ public class IncinerateMelee : Talent
 
         if(isItemEffect)
         {
-            state.damage = Mathf.RoundToInt((float)damage*multiplier);
+            state.damage = Mathf.RoundToInt(damage*multiplier);
         }
         else
         {
