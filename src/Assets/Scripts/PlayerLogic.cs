@@ -408,7 +408,7 @@ public class PlayerLogic : EntityController, Savable {
 		}
 		nextLevelLaunched = true;
 		if (advanceLevel) {
-			myEntity.CreateFloaterAbove("Level up!", GUILogic.GetColour(1));
+			myEntity.CreateFloaterAbove("Level up!", GUILogic.GetColour(Colours.LEVEL_UP));
 			StartCoroutine(LevelUpEffect());
 			level++;
 			audio.PlayOneShot(levelUpClip);
