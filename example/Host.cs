@@ -88,10 +88,10 @@ public static class Host
 	static GameObject Control(string name)
 	{
 		SimpleSprite icon = Engine.AllObjects().Where(o => o.name == name).Select(o => o.GetComponent<SimpleSprite>()).FirstOrDefault(s => s != null && s.IsVisible());
-		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null && o.GetComponent<ControlBase>().IsVisible())
-			?? (icon == null ? null : Engine.AllObjects().FirstOrDefault(o => o.GetComponent<ControlBase>() != null && o.GetComponent<ControlBase>().IsVisible()
-				&& (Vector2)o.GetComponent<ControlBase>().screenPos == (Vector2)icon.screenPos))
-			?? Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<ControlBase>() != null);
+		return Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<AutoSpriteControlBase>() != null && o.GetComponent<AutoSpriteControlBase>().IsVisible())
+			?? (icon == null ? null : Engine.AllObjects().FirstOrDefault(o => o.GetComponent<AutoSpriteControlBase>() != null && o.GetComponent<AutoSpriteControlBase>().IsVisible()
+				&& (Vector2)o.GetComponent<AutoSpriteControlBase>().screenPos == (Vector2)icon.screenPos))
+			?? Engine.AllObjects().FirstOrDefault(o => o.name == name && o.GetComponent<AutoSpriteControlBase>() != null);
 	}
 
 	// A control dragged with the mouse button held and let go at a screen point.
@@ -103,7 +103,7 @@ public static class Host
 			print("Nothing to drag: " + name);
 			return;
 		}
-		ControlBase control = dragged.GetComponent<ControlBase>();
+		AutoSpriteControlBase control = dragged.GetComponent<AutoSpriteControlBase>();
 		Input.SetMouseButton(0, true);
 		control.Pointer(POINTER_INFO.INPUT_EVENT.DRAG);
 		Frames(1);
@@ -118,9 +118,9 @@ public static class Host
 	static void Tap(string name)
 	{
 		GameObject control = Control(name);
-		if (control != null && control.GetComponent<ControlBase>().IsVisible())
+		if (control != null && control.GetComponent<AutoSpriteControlBase>().IsVisible())
 		{
-			control.GetComponent<ControlBase>().Tap();
+			control.GetComponent<AutoSpriteControlBase>().Tap();
 			Frames(1);
 			return;
 		}
@@ -143,12 +143,12 @@ public static class Host
 		foreach (GameObject o in Engine.AllObjects())
 		{
 			SpriteText text = o.GetComponent<SpriteText>();
-			ControlBase control = o.GetComponent<ControlBase>();
+			AutoSpriteControlBase control = o.GetComponent<AutoSpriteControlBase>();
 			if (control != null && control.IsVisible())
 			{
 				string state = control is UIStateToggleBtn ? " [" + ((UIStateToggleBtn)control).StateName + "]"
 					: control is UISlider ? " [" + ((UISlider)control).Value + "]" : "";
-				string disabled = control.controlState == ControlBase.CONTROL_STATE.DISABLED ? " (disabled)" : "";
+				string disabled = control.controlState == AutoSpriteControlBase.CONTROL_STATE.DISABLED ? " (disabled)" : "";
 				print("  " + control.GetType().Name + " " + o.name + ": " + control.Text + state + disabled);
 			}
 			else if (control == null && text != null && text.IsVisible() && text.Text != "")

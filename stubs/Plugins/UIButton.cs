@@ -3,6 +3,6 @@
 // scriptWithMethodToInvoke, methodToInvoke, data, SetControlState, Hide, AddInputDelegate, AddValueChangedDelegate;
 // UIStateToggleBtn: SetToggleState ("On" or "Off"); UISlider: Value; panels: UIPanelBase.transitions.
 // Controls and texts belong to the panel that is their parent (transform); panels of a UIPanelManager are its children.
-public class UIButton : ControlBase
+public class UIButton : AutoSpriteControlBase
 {
 }

@@ -58,7 +58,7 @@ public class UIPanelBase : MonoBehaviour
 	{
 		set
 		{
-			foreach (ControlBase c in GetComponentsInChildren(typeof(ControlBase), true))
+			foreach (AutoSpriteControlBase c in GetComponentsInChildren(typeof(AutoSpriteControlBase), true))
 				c.controlIsEnabled = value;
 		}
 	}

@@ -1,7 +1,7 @@
 // Stand-in for EZ GUI's UISlider, written from the game's calls.
 using UnityEngine;
 
-public class UISlider : ControlBase
+public class UISlider : AutoSpriteControlBase
 {
 	float sliderValue;
 

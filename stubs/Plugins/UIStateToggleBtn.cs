@@ -1,5 +1,5 @@
 // Stand-in for EZ GUI's UIStateToggleBtn, written from the game's calls.
-public class UIStateToggleBtn : ControlBase
+public class UIStateToggleBtn : AutoSpriteControlBase
 {
 	string[] states = { "On", "Off" };
 	int stateNum;

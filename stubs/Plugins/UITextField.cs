@@ -1,5 +1,5 @@
 // Stand-in for EZ GUI's UITextField, written from the game's calls.
-public class UITextField : ControlBase, IKeyFocusable
+public class UITextField : AutoSpriteControlBase, IKeyFocusable
 {
 	public void HideCaret()
 	{

@@ -89,7 +89,7 @@ public class UIParser : MonoBehaviour
 		}
 		else
 		{
-			ControlBase control;
+			AutoSpriteControlBase control;
 			if(kind == "checkbox")
 			{
 				control = go.AddComponent<UIStateToggleBtn>();

@@ -1,7 +1,7 @@
-// Stand-in for EZ GUI's control base (AutoSpriteControlBase): state, label, delegates and the taps and drags that the host gives.
+// Stand-in for EZ GUI's AutoSpriteControlBase (the base of its controls): state, label, delegates and the taps and drags that the host gives.
 using UnityEngine;
 
-public class ControlBase : SpriteRoot, IUIObject
+public class AutoSpriteControlBase : SpriteRoot, IUIObject
 {
 	public enum CONTROL_STATE { NORMAL, DISABLED }
 	public MonoBehaviour scriptWithMethodToInvoke;
