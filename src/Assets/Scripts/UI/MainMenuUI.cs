@@ -381,7 +381,7 @@ public class MainMenuUI : UIBase
 		UIButton btn = UIParser.instance.GetElement("Continue").GetComponent<UIButton>();
 		
 		bool canContinue = false;
-		for(int idx = 0; idx < 3; idx++){
+		for(int idx = 0; idx < Meta.saveSlots; idx++){
 			if(Meta.IsEmptySlot(idx) == false){
 				canContinue = true;
 				break;

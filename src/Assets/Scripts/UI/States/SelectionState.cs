@@ -8,7 +8,7 @@ public abstract class SelectionState : MenuState
 	// One button per save slot.
 	protected override void OnDrawGUI()
 	{
-		for(int i = 0; i < 3; i++)
+		for(int i = 0; i < Meta.saveSlots; i++)
 		{
 			if(GUI.Button(new Rect(Screen.width / 2 - 100, Screen.height / 2 - 60 + i * 40, 200, 30), Meta.GetSlotId(i)))
 			{
