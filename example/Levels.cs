@@ -148,7 +148,7 @@ public static partial class Levels
 		return tile;
 	}
 
-	// Each issue's part of the level places its own characters (Place* and *Prefabs in the files beside this one):
+	// The other characters are placed by the Place* methods in the files beside this one (their prefabs by the *Prefabs ones):
 	// m melee monster, r ranged monster, ^ trap (combat); N friendly NPC, e event NPC (story); K shop keeper (shop).
 	static readonly string[] dungeon1 =
 	{
