@@ -104,10 +104,10 @@ public static partial class Levels
 	static void Hermit(GameObject events, int x, int z)
 	{
 		FriendlyNPC hermit = NPC<FriendlyNPC>("Hermit", EntityType.Friendly, x, z);
-		Quest rats = (Quest)Resources.Load("Quests/The Cellar Ghoul", typeof(Quest));
+		Quest ghoulQuest = (Quest)Resources.Load("Quests/The Cellar Ghoul", typeof(Quest));
 		Quest ring = (Quest)Resources.Load("Quests/The Lost Ring", typeof(Quest));
 		hermit.hasQuest = true;
-		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", rats, true), Local(events, "Nothing Asked", "hermit", "", false) };
+		hermit.questConditions = new MapCondition[] { Has(events, "Rats Not Taken", ghoulQuest, true), Local(events, "Nothing Asked", "hermit", "", false) };
 
 		// Notice: once, when the hermit comes back into view after the quests were given.
 		ShortMessage calls = Short(events, "Hermit Calls", "Hermit", "HERMIT_NOTICE");
@@ -124,8 +124,8 @@ public static partial class Levels
 		MapEvent farewell = Event(events, "Hermit Farewell", Say(events, "Farewell Dialogue", "Hermit : The cellar is quiet again. The way down is yours, friend."));
 		farewell.conditions = new MapCondition[] { Local(events, "Hermit Thanked", "hermit", "thanked", false) };
 
-		GiveQuest giveRats = Action<GiveQuest>(events, "Give Rats Quest");
-		giveRats.quest = rats;
+		GiveQuest giveGhoulQuest = Action<GiveQuest>(events, "Give Rats Quest");
+		giveGhoulQuest.quest = ghoulQuest;
 		GiveQuest giveRing = Action<GiveQuest>(events, "Give Ring Quest");
 		giveRing.quest = ring;
 		CreateEntity ghost = Action<CreateEntity>(events, "Call The Ghost");
@@ -134,18 +134,18 @@ public static partial class Levels
 		MapEvent offer = Event(events, "Hermit Offer",
 			Say(events, "Offer Dialogue", "Hermit : A visitor! A ghoul has taken the cellar, behind the door by the barrel.",
 				"Player : I could deal with it.", "Hermit : And my silver ring... the ghost behind the iron door took it. Bring it back to me."),
-			giveRats, giveRing, SetLocal(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
+			giveGhoulQuest, giveRing, SetLocal(events, "Quests Given", "hermit", "asked"), ghost, Tutorial(events, "Quest Tutorial", "TUTORIAL_QUESTS"));
 		offer.conditions = new MapCondition[] { Local(events, "Not Asked Yet", "hermit", "", false) };
 
-		CompleteQuest completeRats = Action<CompleteQuest>(events, "Complete Rats Quest");
-		completeRats.quest = rats;
-		AreDead ratDead = Condition<AreDead>(events, "Rat Is Dead", false);
-		ratDead.target = "Ghoul";
-		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more groaning down there. Well done!"), completeRats);
-		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", rats, false), ratDead };
+		CompleteQuest completeGhoulQuest = Action<CompleteQuest>(events, "Complete Rats Quest");
+		completeGhoulQuest.quest = ghoulQuest;
+		AreDead ghoulDead = Condition<AreDead>(events, "Rat Is Dead", false);
+		ghoulDead.target = "Ghoul";
+		MapEvent turnIn = Event(events, "Hermit Turn In", Say(events, "Turn In Dialogue", "Hermit : No more groaning down there. Well done!"), completeGhoulQuest);
+		turnIn.conditions = new MapCondition[] { Has(events, "Holds Rats Quest", ghoulQuest, false), ghoulDead };
 
-		AreDead ratsDead = Condition<AreDead>(events, "Rats Are Dead", false);
-		ratsDead.target = "Ghoul";
+		AreDead ghoulDeadForThanks = Condition<AreDead>(events, "Rats Are Dead", false);
+		ghoulDeadForThanks.target = "Ghoul";
 		HasItem hasRing = Condition<HasItem>(events, "Has The Ring", false);
 		hasRing.item = (Item)Resources.Load("Items/Other/Silver Ring", typeof(Item));
 		SetStoryPhase phase = Action<SetStoryPhase>(events, "Cellar Cleared");
@@ -162,7 +162,7 @@ public static partial class Levels
 		Dialogue thanksWords = Say(events, "Thanks Dialogue", "Hermit : My ring! And the ghoul is gone. Take this as my thanks.", "Player : Glad to help.");
 		SetLocalVariable thanked = SetLocal(events, "Hermit Thanks You", "hermit", "thanked");
 		MapEvent thanks = Event(events, "Hermit Thanks", thanksWords, phase, thanked, step);
-		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", rats, true), Has(events, "Ring Done", ring, true), ratsDead, hasRing };
+		thanks.conditions = new MapCondition[] { Has(events, "Rats Done", ghoulQuest, true), Has(events, "Ring Done", ring, true), ghoulDeadForThanks, hasRing };
 		// Thanked from his left, where he would step, he steps down instead.
 		MoveNPC stepDown = Action<MoveNPC>(events, "Hermit Steps Down");
 		stepDown.entityName = "Hermit";
