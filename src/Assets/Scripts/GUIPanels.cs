@@ -268,11 +268,11 @@ public class GUIPanels
     Rect GetElementRect(Element element, int width, int height, int ipos)
     {
         Vector2 pos;
-        int iddd = 0;
+        int rowOffset = 0;
         if (element.overlayTarget == string.Empty)
         {
             pos = element.myPanel.GetElementPosition(element);
-            Vector2 xPos = element.isVertical ? new Vector2(element.itemSize * ipos, iddd) : new Vector2(iddd, element.itemSize * ipos);
+            Vector2 xPos = element.isVertical ? new Vector2(element.itemSize * ipos, rowOffset) : new Vector2(rowOffset, element.itemSize * ipos);
             pos += (xPos * multi);
         }
         else
@@ -281,10 +281,10 @@ public class GUIPanels
             if (ipos > 4)
             {
                 ipos -= 3;
-                iddd = -targetElement.itemSize;
+                rowOffset = -targetElement.itemSize;
             }
             pos = element.myPanel.GetElementPosition(targetElement);
-            Vector2 xPos = targetElement.isVertical ? new Vector2(targetElement.itemSize * ipos, iddd) : new Vector2(iddd, targetElement.itemSize * ipos);
+            Vector2 xPos = targetElement.isVertical ? new Vector2(targetElement.itemSize * ipos, rowOffset) : new Vector2(rowOffset, targetElement.itemSize * ipos);
             pos += (xPos * multi) + (element.position * multi);
 
         }
