@@ -1216,18 +1216,18 @@ public class TilemapLogic : MonoBehaviour
                 {
                     if(objectMap[x,y].type == "door")
                     {
-                        doorMap[x, y] +=  1;
+                        doorMap[x, y] +=  DOOR;
                         Door door = (Door)objectMap[x, y];
                         if(door.locked)
                             doorMap[x, y] +=  LOCKED;
                     }
                     else if(objectMap[x,y].type == "treasure")
                     {
-                        doorMap[x, y] += 4;
+                        doorMap[x, y] += CHEST;
                     }
                     
                     if(!objectMap[x,y].isActive)
-                        doorMap[x, y] +=  2;
+                        doorMap[x, y] +=  USED_ENTITY;
                     
                 }
                 

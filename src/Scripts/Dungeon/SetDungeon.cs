@@ -518,7 +518,7 @@ public class SetDungeon : RandomDungeon {
 		foreach (GameObject next in items) {
 			int x = (int)next.transform.position.x - xMin;
 			int y = (int)next.transform.position.z - yMin;
-			if ((doorInfo[x, y] & 4) == 4) {
+			if ((doorInfo[x, y] & TilemapLogic.CHEST) == TilemapLogic.CHEST) {
 				Treasure treasure = (Treasure)next.GetComponent(typeof(Treasure));
 				treasure.treasure = GetLoot(next);
 			}

@@ -695,7 +695,7 @@ public abstract class RandomDungeon : MonoBehaviour {
 				if(cur != null)
 				{
 					Vector2 pv2 = new Vector2(i, j);
-					if((doors[i, j] & 1) != 0 && !OnBorder(i, j, tiles))
+					if((doors[i, j] & TilemapLogic.DOOR) != 0 && !OnBorder(i, j, tiles))
 					{
 						if(IsSame(i, j - 1, 2, tiles) && IsSame(i, j + 1, 2, tiles)
 							|| IsSame(i - 1, j, 2, tiles) && IsSame(i + 1, j, 2, tiles))
@@ -716,7 +716,7 @@ public abstract class RandomDungeon : MonoBehaviour {
 						}
 					}
 					else
-					if((doors[i, j] & 4) != 0)
+					if((doors[i, j] & TilemapLogic.CHEST) != 0)
 					{
 						PlaceChest(i, j, map);
 					}
@@ -789,13 +789,13 @@ public abstract class RandomDungeon : MonoBehaviour {
 					Tile tileScript = (Tile)tile.GetComponent(typeof(Tile));
 					tileScript.SetPosition(i, j);
 
-					if(doors[i, j] == 1 && !OnBorder(i, j, tiles))
+					if(doors[i, j] == TilemapLogic.DOOR && !OnBorder(i, j, tiles))
 					{
 						tileScript.seeThrough = false;
 						tileScript.shootThrough = false;
 					}
 
-					if(((doors[i, j] & 1) != 0) && ((doors[i, j] & 2) != 0))
+					if(((doors[i, j] & TilemapLogic.DOOR) != 0) && ((doors[i, j] & TilemapLogic.USED_ENTITY) != 0))
 					{
 						tileScript.seeThrough = true;
 						tileScript.shootThrough = true;
@@ -924,7 +924,7 @@ public abstract class RandomDungeon : MonoBehaviour {
 									if(UnityEngine.Random.value <= doorProbability || doorMandatory)
 									{
 										type = 2;
-										doors[i, j] = 1;
+										doors[i, j] = TilemapLogic.DOOR;
 									}
 									else
 									{
