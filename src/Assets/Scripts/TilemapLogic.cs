@@ -1289,7 +1289,7 @@ public class TilemapLogic : MonoBehaviour
         yield return null;
         
         yield return new WaitForSeconds(1.5f);
-        Floaters.instance.CreateStatic(levelName, GUILogic.GetColour(9));
+        Floaters.instance.CreateStatic(levelName, GUILogic.GetColour(Colours.LOCATION));
     }
     
     public Vector2 GetWorldToMapPosition(Vector3 pos)

@@ -190,12 +190,12 @@ public class MapEntity : MonoBehaviour {
 	}
 	
 	public bool HasRangedWeapon() {
-		return mySheet.equipped[1] != null;
+		return mySheet.equipped[(int)ItemSlot.Ranged] != null;
 	}
 	
 	public Item GetRangedWeapon() {
 		if(mySheet == null) { return null; }
-		return mySheet.equipped[1];
+		return mySheet.equipped[(int)ItemSlot.Ranged];
 	}
 
 	public void IgnoreLoad() {
