@@ -680,7 +680,6 @@ public class TilemapLogic : MonoBehaviour
         
         }
         
-        bool worked = (!Occupied(pos) && GetTileAt(pos).walkable && (checkEntities? EntitiesLogic.Instance.IsFree(pos) : true));
         return (!Occupied(pos) && GetTileAt(pos).walkable && (checkEntities? EntitiesLogic.Instance.IsFree(pos) : true));
     }
     

@@ -756,7 +756,7 @@ public abstract class RandomDungeon : MonoBehaviour {
 									{
 										variations[index]++;
 									}
-									char variationID = (char)((int)'A' + index);
+									char variationID = (char)('A' + index);
 									cur = tileonary.GetTile(cur.name + variationID);
 									break;
 								}
