@@ -545,9 +545,9 @@ public class TilemapLogic : MonoBehaviour
     
     public void RemoveMapObject(MapEntity entity)
     {
-        int maxX = (int)entity.Position.x;
-        int maxY = (int)entity.Position.y;
-        objectMap[maxX, maxY] = null;
+        int x = (int)entity.Position.x;
+        int y = (int)entity.Position.y;
+        objectMap[x, y] = null;
         
         
     }
@@ -747,9 +747,9 @@ public class TilemapLogic : MonoBehaviour
     // this is a hard remove
     public void RemoveMapObject(InteractiveEntity entity)
     {
-        int maxX = (int)entity.position.x;
-        int maxY = (int)entity.position.y;
-        objectMap[maxX, maxY] = null;
+        int x = (int)entity.position.x;
+        int y = (int)entity.position.y;
+        objectMap[x, y] = null;
         
         
     }
