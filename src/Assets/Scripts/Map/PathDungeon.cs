@@ -23,24 +23,24 @@ public class PathDungeon: RandomDungeon {
 		int count = 0;
 		Burrow(roomGrid, 5, 5, 0, ref count, roomCount, rooms);
 
-		int minX = 0, minY = 0, maxX = 1000, maxY = 1000;
+		int maxX = 0, maxY = 0, minX = 1000, minY = 1000;
 		for (int i=0; i<roomCount; i++) {
-			if (rooms[i].xMax+1 > minX) minX = (int)rooms[i].xMax+1;
-			if (rooms[i].yMax+1 > minY) minY = (int)rooms[i].yMax+1;
-			if (rooms[i].xMin   < maxX) maxX = (int)(rooms[i].xMin);
-			if (rooms[i].yMin   < maxY) maxY = (int)(rooms[i].yMin);
+			if (rooms[i].xMax+1 > maxX) maxX = (int)rooms[i].xMax+1;
+			if (rooms[i].yMax+1 > maxY) maxY = (int)rooms[i].yMax+1;
+			if (rooms[i].xMin   < minX) minX = (int)(rooms[i].xMin);
+			if (rooms[i].yMin   < minY) minY = (int)(rooms[i].yMin);
 		}
 
 		for (int i=0; i<roomCount; i++) {
-			rooms[i].x -= maxX;
-			rooms[i].y -= maxY;
+			rooms[i].x -= minX;
+			rooms[i].y -= minY;
 		}
 
-		minX -= maxX;
-		minY -= maxY;
+		maxX -= minX;
+		maxY -= minY;
 		
-		tiles = new int[minX, minY];
-		doors = new int[minX, minY];
+		tiles = new int[maxX, maxY];
+		doors = new int[maxX, maxY];
 
 		Rect firstRoom = rooms[0];
 		Rect lastRoom = rooms[count-1];
