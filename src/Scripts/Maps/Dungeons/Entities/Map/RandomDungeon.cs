@@ -161,19 +161,19 @@ public abstract class RandomDungeon : MonoBehaviour {
 		}
 		
 		int[] enemiesInRoomCount = new int[rooms.Length];
-		int maxTries = 0;
+		int tries = 0;
 		do
 		{
-			maxTries++;
+			tries++;
 			int roomIndex = UnityEngine.Random.Range(0, rooms.Length);
 			if(rooms[roomIndex] != firstRoom && enemiesInRoomCount[roomIndex] < maxEnemiesPerRoom && CreateEnemyInRoom(rooms[roomIndex]))
 			{
 				enemiesInRoomCount[roomIndex]++;
 				hasEnemies++;
 			}
-		} while(hasEnemies < needEnemies && maxTries < 100);
+		} while(hasEnemies < needEnemies && tries < 100);
 		
-		Debug.Log ("C = " + maxTries);
+		Debug.Log ("C = " + tries);
 	}
 
 	protected bool AreConnected(int start, int end, int[] connections, ref int steps)
