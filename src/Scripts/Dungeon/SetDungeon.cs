@@ -133,7 +133,7 @@ public class SetDungeon : RandomDungeon {
 				
 		}
 
-		int tempi = 0;
+		int prefabIndex = 0;
 		foreach (GameObject go in mySet.setPrefabs) {
 			SetDescriptor desc = (SetDescriptor)go.GetComponent(typeof(SetDescriptor));
 			if (desc.start == start && desc.end == end) {
@@ -150,7 +150,7 @@ public class SetDungeon : RandomDungeon {
 				if (isValid) {
 					if (phase == 0 && !end && !start) {
 						if (GetExitCount(desc) > 1 && GetRandomDir(desc, x, y, used) != -1) {
-							ids.Add(tempi);
+							ids.Add(prefabIndex);
 							valid.Add(go);
 						}
 					}
@@ -163,17 +163,17 @@ public class SetDungeon : RandomDungeon {
 							}
 						}
 						if (GetExitCount(desc) == connectorsNeeded) {
-							ids.Add(tempi);
+							ids.Add(prefabIndex);
 							valid.Add(go);
 						}
 					}
 					else {
-						ids.Add(tempi);
+						ids.Add(prefabIndex);
 						valid.Add(go);
 					}
 				}
 			}
-			tempi++;
+			prefabIndex++;
 		}
 		if (valid.Count == 0) {
 				id = -1;
