@@ -545,9 +545,9 @@ public class TilemapLogic : MonoBehaviour
     
     public void RemoveMapObject(MapEntity entity)
     {
-        int maxX = (int)entity.Position.x;
-        int maxY = (int)entity.Position.y;
-        objectMap[maxX, maxY] = null;
+        int x = (int)entity.Position.x;
+        int y = (int)entity.Position.y;
+        objectMap[x, y] = null;
         
         
     }
@@ -680,7 +680,6 @@ public class TilemapLogic : MonoBehaviour
         
         }
         
-        bool worked = (!Occupied(pos) && GetTileAt(pos).walkable && (checkEntities? EntitiesLogic.Instance.IsFree(pos) : true));
         return (!Occupied(pos) && GetTileAt(pos).walkable && (checkEntities? EntitiesLogic.Instance.IsFree(pos) : true));
     }
     
@@ -748,9 +747,9 @@ public class TilemapLogic : MonoBehaviour
     // this is a hard remove
     public void RemoveMapObject(InteractiveEntity entity)
     {
-        int maxX = (int)entity.position.x;
-        int maxY = (int)entity.position.y;
-        objectMap[maxX, maxY] = null;
+        int x = (int)entity.position.x;
+        int y = (int)entity.position.y;
+        objectMap[x, y] = null;
         
         
     }
@@ -1216,18 +1215,18 @@ public class TilemapLogic : MonoBehaviour
                 {
                     if(objectMap[x,y].type == "door")
                     {
-                        doorMap[x, y] +=  1;
+                        doorMap[x, y] +=  DOOR;
                         Door door = (Door)objectMap[x, y];
                         if(door.locked)
                             doorMap[x, y] +=  LOCKED;
                     }
                     else if(objectMap[x,y].type == "treasure")
                     {
-                        doorMap[x, y] += 4;
+                        doorMap[x, y] += CHEST;
                     }
                     
                     if(!objectMap[x,y].isActive)
-                        doorMap[x, y] +=  2;
+                        doorMap[x, y] +=  USED_ENTITY;
                     
                 }
                 
@@ -1289,7 +1288,7 @@ public class TilemapLogic : MonoBehaviour
         yield return null;
         
         yield return new WaitForSeconds(1.5f);
-        Floaters.instance.CreateStatic(levelName, GUILogic.GetColour(9));
+        Floaters.instance.CreateStatic(levelName, GUILogic.GetColour(Colours.LOCATION));
     }
     
     public Vector2 GetWorldToMapPosition(Vector3 pos)
