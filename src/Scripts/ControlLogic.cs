@@ -1894,7 +1894,7 @@ public class ControlLogic : MonoBehaviour
 			EnemyAI component = this.target.GetComponent<EnemyAI>();
 			if (component != null && component.boss)
 			{
-				color = GUILogic.GetColour(10);
+				color = GUILogic.GetColour(Colours.BOSS);
 			}
 			this.enemyName.SetColor(color);
 			this.enemyName.Text = this.target.characterSheet.displayName;
