@@ -171,7 +171,7 @@ public class BossAI: EnemyAI {
 			if (newPhase == 2) {
 				useTalentProbability = 0f;
 				restProbability = 0f;
-				mySheet.Unequip(mySheet.equipped[0]);
+				mySheet.Unequip(mySheet.equipped[(int)ItemSlot.Melee]);
 				mySheet.Equip(alternativeWeapon);
 			}
 

@@ -1093,7 +1093,7 @@ public class CharacterSheet : MonoBehaviour, Savable
         //Default
         if (Meta.newGame && tag == "Player")
         {
-            equipped[0] = inventory[0];
+            equipped[(int)ItemSlot.Melee] = inventory[0];
         }
 
         RefreshWeapons();
@@ -1144,9 +1144,9 @@ public class CharacterSheet : MonoBehaviour, Savable
     public void RefreshWeapons()
     {
         //Set the weapons
-        if (equipped[0] != null)
+        if (equipped[(int)ItemSlot.Melee] != null)
         {
-            meleeModel = entity.SetWeapon(equipped[0].model, "R Hand");
+            meleeModel = entity.SetWeapon(equipped[(int)ItemSlot.Melee].model, "R Hand");
 
             if (meleeModel == null)
             {
@@ -1158,9 +1158,9 @@ public class CharacterSheet : MonoBehaviour, Savable
             entity.SetWeapon(null, "R Hand");
         }
 
-        if (equipped[1] != null)
+        if (equipped[(int)ItemSlot.Ranged] != null)
         {
-            gunModel = entity.SetWeapon(equipped[1].model, "L Hand");
+            gunModel = entity.SetWeapon(equipped[(int)ItemSlot.Ranged].model, "L Hand");
 
             if (gunModel != null)
             {
@@ -1181,9 +1181,9 @@ public class CharacterSheet : MonoBehaviour, Savable
         //Set the texture
         if (tag == "Player")
         {
-            if (equipped[2] != null)
+            if (equipped[(int)ItemSlot.Armor] != null)
             {
-                entity.SetTexture(equipped[2].armorTexture);
+                entity.SetTexture(equipped[(int)ItemSlot.Armor].armorTexture);
             }
             else
             {
